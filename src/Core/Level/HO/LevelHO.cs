@@ -1,0 +1,1923 @@
+using System;
+using Assets.Scripts.DataTools;
+using Assets.Scripts.System.Application;
+using Assets.Scripts.System.DataBase.Models.Level;
+using Assets.Scripts.System.Tools;
+using Assets.Scripts.System.Tools.ProfileTool;
+using Assets.Scripts.System.Tools.SerializableDictionary;
+using System.Collections.Generic;
+using System.Linq;
+using I2.Loc;
+using Assets.Scripts.Core.Level.Builders;
+using UnityEngine;
+
+namespace Assets.Scripts.Core.Level.HO
+{
+    /// <summary>
+    /// Runs one find-the-matching-items level: builds it by kh.Type, times it, matches and scores
+    /// groups, gives hints, and can pit the player against a bot.
+    /// </summary>
+    public class LevelHO : LevelBase
+    {
+        [SerializeField]
+        private List<Sprite> m_listSprits;
+
+        [SerializeField]
+        private List<Sprite> m_listColorSprite;
+
+        [SerializeField]
+        private List<Sprite> m_spriteCristal;
+
+        [SerializeField]
+        private List<Sprite> m_spriteHalves;
+
+        [SerializeField]
+        private List<Sprite> m_siluets;
+
+        [SerializeField]
+        private List<Sprite> m_fakeSpritesForColor;
+
+        [SerializeField]
+        private SpriteBoxTypeDictionary m_sortingBoxSpritesList = SerializableDictionary<Sprite, BoxType>.New<SpriteBoxTypeDictionary>();
+
+        [SerializeField]
+        private Sprite m_dinamitSprite;
+
+        [SerializeField]
+        private LeavesHO m_leaves;
+
+        [SerializeField]
+        private GameObject m_halvesObj;
+
+        [SerializeField]
+        private GameObject m_botControllerObject;
+
+        [SerializeField]
+        private GameObject m_cardObject;
+
+        [SerializeField]
+        private CardsController m_cardsController;
+
+        protected HO_Builder m_bilder = new HO_Builder();
+
+        protected CardSpotBotBuilder m_cardSpotBotBuilder = new CardSpotBotBuilder();
+
+        protected int m_currentScore;
+
+        protected int m_scoreStep = 5;
+
+        protected int m_scoreBoneseFactor = 1;
+
+        private int m_bonuseScore = 500;
+
+        private Dictionary<int, List<LevelItem>> m_itemsDictionary;
+
+        private Dictionary<int, List<LevelItem>> m_fakeItemsDictionary;
+
+        private List<Sprite> m_siluetSprite;
+
+        private List<Card> m_cardsList;
+
+        private List<Card> m_cardsListBot;
+
+        private List<Card> m_centralCard;
+
+        private List<int> m_siluetItems;
+
+        private List<int> m_usedIndexSprites;
+
+        private List<int> m_usedFakeIndexSprites;
+
+        private int m_indexGroupMin;
+
+        private int m_indexGroupMax;
+
+        protected Timer m_timer;
+
+        protected Timer m_timerCombo;
+
+        protected Timer m_timeRundomMove;
+
+        private int m_bonuseHint;
+
+        private int m_cristalfound;
+
+        private int m_hintUsed;
+
+        private List<Vector2> m_gridPos;
+
+        private List<LeavesHO> m_listLeavs;
+
+        private BotController m_botController;
+
+        private int m_playerScore;
+
+        private int m_botScore;
+
+        private List<HO_Element> m_cristalForTutorial = new List<HO_Element>();
+
+        private bool m_hasSiluet;
+
+        private bool m_hasCardSpot;
+
+        private bool m_hasBot;
+
+        private bool m_hasBoxes;
+
+        private bool m_isColor;
+
+        private bool m_hasFalseCard;
+
+        private int m_aimScoreForBot;
+
+        private bool m_isSiluetCalculationBlocked;
+
+        private bool m_isTimeOver;
+
+        private int m_clickedBoxIndex = -1;
+
+        private int m_enteredBoxIndex = -1;
+
+        private bool m_isReadyForBox;
+
+        private HO_Element m_boxLastActiveItem;
+
+        private bool m_onConpleteLaunched;
+
+        private Dictionary<Sprite, BoxType> m_sortingBoxSprites { get { return m_sortingBoxSpritesList.dictionary; } }
+
+        public bool IsSiluet { get { return m_hasSiluet; } }
+
+        public bool IsAssociations { get { return kh.Type == "associations"; } }
+
+        public CardsController CardsController { get { return m_cardsController; } }
+
+        public bool HasFalseCard { get { return m_hasFalseCard; } }
+
+        /// <summary>
+        /// Subscribes to the level events before the first StartLevel. Colour and silhouette levels
+        /// draw from their whole sprite lists, the rest from one third chosen by Groups.
+        /// </summary>
+        public override void Initialize(LevelModel model)
+        {
+            base.Initialize(model);
+            Singleton<ApplicationContainer>.Instance.AudioController.PlayRandomMusic();
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnItemActiveEvent += OnItemActive;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCristalFaundEvent += CalculateBonuseHint;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLeavesEndDragEvent += EndDragLeaves;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadButtonClickEvent += OnRestart;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnResumTimerEvent += OnResum;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelCompliteEvent += BuildLevelComplit;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBombDoneEvent += RestartRandomMove;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCardLevelCompleteEvent += OnComplete;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCardLevelLoseEvent += LoseLevelBot;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnSiluetCloseEvent += OnSiluetClose;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeImageInSiluetEvent += CalculateSiluetItems;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnStartBotEvent += StartBot;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowAutoHintEvent += NeedShowAutoHint;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxClickEvent += BoxClick;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxEnterEvent += BoxEnter;
+            kh = model;
+            m_hasSiluet = kh.Siluet > 0;
+            m_hasBot = kh.BotSpeed > 0f;
+            m_hasFalseCard = kh.FalseCard > 0;
+            m_hasCardSpot = kh.CardSpot > 0;
+            m_hasBoxes = kh.Boxes.Count > 0;
+            if (model.IsColor)
+            {
+                m_isColor = true;
+                m_indexGroupMin = 0;
+                m_indexGroupMax = m_listColorSprite.Count;
+            }
+            else if (m_hasSiluet)
+            {
+                m_indexGroupMin = 0;
+                m_indexGroupMax = m_siluets.Count;
+            }
+            else
+            {
+                InitGrop(model.Groups, m_listSprits);
+            }
+            m_onConpleteLaunched = false;
+            if (m_hasBot)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnSetBotAvatar(kh.BotFighter);
+            }
+            StartLevel();
+        }
+
+        public override void OnRestart()
+        {
+            // Card events are released before the base restart and the rebuild.
+            if (m_cardsController != null)
+            {
+                m_cardsController.UnInitEvents();
+            }
+            m_onConpleteLaunched = false;
+            base.OnRestart();
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnDestroyItem();
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(kh);
+            StartLevel();
+        }
+
+        /// <summary>
+        /// Any hint forfeits the 500-point no-hint bonus.
+        /// </summary>
+        public override List<Vector2> OnHint()
+        {
+            m_bonuseScore = 0;
+            List<Vector2> list = base.OnHint();
+            int num = 0;
+            int num2 = 0;
+            if (kh.Type != "heap")
+            {
+                num2 = m_itemsDictionary.Keys.Max();
+            }
+            else
+            {
+                List<int> list2 = m_itemsDictionary.Keys.ToList();
+                // Heap hints walk the keys from the last one backwards, one per hint, and wrap to
+                // the end once every key has been hinted. E.g. with 4 keys: indices 3, 2, 1, 0,
+                // then 3 again.
+                if (list2.Count <= m_hintUsed)
+                {
+                    m_hintUsed = 0;
+                }
+                num2 = list2[list2.Count - m_hintUsed - 1];
+            }
+
+            m_hintUsed++;
+            List<Vector2> list3 = new List<Vector2>();
+            if (m_hasBot)
+            {
+                if (m_hasCardSpot)
+                {
+                    // Card-spot bot levels hint the first group that still has two items open to
+                    // the player, and return null when none has.
+                    foreach (List<LevelItem> value in m_itemsDictionary.Values)
+                    {
+                        List<LevelItem> list4 = value.FindAll((LevelItem it) => it.IsAvailableForPlayer);
+                        if (list4.Count >= 2)
+                        {
+                            foreach (LevelItem item in list4)
+                            {
+                                list.Add(item.transform.position);
+                            }
+
+                            return list;
+                        }
+                    }
+                    return null;
+                }
+
+                if (kh.Type == "halves")
+                {
+                    // In halves bot levels a pair the bot is already going for is skipped for the
+                    // second-highest key. With a single key there is nothing else to hint, so null
+                    // is returned.
+                    if (((HO_Halves)m_itemsDictionary[num2][0]).IsTargetedByBot)
+                    {
+                        if (m_itemsDictionary.Keys.Count >= 2)
+                        {
+                            List<int> list5 = m_itemsDictionary.Keys.ToList();
+                            num2 = list5[list5.Count - 2];
+                        }else{
+                            return null;
+                        }
+                    }
+                }
+                else
+                {
+                    // Other bot levels skip the highest key only when every one of its items is
+                    // already targeted by the bot.
+                    bool flag = true;
+                    foreach (LevelItem item2 in m_itemsDictionary[num2])
+                    {
+                        if (!item2.IsTargetedByBot)
+                        {
+                            flag = false;
+                            break;
+                        }
+                    }
+
+                    if (flag)
+                    {
+                        if (m_itemsDictionary.Keys.Count >= 2)
+                        {
+                            List<int> list6 = m_itemsDictionary.Keys.ToList();
+                            num2 = list6[list6.Count - 2];
+                        }else{
+                            return null;
+                        }
+                    }
+                }
+            }
+
+            if (kh.Type == "halves")
+            {
+                m_itemsDictionary[num2][0].IsHinted = true;
+                list3 = ((HO_Halves)m_itemsDictionary[num2][0]).GetHintPos();
+                if (m_hasBoxes)
+                {
+                    BoxType boxType = ((HO_Halves)m_itemsDictionary[num2][0]).BoxType;
+                    int index = kh.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
+                    Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
+                    list3.Add(vector);
+                }
+
+                return list3;
+            }
+
+            // Keeps the key at or above the lowest one present.
+            if (num2 < m_itemsDictionary.Keys.Min())
+            {
+                num2 = m_itemsDictionary.Keys.Min();
+            }
+
+            if (kh.Type == "bigsmall")
+            {
+                Vector2 vector2 = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).transform.localPosition;
+                Vector2 vector3 = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementSmol).transform.localPosition;
+                list.Add(vector2);
+                list.Add(vector3);
+                if (m_hasBoxes)
+                {
+                    BoxType boxType = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).BoxType;
+                    int index = kh.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
+                    Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
+                    list.Add(vector);
+                }
+            }
+            else
+            {
+                foreach (HO_Element item3 in m_itemsDictionary[num2])
+                {
+                    item3.IsHinted = true;
+                    if (kh.Type == "heap")
+                    {
+                        // Heap hints pull the first item to the left edge and the second to the
+                        // right, 100 units closer to the camera. Double heaps use the top-left and
+                        // bottom-right corners instead. Single heaps use y 0.
+                        Vector3 vector4 = Vector3.zero;
+                        if (num == 0)
+                        {
+                            vector4 = (kh.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, 0f, item3.transform.localPosition.z - 100f));
+                        }
+                        else
+                        {
+                            vector4 = (kh.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, 0f, item3.transform.localPosition.z - 100f));
+                        }
+
+                        item3.MoveTo(vector4, null, 0.4f);
+                        list.Add(new Vector2(vector4.x, vector4.y));
+                        item3.SetLayerIndex(num);
+                        num++;
+                    }
+                    else
+                    {
+                        list.Add(new Vector2(item3.transform.position.x, item3.transform.position.y));
+                    }
+
+                    if (m_hasBoxes)
+                    {
+                        BoxType boxType = item3.BoxType;
+                        int index = kh.Boxes.FindIndex((KeyValuePair<BoxType, int> it) => it.Key == boxType);
+                        Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
+                        if (!list.Contains(vector))
+                        {
+                            list.Add(vector);
+                        }
+                    }
+
+                    if (kh.Type != "heap" && !m_hasCardSpot)
+                    {
+                        // Pulls a hinted item 100 units toward the camera only while it is still
+                        // above -100, so repeated hints don't keep pushing it. E.g. z -50 becomes
+                        // -150, and a later hint leaves -150 as it is.
+                        float num3 = (item3.transform.localPosition.z > -100f) ? (item3.transform.localPosition.z - 100f) : item3.transform.localPosition.z;
+                        item3.transform.localPosition = new Vector3(item3.transform.localPosition.x, item3.transform.localPosition.y, num3);
+                        if (kh.IsMoving)
+                        {
+                            // A moving item stops while hinted. RandomMoveItem is passed as the
+                            // callback.
+                            item3.StopMove(RandomMoveItem);
+                        }
+                    }
+
+                    if (!m_hasCardSpot)
+                    {
+                        item3.SetLayerIndex(m_hintUsed);
+                    }
+                }
+            }
+
+            return list;
+        }
+
+        /// <summary>
+        /// Picks the pair the bot goes for next. It is the highest key, falling back to the second-
+        /// or third-highest when the player has it active or hinted. It returns null when no such
+        /// pair is left or no keys exist.
+        /// </summary>
+        public List<LevelItem> OnHintForBot()
+        {
+            if (m_itemsDictionary.Count == 0)
+            {
+                return null;
+            }
+            if (m_hasCardSpot)
+            {
+                foreach (List<LevelItem> value in m_itemsDictionary.Values)
+                {
+                    List<LevelItem> list = value.FindAll((LevelItem it) => it.IsAvailableForBot);
+                    if (list.Count >= 2)
+                    {
+                        // The first item is one only the bot can reach, and the second is one both
+                        // sides can reach.
+                        LevelItem item = value.Find((LevelItem it) => !it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        LevelItem item2 = value.Find((LevelItem it) => it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        List<LevelItem> list2 = new List<LevelItem>();
+                        list2.Add(item);
+                        list2.Add(item2);
+                        return list2;
+                    }
+                }
+                return null;
+            }
+            int num = m_itemsDictionary.Keys.Max();
+            if (kh.Type == "halves")
+            {
+                // For halves, either half being active or the pair being hinted means the player
+                // is on it.
+                if (((HO_Halves)m_itemsDictionary[num][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[num][0]).IsActive_2 || m_itemsDictionary[num][0].IsHinted)
+                {
+                    if (m_itemsDictionary.Keys.Count >= 2)
+                    {
+                        List<int> list3 = m_itemsDictionary.Keys.ToList();
+                        num = list3[list3.Count - 2];
+                        if (((HO_Halves)m_itemsDictionary[num][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[num][0]).IsActive_2 || m_itemsDictionary[num][0].IsHinted)
+                        {
+                            if (m_itemsDictionary.Keys.Count >= 3)
+                            {
+                                num = list3[list3.Count - 3];
+                            }
+                            else
+                            {
+                                return null;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        return null;
+                    }
+                }
+            }
+            else
+            {
+                bool flag = false;
+                foreach (LevelItem item in m_itemsDictionary[num])
+                {
+                    if (item.IsActive || item.IsHinted)
+                    {
+                        if (m_itemsDictionary.Keys.Count >= 2)
+                        {
+                            List<int> list4 = m_itemsDictionary.Keys.ToList();
+                            num = list4[list4.Count - 2];
+                            flag = true;
+                            break;
+                        }
+                        return null;
+                    }
+                }
+
+                if (flag)
+                {
+                    foreach (LevelItem item2 in m_itemsDictionary[num])
+                    {
+                        if (item2.IsActive || item2.IsHinted)
+                        {
+                            if (m_itemsDictionary.Keys.Count >= 3)
+                            {
+                                List<int> list5 = m_itemsDictionary.Keys.ToList();
+                                num = list5[list5.Count - 3];
+                                break;
+                            }
+                            return null;
+                        }
+                    }
+                }
+            }
+
+            List<LevelItem> list6 = new List<LevelItem>();
+            foreach (LevelItem item3 in m_itemsDictionary[num])
+            {
+                list6.Add(item3);
+            }
+
+            return list6;
+        }
+
+        private void OnSiluetClose()
+        {
+            // m_onConpleteLaunched keeps repeated close events from completing the level twice.
+            if (m_itemsDictionary.Count == 0 && !m_onConpleteLaunched)
+            {
+                m_onConpleteLaunched = true;
+                OnComplete();
+            }
+        }
+
+        public override void OnComplete()
+        {
+            // Unsubscribed before scoring, so no further match or crystal changes the result.
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnItemActiveEvent -= OnItemActive;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCristalFaundEvent -= CalculateBonuseHint;
+            if (m_timer != null)
+            {
+                m_timer.Stop();
+            }
+
+            WinCalculateScore();
+            m_levelData.IsBot = m_hasBot;
+            if (m_hasBot)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnBotStop();
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
+            }
+
+            base.OnComplete();
+        }
+
+        /// <summary>
+        /// Resets all per-attempt state before building. Both Initialize and OnRestart come through
+        /// here.
+        /// </summary>
+        protected virtual void StartLevel()
+        {
+            m_isTimeOver = false;
+            m_isSiluetCalculationBlocked = false;
+            m_siluetSprite = null;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLoadingScreen();
+            m_currentScore = 0;
+            m_bonuseScore = 500;
+            m_bonuseHint = 0;
+            m_scoreBoneseFactor = 1;
+            m_itemsDictionary = new Dictionary<int, List<LevelItem>>();
+            m_fakeItemsDictionary = new Dictionary<int, List<LevelItem>>();
+            m_usedIndexSprites = new List<int>();
+            // The fake-sprite list exists only on colour levels, the only ones that ask GetSprite
+            // for fakes.
+            if (kh.IsColor)
+            {
+                m_usedFakeIndexSprites = new List<int>();
+            }
+
+            if (kh.CountOfLeaves > 0)
+            {
+                m_gridPos = new List<Vector2>();
+                m_listLeavs = new List<LeavesHO>();
+            }
+
+            RestartCardList(ref m_cardsList);
+            RestartCardList(ref m_cardsListBot);
+            RestartCardList(ref m_centralCard);
+            bool isFirstEnter = false;
+            if (m_hasCardSpot && m_hasFalseCard)
+            {
+                string text = "_cardSpot";
+                string text2 = string.Empty;
+                string text3 = "_falseCard";
+                if (m_hasSiluet)
+                {
+                    text2 = "_siluet";
+                }
+                else if (m_isColor)
+                {
+                    text2 = "_isColor";
+                }
+
+                // Builds the same key that ShowHintHelp writes for card-spot levels with a false
+                // card. isFirstEnter therefore stays true until that level's first automatic hint
+                // has stored it.
+                if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + kh.Type + text + text2 + text3))
+                {
+                    isFirstEnter = true;
+                }
+            }
+
+            switch (kh.Type)
+            {
+                case "pairs":
+                    if (m_hasCardSpot && m_hasBot)
+                    {
+                        if (m_hasSiluet)
+                        {
+                            m_cardSpotBotBuilder.BuildCardSpotBot(kh, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_siluets);
+                        }
+                        else
+                        {
+                            m_cardSpotBotBuilder.BuildCardSpotBot(kh, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_listSprits);
+                        }
+                    }
+                    else
+                    {
+                        // The count argument is the number of items per matching group: 2 for
+                        // pairs and 3 for triples.
+                        m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, isFirstEnter);
+                    }
+
+                    break;
+                case "tripples":
+                    m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 3, m_gridPos, m_listLeavs);
+                    break;
+                case "blackwhite":
+                    m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, isFirstEnter);
+                    break;
+                case "heap":
+                    m_bilder.BuildHeap(kh, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, kh.IsDouble, kh.IsBlackWhite);
+                    break;
+                case "tripplespairs":
+                    m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs);
+                    break;
+                case "bigsmall":
+                    m_bilder.BuildBigSmall(kh, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, kh.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
+                    break;
+                case "halves":
+                    m_bilder.BuildHalves(kh.PairCount, m_halvesObj, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHalves, GetCristalSprite, kh.CountOfBombs, m_dinamitSprite, kh.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
+                    break;
+            }
+
+            if (m_timer == null)
+            {
+                m_timer = AddTimer();
+            }
+            else
+            {
+                // Unsubscribed here and subscribed again further down, so restarts don't stack
+                // time-display handlers.
+                m_timer.OnChangeTimEvent -= ChangeLevelTime;
+                m_timer.Stop();
+            }
+
+            if (m_timerCombo == null)
+            {
+                m_timerCombo = AddTimer();
+            }
+            else
+            {
+                m_timerCombo.Stop();
+            }
+
+            // The random-move timer is created only for moving levels. Once it exists, every
+            // restart stops it and starts a fresh cycle.
+            if (m_timeRundomMove == null && kh.IsMoving)
+            {
+                m_timeRundomMove = AddTimer();
+                RandomMoveItem();
+            }
+            else if (m_timeRundomMove != null)
+            {
+                m_timeRundomMove.Stop();
+                RandomMoveItem();
+            }
+
+            if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
+            {
+                // Mode 1 gets the full level time. Higher modes lose the HARD_MOD_COOFICIENT share
+                // of it, e.g. Time 120 with a coefficient of 0.25 gives 90. Mode 0 calls Init with
+                // no limit, so nothing is lost on time.
+                float time = (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1) ? kh.Time : (kh.Time - kh.Time * Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT);
+                m_timer.Init(time, delegate
+                {
+                    LoseLevel(LocalizationManager.GetTermTranslation("common/ho_time_over"));
+                    m_isTimeOver = true;
+                });
+            }
+            else
+            {
+                m_timer.Init();
+            }
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnAddScore(m_currentScore);
+            if (m_hasBot)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnBotStop();
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnRestartBot();
+                m_playerScore = 0;
+                m_botScore = 0;
+                if (kh.CardSpot == 0)
+                {
+                    // Bot target without card spots: integer division of one less than the pair
+                    // count by two. E.g. 9 pairs give 4 and 10 pairs give 4. With card spots the
+                    // target is the CardSpot value itself.
+                    m_aimScoreForBot = (kh.PairCount - 1) / 2;
+                }
+                else
+                {
+                    m_aimScoreForBot = kh.CardSpot;
+                }
+            }
+            if (kh.Type == "bigsmall")
+            {
+                // bigsmall shows remaining pairs counted by halves of each group. Card-spot bot
+                // levels show the bot target, and the rest show the number of groups left.
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(CalculateCount());
+            }
+            else
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePlayerScore(m_playerScore);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeBotScore(m_botScore);
+                if (m_hasCardSpot & m_hasBot)
+                {
+                    Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(m_aimScoreForBot);
+                }
+                else
+                {
+                    Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(m_itemsDictionary.Count);
+                }
+            }
+            m_timer.OnChangeTimEvent += ChangeLevelTime;
+            // Silhouette levels start with every item blocked. CalculateSiluetItems then unblocks
+            // only the pairs whose sprites are shown in the silhouettes.
+            if (m_hasSiluet && kh.CardSpot == 0)
+            {
+                foreach (KeyValuePair<int, List<LevelItem>> itemsDictionary in m_itemsDictionary)
+                {
+                    foreach (LevelItem item in itemsDictionary.Value)
+                    {
+                        item.IsBlockedBySiluet = true;
+                    }
+                }
+                CalculateSiluetItems(null, true, -1);
+            }
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelComplite();
+        }
+
+        /// <summary>
+        /// Destroys the cards of the previous attempt and empties the list in place. A null list is
+        /// created instead.
+        /// </summary>
+        private void RestartCardList(ref List<Card> cardsList)
+        {
+            if (cardsList == null)
+            {
+                cardsList = new List<Card>();
+            }
+            else
+            {
+                foreach (Card cards in cardsList)
+                {
+                    Destroy(cards.gameObject);
+                }
+
+                cardsList.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Runs only on calls where the block flag is clear. On levels that are not staying, the
+        /// flag flips at the end of every call, so calls alternate between recomputing and being
+        /// skipped. On staying levels every call recomputes.
+        /// </summary>
+        private void CalculateSiluetItems(Sprite replace, bool isFirstTime, int keyPair)
+        {
+            if (!m_isSiluetCalculationBlocked)
+            {
+                List<int> list = m_itemsDictionary.Keys.ToList();
+                int num = -1;
+                if (m_siluetSprite == null)
+                {
+                    m_siluetSprite = new List<Sprite>();
+                }
+
+                // Walks the last kh.Siluet keys in the order the dictionary lists them. The num2
+                // >= 0 check covers fewer pairs than silhouette slots, e.g. Siluet 3 with 2 keys
+                // visits indices 1 and 0 only.
+                for (int num2 = list.Count - 1; num2 > list.Count - 1 - kh.Siluet; num2--)
+                {
+                    if (num2 >= 0)
+                    {
+                        if (replace == null)
+                        {
+                            m_siluetSprite.Add(m_itemsDictionary[list[num2]][0].SpriteRenderer.sprite);
+                        }
+                        else if (!m_siluetSprite.Contains(m_itemsDictionary[list[num2]][0].SpriteRenderer.sprite))
+                        {
+                            m_siluetSprite[m_siluetSprite.IndexOf(replace)] = m_itemsDictionary[list[num2]][0].SpriteRenderer.sprite;
+                        }
+
+                        foreach (LevelItem item in m_itemsDictionary[list[num2]])
+                        {
+                            item.IsBlockedBySiluet = false;
+                        }
+                    }
+                }
+
+                // Once fewer pairs remain than silhouettes, the replaced sprite is dropped instead
+                // of kept, so the list never outgrows the remaining pairs.
+                if (m_siluetSprite.Count > list.Count)
+                {
+                    m_siluetSprite.Remove(replace);
+                }
+
+                if (kh.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
+                {
+                    // Only bigsmall reports which slot changed, and only while the pair for
+                    // keyPair still exists. In every other case -1 is sent.
+                    num = m_siluetSprite.IndexOf(replace);
+                }
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeSiluetItems(m_siluetSprite, isFirstTime, num);
+            }
+            if (kh.IsStaying)
+            {
+                m_isSiluetCalculationBlocked = false;
+            }
+            else
+            {
+                m_isSiluetCalculationBlocked = !m_isSiluetCalculationBlocked;
+            }
+        }
+
+        /// <summary>
+        /// Splits the sprite list into three equal bands and picks one by group number. E.g. 30
+        /// sprites give bands of 10, so group 2 draws from 10 up to but not including 20. Unknown
+        /// group numbers fall back to the first band.
+        /// </summary>
+        private void InitGrop(int group, List<Sprite> list)
+        {
+            if (list.Count == 0)
+            {
+                return;
+            }
+
+            // An empty list leaves the previous range as it was.
+            int num = list.Count / 3;
+            switch (group)
+            {
+                case 1:
+                    m_indexGroupMin = 0;
+                    m_indexGroupMax = num;
+                    break;
+                case 2:
+                    m_indexGroupMin = num;
+                    m_indexGroupMax = num * 2;
+                    break;
+                case 3:
+                    m_indexGroupMin = num * 2;
+                    m_indexGroupMax = num * 3;
+                    break;
+                default:
+                    m_indexGroupMin = 0;
+                    m_indexGroupMax = num;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Draws sprites for one group, never reusing an index already used in this level. Box
+        /// levels draw only sprites whose box type matches the one requested.
+        /// </summary>
+        private List<Sprite> GetSprite(bool hasGroup, int itemCount, bool isFake, BoxType boxType)
+        {
+            List<Sprite> list = new List<Sprite>();
+            List<Sprite> list2 = null;
+            int num = -1;
+            if (isFake)
+            {
+                list2 = m_fakeSpritesForColor;
+                if (list2.Count > 0)
+                {
+                    do
+                    {
+                        num = UnityEngine.Random.Range(0, list2.Count);
+                    } while (m_usedFakeIndexSprites.Contains(num));
+                }
+
+                m_usedFakeIndexSprites.Add(num);
+                list.Add(list2[num]);
+            }
+            else
+            {
+                if (kh.IsColor)
+                {
+                    list2 = m_listColorSprite;
+                }
+                else if (m_hasSiluet)
+                {
+                    list2 = m_siluets;
+                }
+                else if (m_hasBoxes)
+                {
+                    list2 = m_sortingBoxSprites.Keys.ToList();
+                }
+                else
+                {
+                    list2 = m_listSprits;
+                }
+
+                if (list2.Count > 0)
+                {
+                    if (m_hasBoxes)
+                    {
+                        do
+                        {
+                            num = UnityEngine.Random.Range(0, list2.Count);
+                        } while (m_usedIndexSprites.Contains(num) || m_sortingBoxSprites[list2[num]] != boxType);
+                    }
+                    else
+                    {
+                        do
+                        {
+                            // With a group, the range is the band from InitGrop, upper end
+                            // exclusive.
+                            num = (hasGroup ? UnityEngine.Random.Range(m_indexGroupMin, m_indexGroupMax) : UnityEngine.Random.Range(0, list2.Count));
+                        } while (m_usedIndexSprites.Contains(num));
+                    }
+                }
+
+                m_usedIndexSprites.Add(num);
+                list.Add(list2[num]);
+                if (kh.IsColor)
+                {
+                    // Colour sprites come in runs of three. num % 3 is the picked sprite's place
+                    // in its run, and the other two sprites of that run are marked used. A third
+                    // sprite is returned only when itemCount > 1. E.g. num 7 gives 7 % 3 = 1, so
+                    // sprites 7 and 8 are returned (and 6 if itemCount > 1), and 6 and 8 become
+                    // used.
+                    switch (num % 3)
+                    {
+                        case 0:
+                            m_usedIndexSprites.Add(num + 1);
+                            m_usedIndexSprites.Add(num + 2);
+                            list.Add(list2[num + 1]);
+                            if (itemCount > 1)
+                            {
+                                list.Add(list2[num + 2]);
+                            }
+
+                            break;
+                        case 1:
+                            m_usedIndexSprites.Add(num + 1);
+                            m_usedIndexSprites.Add(num - 1);
+                            list.Add(list2[num + 1]);
+                            if (itemCount > 1)
+                            {
+                                list.Add(list2[num - 1]);
+                            }
+
+                            break;
+                        case 2:
+                            m_usedIndexSprites.Add(num - 1);
+                            m_usedIndexSprites.Add(num - 2);
+                            list.Add(list2[num - 2]);
+                            if (itemCount > 1)
+                            {
+                                list.Add(list2[num - 1]);
+                            }
+
+                            break;
+                    }
+                }
+            }
+
+            return list;
+        }
+
+        private Sprite GetCristalSprite()
+        {
+            return m_spriteCristal[UnityEngine.Random.Range(0, m_spriteCristal.Count)];
+        }
+
+        /// <summary>
+        /// Match test for one group. A crystal that is not active fails at once. Otherwise the
+        /// result comes from the last item examined: an active crystal, or a non-crystal whose type
+        /// differs from the first non-crystal type, makes it true. A non-crystal of that same type
+        /// makes it false.
+        /// </summary>
+        private bool CheckItem(int key)
+        {
+            m_isReadyForBox = false;
+            if (key < 0)
+            {
+                return false;
+            }
+            List<LevelItem> list = m_itemsDictionary[key];
+            if (kh.Type == "bigsmall")
+            {
+                // For bigsmall, only the active items of the group take part.
+                list = m_itemsDictionary[key].FindAll((LevelItem it) => ((HO_Element)it).IsActive);
+            }
+            bool result = false;
+            ElementType currentType = ElementType.Cristal;
+            foreach (HO_Element item in list)
+            {
+                if (item.CurrentType == ElementType.Cristal)
+                {
+                    if (!item.IsActive)
+                    {
+                        return false;
+                    }
+
+                    result = true;
+                }
+                else if (currentType == ElementType.Cristal)
+                {
+                    currentType = item.CurrentType;
+                }
+                else if (currentType == item.CurrentType)
+                {
+                    result = false;
+                }
+                else
+                {
+                    result = true;
+                }
+            }
+
+            if (m_hasBoxes)
+            {
+                // On box levels the result is also kept for the box step.
+                m_isReadyForBox = result;
+            }
+            return result;
+        }
+
+        private bool CheckItemsOnCards(int key)
+        {
+            List<LevelItem> list = m_itemsDictionary[key].FindAll((LevelItem it) => it.IsActive && it.IsAvailableForPlayer);
+            return list.Count >= 2;
+        }
+
+        private bool CheckItemsOnCardsBot(int key)
+        {
+            List<LevelItem> list = m_itemsDictionary[key].FindAll((LevelItem it) => it.IsActiveByBotCard && it.IsAvailableForBot);
+            return list.Count >= 2;
+        }
+
+        private void OnItemActive(LevelItem item)
+        {
+            if (!m_isTimeOver && (bool)(item as HO_Element))
+            {
+                Sprite sprite = null;
+                if (m_hasCardSpot && !m_itemsDictionary.ContainsKey(((HO_Element)item).KeyPair))
+                {
+                    return;
+                }
+                if (!item.IsBlockedBySiluet && (!m_hasCardSpot || !m_hasBot) && CheckItem(((HO_Element)item).KeyPair))
+                {
+                    if (m_hasCardSpot)
+                    {
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
+                        // Of the two matched card items, the one further right is reparented under
+                        // the other's parent and moved onto its card.
+                        int index = (m_itemsDictionary[((HO_Element)item).KeyPair][1].transform.position.x > m_itemsDictionary[((HO_Element)item).KeyPair][0].transform.position.x) ? 1 : 0;
+                        m_itemsDictionary[((HO_Element)item).KeyPair][index].transform.SetParent(m_itemsDictionary[((HO_Element)item).KeyPair][1 - index].transform.parent);
+                        ((HO_Element)m_itemsDictionary[((HO_Element)item).KeyPair][index]).MatchCardItem(m_itemsDictionary[((HO_Element)item).KeyPair][1 - index].transform);
+                        // Copied first, because removing from the list being enumerated would
+                        // throw.
+                        List<LevelItem> list = new List<LevelItem>();
+                        foreach (HO_Element item2 in m_itemsDictionary[((HO_Element)item).KeyPair])
+                        {
+                            list.Add(item2);
+                        }
+
+                        foreach (LevelItem item3 in list)
+                        {
+                            m_itemsDictionary[((HO_Element)item).KeyPair].Remove(item3);
+                        }
+
+                        if (m_itemsDictionary[((HO_Element)item).KeyPair].Count == 0)
+                        {
+                            m_itemsDictionary.Remove(((HO_Element)item).KeyPair);
+                        }
+
+                        if (m_itemsDictionary.Count == 0 && m_timer != null)
+                        {
+                            m_timer.Stop();
+                        }
+                    }
+                    else
+                    {
+                        // Box levels count a match only when the clicked box holds the item's box
+                        // type. Until then the item is remembered in m_boxLastActiveItem, and
+                        // BoxClick calls back in here. A wrong box clears the item and deactivates
+                        // the selection.
+                        if (m_hasBoxes)
+                        {
+                            m_boxLastActiveItem = (HO_Element)item;
+                            if (m_clickedBoxIndex >= 0 && kh.Boxes[m_clickedBoxIndex].Key == item.BoxType)
+                            {
+                                Singleton<ApplicationContainer>.Instance.EventHolder.OnDecreaseBoxCount(m_clickedBoxIndex);
+                            }
+                            else
+                            {
+                                if (m_clickedBoxIndex >= 0)
+                                {
+                                    if (kh.Boxes[m_clickedBoxIndex].Key != item.BoxType)
+                                    {
+                                        m_boxLastActiveItem = null;
+                                        Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
+                                    }
+                                }
+                                return;
+                            }
+                        }
+                        m_boxLastActiveItem = null;
+                        List<LevelItem> list2 = new List<LevelItem>();
+                        foreach (HO_Element item4 in m_itemsDictionary[((HO_Element)item).KeyPair])
+                        {
+                            if (item4.IsActive)
+                            {
+                                // In bot levels, matched items fly to the portrait of whoever made
+                                // the match. Box levels send them to the clicked box, and other
+                                // levels send them below the bottom of the screen.
+                                if (m_hasBot)
+                                {
+                                    if (item.IsActiveByBot)
+                                    {
+                                        Vector3 botPortraitPosition = Singleton<ApplicationContainer>.Instance.UIController.BotPortraitPosition;
+                                        item4.MatchItem(new Vector2(botPortraitPosition.x, botPortraitPosition.y));
+                                    }
+                                    else
+                                    {
+                                        Vector3 playerPortraitPosition = Singleton<ApplicationContainer>.Instance.UIController.PlayerPortraitPosition;
+                                        item4.MatchItem(new Vector2(playerPortraitPosition.x, playerPortraitPosition.y));
+                                    }
+                                }
+                                else if (m_hasBoxes)
+                                {
+                                    item4.MatchItem((Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(m_clickedBoxIndex), new Vector2(0.5f, 0.5f));
+                                }
+                                else
+                                {
+                                    item4.MatchItem(new Vector2(0f, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y - 3f));
+                                }
+
+                                list2.Add(item4);
+                                sprite = item4.SpriteRenderer.sprite;
+                            }
+                        }
+
+                        foreach (LevelItem item5 in list2)
+                        {
+                            m_itemsDictionary[((HO_Element)item).KeyPair].Remove(item5);
+                        }
+
+                        if (m_itemsDictionary[((HO_Element)item).KeyPair].Count == 0)
+                        {
+                            m_itemsDictionary.Remove(((HO_Element)item).KeyPair);
+                        }
+                    }
+
+                    CalculateScore(item);
+                    Singleton<ApplicationContainer>.Instance.AudioController.PlaySound("ho/pair_find_1");
+                    if (m_hasBot)
+                    {
+                        if (m_playerScore >= m_aimScoreForBot)
+                        {
+                            OnComplete();
+                        }
+
+                        if (m_botScore >= m_aimScoreForBot)
+                        {
+                            LoseLevelBot();
+                        }
+                    }
+                    // Card-spot and silhouette levels finish through their own events instead,
+                    // OnCardLevelCompleteEvent and OnSiluetClose.
+                    if (m_itemsDictionary.Count == 0 && !m_hasCardSpot && !m_hasSiluet)
+                    {
+                        OnComplete();
+                    }
+                }
+                else
+                {
+                    m_boxLastActiveItem = null;
+                }
+                // Card-spot bot levels: when two of a pair are active and available to one side,
+                // the shared item is moved onto that side's card and that side scores. All cards
+                // are then blocked while the bot waits.
+                if (m_hasCardSpot && m_hasBot)
+                {
+                    if (CheckItemsOnCards(((HO_Element)item).KeyPair))
+                    {
+                        LevelItem levelItem = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActive && it.IsAvailableForPlayer && !it.IsAvailableForBot);
+                        LevelItem levelItem2 = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActive && it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        m_itemsDictionary[((HO_Element)item).KeyPair].Remove(levelItem2);
+                        levelItem2.transform.SetParent(levelItem.transform.parent);
+                        ((HO_Element)levelItem2).MatchCardItem(levelItem.transform, false, true);
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnBotWait();
+                        Singleton<ApplicationContainer>.Instance.EventHolder.BlockAllCards();
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePlayerScore(++m_playerScore);
+                    }
+                    if (CheckItemsOnCardsBot(((HO_Element)item).KeyPair))
+                    {
+                        LevelItem levelItem3 = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActiveByBotCard && !it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        LevelItem levelItem4 = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActiveByBotCard && it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        // The bot's own item is released from its card, so the same pair isn't
+                        // counted again on the next call.
+                        levelItem3.IsActiveByBotCard = false;
+                        m_itemsDictionary[((HO_Element)item).KeyPair].Remove(levelItem4);
+                        levelItem4.transform.SetParent(levelItem3.transform.parent);
+                        ((HO_Element)levelItem4).MatchCardItem(levelItem3.transform, false, false);
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnBotWait();
+                        Singleton<ApplicationContainer>.Instance.EventHolder.BlockAllCards();
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeBotScore(++m_botScore);
+                    }
+                }
+            }
+
+            // Halves have their own path. The whole key is removed once the item reports itself
+            // active.
+            if (!m_isTimeOver && (bool)(item as HO_Halves) && ((HO_Halves)item).IsActive)
+            {
+                Singleton<ApplicationContainer>.Instance.AudioController.PlaySound("ho/pair_find_1");
+                m_itemsDictionary.Remove(((HO_Halves)item).KeyPair);
+                if (Singleton<ApplicationContainer>.Instance.TutorialController.IsActive)
+                {
+                    Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStep();
+                    Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadIngamePanel();
+                }
+                CalculateScore(item);
+                if (m_hasBot)
+                {
+                    if (m_playerScore >= m_aimScoreForBot)
+                    {
+                        OnComplete();
+                    }
+
+                    if (m_botScore >= m_aimScoreForBot)
+                    {
+                        LoseLevel(LocalizationManager.GetTranslation("common/ho_lost_level"));
+                    }
+                }
+                if (m_itemsDictionary.Count == 0)
+                {
+                    OnComplete();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Formats seconds as m:ss, e.g. 125.7 becomes "2:05".
+        /// </summary>
+        private void ChangeLevelTime(float currentTime)
+        {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeTimInIngamePanel($"{(int)currentTime / 60}:{(int)currentTime % 60:00}");
+        }
+
+        private void CalculateScore(LevelItem item)
+        {
+            // Combo scoring. Each match adds the step times a multiplier that grows by one per
+            // match up to 5. With a step of 5, matches score 5, 10, 15, 20, 25, 25 and so on.
+            m_currentScore += m_scoreStep * m_scoreBoneseFactor;
+            if (m_scoreBoneseFactor < 5)
+            {
+                m_scoreBoneseFactor++;
+            }
+
+            // Each match restarts the 5 s window. If no match comes within it, the multiplier
+            // drops back to 1.
+            m_timerCombo.Init(5f, delegate
+            {
+                m_scoreBoneseFactor = 1;
+            });
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnAddScore(m_currentScore);
+            if (kh.Type == "bigsmall")
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(CalculateCount());
+            }
+            else if (!m_hasCardSpot)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(m_itemsDictionary.Count);
+            }
+
+            if (item.IsActiveByBot)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeBotScore(++m_botScore);
+            }
+            else
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePlayerScore(++m_playerScore);
+            }
+        }
+
+        private void WinCalculateScore()
+        {
+            if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
+            {
+                int num = 50;
+                if(kh.LevelNumber < 1)
+                {
+                    num = 10;
+                }
+                // Timed modes reward the time left. E.g. 75 points, 30.4 s left and the 500 bonus
+                // give 75 + 30 * 50... more precisely (int)(30.4 * 50) = 1520, so 75 + 1520 + 500
+                // = 2095. Levels numbered below 1 use 10 per second instead of 50.
+                m_score = m_currentScore + (int)(m_timer.CurrentTime * num) + m_bonuseScore;
+                m_scoreLevelComplete = m_score;
+            }
+            else
+            {
+                // Mode 0 ranks stars against the best bot score plus 150, sorted highest first.
+                // The shown score instead uses elapsed time, clamped to 0..Time.
+                kh.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
+                m_score = kh.BotScore[0].Value + 150;
+                int num2 = 50;
+                if(kh.LevelNumber < 1)
+                {
+                    num2 = 10;
+                }
+                m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(kh.Time - m_timer.CurrentTime, 0f, kh.Time) * num2) + m_bonuseScore;
+            }
+            // More than TotalScore times the three-star factor gives 3 stars, more than the
+            // two-star factor gives 2, otherwise 1. A win never gives 0 stars.
+            int starCount = (((float)kh.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < (float)m_score) ? 3 : (((float)kh.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < (float)m_score) ? 2 : 1));
+            m_levelData.Score = m_scoreLevelComplete;
+            m_levelData.CristalFound = m_cristalfound;
+            m_levelData.TimeLeft = m_timer.CurrentTime;
+            m_levelData.StarCount = starCount;
+            m_levelData.NoHintBonuse = m_bonuseHint;
+            m_levelData.BotScore = kh.BotScore;
+            m_levelData.LevelNumber = kh.LevelNumber;
+        }
+
+        /// <summary>
+        /// Every 10 crystals found grant one extra hint. m_cristalfound keeps the running total for
+        /// the result.
+        /// </summary>
+        private void CalculateBonuseHint()
+        {
+            m_bonuseHint++;
+            m_cristalfound++;
+            if (m_bonuseHint == 10)
+            {
+                m_hintCount++;
+                Singleton<ApplicationContainer>.Instance.AudioController.PlaySound("hint_ready");
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeHintCount(m_hintCount);
+                m_bonuseHint = 0;
+            }
+        }
+
+        /// <summary>
+        /// One move cycle: after a 1 s delay, one item of a randomly picked key moves. When it
+        /// finishes, or when the key is gone or the item is active, the next cycle starts.
+        /// </summary>
+        private void RandomMoveItem()
+        {
+            if (m_itemsDictionary.Count == 0)
+            {
+                return;
+            }
+
+            // Integer Random.Range excludes its upper bound.
+            int randomKey = UnityEngine.Random.Range(m_itemsDictionary.Keys.Min(), m_itemsDictionary.Keys.Max());
+            int fakeRandomKey = -1;
+            if (m_fakeItemsDictionary.Count > 0)
+            {
+                fakeRandomKey = UnityEngine.Random.Range(m_fakeItemsDictionary.Keys.Min(), m_fakeItemsDictionary.Keys.Max());
+            }
+
+            if (kh.Type == "halves")
+            {
+                m_timeRundomMove.Init(1f, delegate
+                {
+                    // For halves, one of the two halves is chosen, and a half that is already
+                    // active is not moved.
+                    int num = UnityEngine.Random.Range(0, 2);
+                    if (!m_itemsDictionary.ContainsKey(randomKey) || (num == 0 && ((HO_Halves)m_itemsDictionary[randomKey][0]).IsActive_1) || (num == 1 && ((HO_Halves)m_itemsDictionary[randomKey][0]).IsActive_2))
+                    {
+                        m_timeRundomMove.Stop();
+                        RandomMoveItem();
+                    }
+                    else
+                    {
+                        ((HO_Halves)m_itemsDictionary[randomKey][0]).OnRandomMove(num, delegate
+                        {
+                            m_timeRundomMove.Stop();
+                            RandomMoveItem();
+                        });
+                    }
+                });
+            }
+            else
+            {
+                m_timeRundomMove.Init(1f, delegate
+                {
+                    if (!m_itemsDictionary.ContainsKey(randomKey))
+                    {
+                        m_timeRundomMove.Stop();
+                        RandomMoveItem();
+                    }
+                    else
+                    {
+                        int num2 = UnityEngine.Random.Range(0, 65536);
+                        int index = UnityEngine.Random.Range(0, m_itemsDictionary[randomKey].Count);
+                        int index2 = -1;
+                        HO_Element hO_Element = null;
+                        if (m_fakeItemsDictionary.Count > 0)
+                        {
+                            index2 = UnityEngine.Random.Range(0, m_fakeItemsDictionary[fakeRandomKey].Count);
+                            // When fake items exist, a real or a fake item is chosen with about
+                            // even odds.
+                            hO_Element = ((num2 % 2 != 0) ? ((HO_Element)m_itemsDictionary[randomKey][index]) : ((HO_Element)m_fakeItemsDictionary[fakeRandomKey][index2]));
+                        }
+                        else
+                        {
+                            hO_Element = (HO_Element)m_itemsDictionary[randomKey][index];
+                        }
+
+                        // The target keeps 1 unit clear of every screen edge and keeps the item's
+                        // depth.
+                        Vector3 vector = new Vector3(UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x + 1f, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x - 1f), UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y + 1f, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y - 1f), hO_Element.transform.localPosition.z);
+                        if (hO_Element.IsActive)
+                        {
+                            m_timeRundomMove.Stop();
+                            RandomMoveItem();
+                        }
+                        else
+                        {
+                            hO_Element.MoveTo(vector, delegate
+                            {
+                                m_timeRundomMove.Stop();
+                                RandomMoveItem();
+                            }, 1f);
+                        }
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// Snaps a dropped leaf to the nearest grid spot not taken by another leaf. If no free spot
+        /// lies within 1000 units, the drop position is returned unchanged.
+        /// </summary>
+        private Vector2 EndDragLeaves(Vector2 pos)
+        {
+            float num = 1000f;
+            Vector2 result = pos;
+            foreach (Vector2 item in m_gridPos)
+            {
+                if (Vector2.Distance(item, pos) < num && !((bool)m_listLeavs.Find((LeavesHO it) => it.transform.position.x == item.x && it.transform.position.y == item.y)))
+                {
+                    num = Vector2.Distance(item, pos);
+                    result = item;
+                }
+            }
+
+            return result;
+        }
+
+        public override void UnloadData()
+        {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnDestroyItem();
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnItemActiveEvent -= OnItemActive;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCristalFaundEvent -= CalculateBonuseHint;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLeavesEndDragEvent -= EndDragLeaves;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadButtonClickEvent -= OnRestart;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnResumTimerEvent -= OnResum;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelCompliteEvent -= BuildLevelComplit;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBombDoneEvent -= RestartRandomMove;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCardLevelCompleteEvent -= OnComplete;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnSiluetCloseEvent -= OnSiluetClose;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeImageInSiluetEvent -= CalculateSiluetItems;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnStartBotEvent -= StartBot;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxClickEvent -= BoxClick;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxEnterEvent -= BoxEnter;
+            if (m_cardsController != null)
+            {
+                m_cardsController.DestroyMagicAnimation();
+            }
+
+            base.UnloadData();
+        }
+
+        private List<Sprite> GetSpriteHalves()
+        {
+            List<Sprite> list = new List<Sprite>();
+            int num = -1;
+            if (m_spriteHalves.Count > 0)
+            {
+                do
+                {
+                    num = UnityEngine.Random.Range(0, m_spriteHalves.Count);
+                } while (m_usedIndexSprites.Contains(num));
+            }
+
+            m_usedIndexSprites.Add(num);
+            list.Add(m_spriteHalves[num]);
+            // Halves are stored in adjacent pairs, an even index followed by its odd partner. E.g.
+            // num 4 pairs with 5, and num 5 pairs with 4. Both indices are marked used so neither
+            // is dealt again.
+            if (num % 2 == 0)
+            {
+                list.Add(m_spriteHalves[num + 1]);
+                m_usedIndexSprites.Add(num + 1);
+            }
+            else
+            {
+                list.Add(m_spriteHalves[num - 1]);
+                m_usedIndexSprites.Add(num - 1);
+            }
+
+            return list;
+        }
+
+        /// <summary>
+        /// The timer stays stopped during the intro. Bot levels resume it in StartBot after the
+        /// battle animation, the rest when the intro closes.
+        /// </summary>
+        private void ShowLevelBegin()
+        {
+            if (m_timer != null)
+            {
+                m_timer.Stop();
+            }
+
+            List<string> list = new List<string>();
+            string text = string.Empty;
+            if (m_hasBot)
+            {
+                text = "bot";
+                list.Add(kh.BotFighter.ToString());
+            }
+            else
+            {
+                text = kh.Type;
+                if (kh.IsBlackWhite)
+                {
+                    list.Add("isBW");
+                }
+
+                if (kh.IsDouble)
+                {
+                    list.Add("isDouble");
+                }
+
+                if (kh.CountOfBombs > 0)
+                {
+                    list.Add("isBomb");
+                }
+
+                if (kh.CountOfLeaves > 0)
+                {
+                    list.Add("isLeaves");
+                }
+
+                if (kh.IsColor)
+                {
+                    list.Add("isColor");
+                }
+
+                if (kh.IsMoving)
+                {
+                    list.Add("isMoving");
+                }
+
+                if (kh.IsStaying)
+                {
+                    list.Add("isStaying");
+                }
+
+                if (kh.CardSpot > 0)
+                {
+                    list.Add("isCard");
+                }
+
+                if (kh.Boxes.Count > 0)
+                {
+                    list.Add("isBoxes");
+                }
+
+                if (kh.Siluet > 0)
+                {
+                    list.Add("isSiluet");
+                }
+            }
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLevelBegin(text, list, delegate
+            {
+                if (m_hasBot)
+                {
+                    Singleton<ApplicationContainer>.Instance.EventHolder.ShowBattleAnimation();
+                }
+                else
+                {
+                    m_timer.Resume();
+                }
+
+                if (m_hasCardSpot && !m_hasBot)
+                {
+                    m_cardsController.ShiftFirstCard();
+                }
+                else if (!m_hasBot)
+                {
+                    ShowHintHelp(kh.Type);
+                }
+            });
+        }
+
+        private void StartBot()
+        {
+            float num = 1f;
+            float num2 = 1f;
+            float num3 = 1f;
+            if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
+            {
+                num = Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.VSDifficulty;
+                num2 = kh.BotSpeedCoef;
+                num3 = kh.BotWaitCoef;
+                Debug.Log("overall " + num);
+                Debug.Log("botspeed " + num2);
+                Debug.Log("botwait " + num3);
+            }
+            // Speed is scaled down by the difficulty and speed coefficients. Wait time grows by
+            // the shortfall of each factor below 1. E.g. wait 2, difficulty 0.8, wait coefficient
+            // 0.5 give 2 + 2 * 0.2 + 2 * 0.5 = 3.4. Outside mode 0 all factors are 1, so both
+            // values are used unchanged.
+            InitializeBotController(kh.BotSpeed * num * num2, kh.BotWaitTime + (kh.BotWaitTime * (1f - num) + kh.BotWaitTime * (1f - num3)));
+            m_timer.Resume();
+            if (m_hasCardSpot)
+            {
+                m_cardsController.ShiftFirstCardBot();
+            }
+            else
+            {
+                ShowHintHelp(kh.Type);
+            }
+        }
+
+        /// <summary>
+        /// The controller is created once and then restarted on later attempts.
+        /// </summary>
+        private void InitializeBotController(float botSpeed, float botWaitTime)
+        {
+            Debug.Log("READY SPEED " + botSpeed);
+            Debug.Log("READY TIME " + botWaitTime);
+            if (m_botController == null)
+            {
+                m_botController = Instantiate(m_botControllerObject, transform).GetComponent<BotController>();
+                m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, kh);
+            }
+            else
+            {
+                m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, kh);
+            }
+        }
+
+        protected override void LoseLevel(string message)
+        {
+            if (m_timer != null)
+            {
+                m_timer.Stop();
+            }
+            if (m_hasBot)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnBotStop();
+                // In mode 0 the bot-loss message shows first, then the difficulty dialog. The
+                // message is then cleared so the base loss doesn't show it again.
+                if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
+                {
+                    Singleton<ApplicationContainer>.Instance.UIController.ShowMessageDialog(message, delegate
+                    {
+                        message = string.Empty;
+                        Singleton<ApplicationContainer>.Instance.UIController.ShowBotDifficulty(kh, delegate
+                        {
+                            base.LoseLevel(message);
+                        });
+                    });
+                }
+                else
+                {
+                    base.LoseLevel(message);
+                }
+            }
+            else
+            {
+                base.LoseLevel(message);
+            }
+        }
+
+        private void LoseLevelBot()
+        {
+            LoseLevel(LocalizationManager.GetTranslation("common/ho_lost_level"));
+        }
+
+        private int CalculateCount()
+        {
+            // Pairs left for bigsmall: half of each group's items, rounded down. E.g. a group of 3
+            // counts as 1.
+            int num = 0;
+            foreach (KeyValuePair<int, List<LevelItem>> itemsDictionary in m_itemsDictionary)
+            {
+                num += itemsDictionary.Value.Count / 2;
+            }
+
+            return num;
+        }
+
+        /// <summary>
+        /// Shows the first tutorial step (3, 10, 11, 12) not yet stored in the game state. The
+        /// timer resumes only once all are stored.
+        /// </summary>
+        private void TutorialStep()
+        {
+            if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 3))
+            {
+                List<GameObject> list = new List<GameObject>();
+                foreach (LevelItem item in m_itemsDictionary[m_itemsDictionary.Keys.Max()])
+                {
+                    list.Add(item.gameObject);
+                }
+                TutorialData tutorialData = new TutorialData
+                {
+                    objects = list.ToArray(),
+                    Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
+                    Texts = new List<string>
+                        {
+                            LocalizationManager.GetTranslation($"Tutorial/Tutorial_step_{3}")
+                        },
+                    Step = 3,
+                    IsArrow = true
+                };
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
+                // Stored right after showing, so this step is not shown again.
+                Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 3, 1);
+            }
+            else if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 10))
+            {
+                Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 10, 1);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStepTutorial();
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadIngamePanel();
+                TutorialData tutorialData = new TutorialData
+                {
+                    objects = null,
+                    Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
+                    Texts = new List<string>
+                        {
+                            LocalizationManager.GetTranslation($"Tutorial/Tutorial_step_{10}")
+                        },
+                    Step = 10,
+                    IsArrow = true,
+                };
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
+            }
+            else if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 11))
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStepTutorial();
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadIngamePanel();
+                List<GameObject> list2 = new List<GameObject>();
+                foreach (LevelItem item in m_itemsDictionary[m_itemsDictionary.Keys.Max()])
+                {
+                    list2.Add(item.gameObject);
+                }
+                TutorialData tutorialData = new TutorialData
+                {
+                    objects = list2.ToArray(),
+                    Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
+                    Texts = new List<string>
+                        {
+                            LocalizationManager.GetTranslation($"Tutorial/Tutorial_step_{11}")
+                        },
+                    Step = 11,
+                    IsArrow = true,
+                };
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
+                Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 11, 1);
+            }
+            else if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 12))
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStepTutorial();
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadIngamePanel();
+                List<GameObject> list3 = new List<GameObject>();
+                list3.Add(m_cristalForTutorial[m_cristalForTutorial.Count - 1].gameObject);
+                TutorialData tutorialData = new TutorialData
+                {
+                    objects = list3.ToArray(),
+                    Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
+                    Texts = new List<string>
+                        {
+                            LocalizationManager.GetTranslation($"Tutorial/Tutorial_step_{12}")
+                        },
+                    Step = 12,
+                    IsArrow = true,
+                };
+                // Step 12 is not stored here.
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnShowTutorial(tutorialData);
+            }
+            else
+            {
+                m_timer.Resume();
+            }
+        }
+
+        private void BuildLevelComplit()
+        {
+            if (Singleton<ApplicationContainer>.Instance.UIController.Loadingscreen != null)
+            {
+                Singleton<ApplicationContainer>.Instance.UIController.Loadingscreen.OnLoadingStart(ShowLevelBegin);
+            }
+        }
+
+        private void OnResum()
+        {
+            m_timer.Resume();
+        }
+
+        private void NeedShowAutoHint()
+        {
+            ShowHintHelp(kh.Type);
+        }
+
+        /// <summary>
+        /// Shows a hint automatically once per combination of level type and variant. The
+        /// combination is stored under a key made from type and suffixes.
+        /// </summary>
+        private void ShowHintHelp(string type)
+        {
+            string text = string.Empty;
+            string text2 = string.Empty;
+            string text3 = string.Empty;
+            if (m_hasCardSpot)
+            {
+                text = "_cardSpot";
+                if (m_hasBot)
+                {
+                    text3 = "_bot";
+                }
+            }
+            else if (m_hasBot)
+            {
+                text = "_bot";
+            }
+            else if (m_hasBoxes)
+            {
+                text = "_hasBoxes";
+            }
+
+            if (m_hasSiluet)
+            {
+                text2 = "_siluet";
+            }
+            else if (m_isColor)
+            {
+                text2 = "_isColor";
+            }
+
+            if (m_hasFalseCard)
+            {
+                text3 = "_falseCard";
+            }
+
+            if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + text + text2 + text3))
+            {
+                Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + text + text2 + text3, 1);
+                m_hintCount++;
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnHintButtonClick();
+                // Set back to 500 so this automatic hint doesn't cost the no-hint bonus.
+                m_bonuseScore = 500;
+            }
+        }
+
+        private void RestartRandomMove()
+        {
+            if (m_timeRundomMove == null && kh.IsMoving)
+            {
+                m_timeRundomMove = AddTimer();
+                RandomMoveItem();
+            }
+            else if (m_timeRundomMove != null)
+            {
+                m_timeRundomMove.Stop();
+                RandomMoveItem();
+            }
+        }
+
+        /// <summary>
+        /// A negative index clears the clicked box. A valid box with a pending item retries the
+        /// match, and a valid box with nothing pending deselects.
+        /// </summary>
+        private void BoxClick(int boxIndex)
+        {
+            if (boxIndex >= 0 && m_boxLastActiveItem != null)
+            {
+                m_clickedBoxIndex = boxIndex;
+                OnItemActive(m_boxLastActiveItem);
+            }
+            else if (boxIndex >= 0)
+            {
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
+            }
+            else
+            {
+                m_clickedBoxIndex = boxIndex;
+            }
+        }
+
+        private void BoxEnter(int boxIndex)
+        {
+            m_enteredBoxIndex = -1;
+        }
+    }
+}
