@@ -414,6 +414,7 @@ namespace Assets.Scripts.UI
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowPuzzleWindowEvent += ShowPuzzleWindow;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnOKGameModeSelected += ShowDifficultyWindow;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowChoiceAvatarWindowEvent += ShowAvatarChoiceWindow;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLOadMirrorRoomEvent += ShowMirrorHall;
         }
 
         /// <summary>
@@ -449,8 +450,7 @@ namespace Assets.Scripts.UI
 
         /// <summary>
         /// Also closes the HUD directly. CloseAllPanel only reaches pooled panels, and the HUD may
-        /// have been removed from the pool while still visible. Nothing in this class calls this
-        /// method.
+        /// have been removed from the pool while still visible. It answers OnLOadMirrorRoomEvent.
         /// </summary>
         private void ShowMirrorHall()
         {

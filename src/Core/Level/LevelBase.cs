@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.System.DataBase.Models.DataProgress;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.System.Tools;
 using Assets.Scripts.DataTools;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core.Level.HO;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.DataBase.Models.DataProgress;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.System.Tools;
 using Assets.Scripts.Core.Level.MatchThree;

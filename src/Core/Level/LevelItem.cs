@@ -298,7 +298,7 @@ namespace Assets.Scripts.Core.Level
         /// The isStaying and boxType parameters are ignored here. boxType keeps its previous or
         /// serialized value.
         /// </summary>
-        public virtual void Initialize(Sprite sprite, ElementType elementType, BoxType boxType, bool isDrugble = false,  bool isStaying = false)
+        public virtual void Initialize(Sprite sprite, ElementType elementType, BoxType boxType, bool isDrugble,  bool isStaying)
         {
             Initialize(sprite, elementType, isDrugble);
         }

@@ -1,6 +1,5 @@
 using Assets.Scripts.DataTools;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Audio;
 using System.Collections.Generic;
 using UnityEngine;
 

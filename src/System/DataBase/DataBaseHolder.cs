@@ -2,7 +2,6 @@ using UnityEngine;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Model.Profile;
 using Assets.Scripts.System.DataBase.Tools;
-using Assets.Scripts.System.EventHolders;
 using Assets.Scripts.System.DataBase.Models.Level;
 
 namespace Assets.Scripts.System.DataBase

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Core.DataBase.Progress;
 using Assets.Scripts.System.Application;
 using UnityEngine;
 using UnityEngine.UI;

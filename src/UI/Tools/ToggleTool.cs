@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.DataBase;
 using Assets.Scripts.System.Application;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,9 +2,9 @@ namespace Assets.Scripts.Core.Level.Builders
 {
     #region
 
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Linq;
     using Assets.Scripts.Core.Level.HO;
     using Assets.Scripts.System.Application;
     using Assets.Scripts.System.DataBase.Models.Level;

@@ -47,7 +47,7 @@ namespace Assets.Scripts.Core.Level.HO
             InitEvents();
         }
 
-        public override void Initialize(Sprite sprite, ElementType elementType, BoxType boxType, bool isDrugble = false, bool isStaying = false)
+        public override void Initialize(Sprite sprite, ElementType elementType, BoxType boxType, bool isDrugble, bool isStaying)
         {
             base.Initialize(sprite, elementType, isDrugble);
             m_isStaying = isStaying;

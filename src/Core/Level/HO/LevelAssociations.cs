@@ -75,6 +75,8 @@ namespace Assets.Scripts.Core.Level.HO
 
         public Dictionary<int, Sprite> SpritesDictoinary { get { return m_spritesDictionary; } }
 
+        private LevelModel m_model { get { return m_levelModel; } set { m_levelModel = value; } }
+
         protected Assets.Scripts.Core.Level.Builders.HO_Builder m_bilder = new Assets.Scripts.Core.Level.Builders.HO_Builder();
 
         protected Assets.Scripts.Core.Level.Builders.CardSpotBotBuilder m_cardSpotBotBuilder = new Assets.Scripts.Core.Level.Builders.CardSpotBotBuilder();

@@ -3,7 +3,6 @@ using Assets.Scripts.DataTools;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.System.Tools.ProfileTool;
 using Assets.Scripts.System.Tools.SerializableDictionary;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,6 +144,8 @@ namespace Assets.Scripts.Core.Level.HO
         private bool m_onConpleteLaunched;
 
         private Dictionary<Sprite, BoxType> m_sortingBoxSprites { get { return m_sortingBoxSpritesList.dictionary; } }
+
+        private LevelModel kh { get { return m_levelModel; } set { m_levelModel = value; } }
 
         public bool IsSiluet { get { return m_hasSiluet; } }
 
@@ -558,7 +559,7 @@ namespace Assets.Scripts.Core.Level.HO
             m_isTimeOver = false;
             m_isSiluetCalculationBlocked = false;
             m_siluetSprite = null;
-            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLoadingScreen();
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLoadingScreen(null);
             m_currentScore = 0;
             m_bonuseScore = 500;
             m_bonuseHint = 0;

@@ -2,27 +2,13 @@ using I2.Loc;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.SwipeLogic;
-using Assets.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using DG.Tweening;
 
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
 using Assets.Scripts.Core.Level.MatchThree;
 using Assets.Scripts.DataTools;
-using Assets.Scripts.DataTools.Level;
-using Assets.Scripts.DataTools.Level.MatchThreeLevel;
-using Assets.Scripts.DataTools.Level.GameLogic;
-using Assets.Scripts.UI.OtherWindows.Shop;
-using Assets.Scripts.UI.OtherWindows.PauseSettingsWindow;
-using Assets.Scripts.UI.Level.LevelStages;
-using Assets.Scripts.UI.CommonUI;
-using Assets.Scripts.Helpers;
-using Assets.Scripts.UI.Level.MatchThree;
-using Assets.Scripts.Core.Level.Hints.HintLogic.MatchThree;
-using Assets.Scripts.Helpers.EventsLogic;
 
 namespace Assets.Scripts.Core.Level.MatchThree
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Core.Windows;
-using Assets.Scripts.Core.Windows.WindowElements;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
 using UnityEngine;
@@ -138,7 +136,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             bool needAngle = false;
             for (int quart = 1; quart <= 4; quart++)
             {
-                spAlist.Add(GenerateQuarterSprite(quart, 0, 0, spritePrefix, currentType, field, false, true, out needAngle));
+                spAlist.Add(GenerateQuarterSprite(quart, 0, 0, spritePrefix, currentType, m_levelModel, false, true, out needAngle));
                 spAlist.Add(null);
             }
             return spAlist;

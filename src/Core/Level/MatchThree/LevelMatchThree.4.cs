@@ -1,15 +1,7 @@
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
-using Assets.Scripts.Core.Level.Models;
-using Assets.Scripts.Core.UI.HUD;
-using Assets.Scripts.Core.UI.Layout;
-using Assets.Scripts.System.Analytics;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase;
-using Assets.Scripts.System.DataBase.Models.BosterModels;
-using Assets.Scripts.System.DataBase.Models.FactoryModels;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Events;
-using Assets.Scripts.System.Network.Auth;
 using Assets.Scripts.System.Tools;
 using System;
 using System.Collections.Generic;

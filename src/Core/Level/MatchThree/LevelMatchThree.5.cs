@@ -530,7 +530,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             }
             if (actionItem.CurrentMatchThreeType.ToString().Contains("Bomb"))
             {
-                ApplicationContainer.Instance.EventHolder.OnBombCollaps(actionItem.ItemCell);
+                ApplicationContainer.Instance.EventHolder.OnBombCollaps(actionItem.ItemCell, null);
             }
             StartCoroutine(m_AnalysisCoroutine);
         }

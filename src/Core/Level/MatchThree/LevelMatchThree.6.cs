@@ -163,7 +163,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             // with the new rainbow.
             tempRainbowGo.MoveToMatchThreeLocal(Vector3.zero, null, t =>
             {
-                cell.CellModel.ItemOnCell.FadeIn();
+                cell.CellModel.ItemOnCell.FadeIn(0.3f, null);
                 cell.CellModel.ItemOnCell.m_spriteRenderer.sprite = null;
                 tempRainbowGo.m_spriteRenderer.sortingOrder = 0;
                 tempRainbowGo.CircleIdleAnim.sortingOrder = 0;
@@ -436,7 +436,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                         {
                             IncreaseFactoryrequest();
                         }
-                        SwapCollapse(cell);
+                        SwapCollapse(cell, null, false);
                         break;
                     case MItemType.M3_Rock_Ore_1:
                         cell.CellModel.OreOnCell.Destroy();

@@ -1,10 +1,5 @@
-using Assets.Scripts.Core.Effects.Model;
-using Assets.Scripts.Core.UI;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Sounds;
-using Engine.Multilanguage;
-using Engine.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -498,7 +493,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                             // on so input resumes.
                             tempTempList.Remove(tempObject.CellModel.ItemOnCell);
                             ApplicationContainer.Instance.EventHolder.OnStopFade(tempObject.CellModel.ItemOnCell);
-                            tempObject.CellModel.ItemOnCell.FadeOut(0.01f);
+                            tempObject.CellModel.ItemOnCell.FadeOut(0.01f, null);
                             if (tempTempList.Count() == 0) {
                                 ApplicationContainer.Instance.EventHolder.OnMatchThreeItemsActivityChangeColiders(true);
                             }

@@ -1,16 +1,6 @@
-using Assets.Scripts.Core.Items.Item;
 using Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles;
-using Assets.Scripts.Core.Level.Objects;
-using Assets.Scripts.Core.Level.Objects.Factory;
-using Assets.Scripts.Core.Level.Objects.FactoryHelp;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Application.AppEvents;
-using Assets.Scripts.System.DataBase.Models.GameConfiguration;
-using Assets.Scripts.System.Sound;
 using Assets.Scripts.System.Tools;
-using Facebook.WitDemo;
-using ksMatchThree.csScripts;
-using ksMatchTree;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +10,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Tilemaps;
 using UnityEngine.UI;
-using Assets.Scripts.Core.Items.Objects.Filling;
 
 namespace Assets.Scripts.Core.Level.MatchThree {
 	public partial class LevelMatchThree : LevelBase {

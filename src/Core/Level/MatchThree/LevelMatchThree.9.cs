@@ -1,8 +1,5 @@
-using Assets.Scripts.Core.Audio;
-using Assets.Scripts.Core.Level.MatchThree.ItemHandlers;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
-using AssetsEdit.Scripts.Core.Level.MatchThree.ItemHandlers;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Level.MatchThree

@@ -3,17 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core.Level.Builders;
-using Assets.Scripts.Core.Level.Movement;
-using Assets.Scripts.Core.ProfileController;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Audio;
 using Assets.Scripts.System.DataBase;
 using Assets.Scripts.System.DataBase.Models.Level;
-using Assets.Scripts.System.Managers;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.UI.Panels;
-using Assets.Scripts.Core.Umbrella;
-using Assets.Scripts.Core.Umbrella.Messaging;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.U2D;
@@ -85,6 +78,8 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         private Vector3 m_hammerAnimOffset = new Vector3(0.55f, -0.35f, -50f);
         private LevelModel m_levelModel;
+        private LevelModel kh { get { return m_levelModel; } }
+        private LevelModel level { get { return m_levelModel; } }
         private IEnumerator m_CheckPotentialMatchesCoroutine;
         private IEnumerator m_AnimatePotentialMatchesCoroutine;
         private IEnumerator m_MovePotentialMatchesCoroutine;
@@ -423,7 +418,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
             Debug.Log("Service_Check= " + tempStr);
             for (int r = m_levelModel.rowsCount - 1; r >= 0; r--)
             {
-                if (m_fieldCellsArray[r, column].CellModel.CellType != TypeOfCell.Cell_Empty &&
+                if (m_fieldCellsArray[r, column].CellModel.CellType != TypeOfCell.Cell_Emty &&
                     m_fieldCellsArray[r, column].CellModel.CellType != TypeOfCell.Cell_Factory)
                 {
                     Debug.Log("r= " + r + "c= " + column + " CellType= " + m_fieldCellsArray[r, column].CellModel.CellType +

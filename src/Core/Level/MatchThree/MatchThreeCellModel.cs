@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Assets.Scripts.Core.Level.MatchThree.ItemHandlers;
-using Assets.Scripts.UI.MatchThree;
-using AssetsEdit.Scripts.Core.Level.MatchThree.ItemHandlers;
 using UnityEngine;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;

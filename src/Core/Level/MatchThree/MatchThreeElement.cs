@@ -1,6 +1,4 @@
-using Assets.Scripts.System.DataBase.Models.Level.Const;
 using Assets.Scripts.System.Application;
-using DevionGames;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Level.MatchThree

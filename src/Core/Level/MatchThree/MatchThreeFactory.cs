@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.CustomCollections;
-using Assets.Scripts.System.CustomComponents;
 using Assets.Scripts.System.DataBase.Models.Level;
 using UnityEngine;
 

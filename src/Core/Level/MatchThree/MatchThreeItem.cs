@@ -83,7 +83,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 if (m_currentLevel == 5)
                 {
                     // Level 5 records its hammer tutorial step once, under key base+115.
-                    int state = ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 115;
+                    string state = ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 115;
                     if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(state))
                     {
                         Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(state, 1);
@@ -103,7 +103,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     case MatchThreeElementType.M3_Bomb_4:
                         // A bomb hit by the hammer detonates in place on its own cell.
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnSetMoveStart(true);
-                        Singleton<ApplicationContainer>.Instance.EventHolder.OnBombCollaps(ItemCell);
+                        Singleton<ApplicationContainer>.Instance.EventHolder.OnBombCollaps(ItemCell, null);
                         if (Singleton<ApplicationContainer>.Instance.TutorialController.IsActive)
                         {
                             Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStep();

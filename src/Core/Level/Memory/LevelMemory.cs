@@ -36,6 +36,7 @@ namespace Assets.Scripts.Core.Level.Memory
         private int m_indexLayer;
 
         private int m_bonuseScore = 500;
+        private LevelModel _levelModel { get { return m_levelModel; } }
 
         public override void Initialize(LevelModel levelModel)
         {
@@ -62,7 +63,7 @@ namespace Assets.Scripts.Core.Level.Memory
 
         private void IniteObjects()
         {
-            ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen();
+            ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen(null);
             if (m_layers != null && m_layers.Count > 0)
             {
                 foreach (var layer in m_layers)

@@ -10,7 +10,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using Random = UnityEngine.Random;
-using Assets.Scripts.System.DataBase.Models.Profile;
 
 namespace Assets.Scripts.Core.Level.Pepline
 {
@@ -49,7 +48,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 
         public override void Initialize(LevelModel levelModel)
         {
-			ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen();
+			ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen(null);
 			m_currentLevelModel = levelModel;
             ApplicationContainer.Instance.AudioController.PlayRandomMusic();
 
@@ -120,7 +119,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 
         public override void OnRestart()
         {
-            ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen();
+            ApplicationContainer.Instance.EventHolder.OnShowLoadingScreen(null);
 
             // Tells existing segments to destroy themselves before the builder creates a new set.
             ApplicationContainer.Instance.EventHolder.OnDestroyItem();

@@ -1,16 +1,5 @@
 using System.Collections.Generic;
-using Assets.Scripts.Elements.Model.ResourceHolder;
-using Assets.Scripts.GameControl;
-using Assets.Scripts.GameControl.Match;
-using Assets.Scripts.GameControl.Model.WorldInfo;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Database.Const;
-using Assets.Scripts.Templater.UI.Panel;
-using Assets.Scripts.Templater.UI.Panel.Dialog;
-using Assets.Scripts.UI.BaseElements;
-using Assets.Scripts.UI.Elements.Table;
-using Assets.Scripts.UI.Panel.ReloadPanel;
-using DG.Tweening;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,7 +36,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                     // With the Witch current, the switch to the Frog is locked. With any other
                     // character, the switch to the Witch is locked. Step 4 and its copies lock the
                     // opposite button.
-                    if (m_currentType == eCharactors.Witch)
+                    if (m_currentType == ProgresType.HiddenObject)
                     {
                         m_changeFrog.interactable = false;
                     }
@@ -66,7 +55,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                         // With the Witch current, nothing is re-enabled here, so m_changeFrog
                         // stays non-interactable after the step. With any other character,
                         // m_changeFrog is enabled and m_changeWitch keeps the value set above.
-                        if (m_currentType == eCharactors.Witch)
+                        if (m_currentType == ProgresType.HiddenObject)
                         {
                         }
                         else
@@ -95,7 +84,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                 {
                     // This is the reverse of step 2: with the Witch current, the Witch switch is
                     // locked; otherwise the Frog switch is locked.
-                    if (m_currentType == eCharactors.Witch)
+                    if (m_currentType == ProgresType.HiddenObject)
                     {
                         m_changeWitch.interactable = false;
                     }
@@ -137,7 +126,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                         // As in step 2, only a non-Witch character gets m_changeFrog back. The
                         // Witch branch is empty, so the switch locked above stays locked in that
                         // case.
-                        if (m_currentType == eCharactors.Witch)
+                        if (m_currentType == ProgresType.HiddenObject)
                         {
                         }
                         else
@@ -161,7 +150,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             {
                 if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + tutorialStep))
                 {
-                    if (m_currentType == eCharactors.Witch)
+                    if (m_currentType == ProgresType.HiddenObject)
                     {
                         m_changeWitch.interactable = false;
                     }
@@ -186,7 +175,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 
                         ClosePanelTutorial();
 
-                        if (m_currentType == eCharactors.Witch)
+                        if (m_currentType == ProgresType.HiddenObject)
                         {
                         }
                         else
@@ -228,7 +217,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 
                         // Only m_changeFrog is touched on close, and only when the current
                         // character is not the Witch. Nothing in this step disables it.
-                        if (m_currentType == eCharactors.Witch)
+                        if (m_currentType == ProgresType.HiddenObject)
                         {
                         }
                         else
@@ -273,7 +262,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 
                         ClosePanelTutorial();
 
-                        if (m_currentType == eCharactors.Witch)
+                        if (m_currentType == ProgresType.HiddenObject)
                         {
                         }
                         else
@@ -320,7 +309,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 
                 // Only with the Witch current is the Frog switch lifted to this panel, pulled to z
                 // -6500 and made usable. With any other character it stays where it is.
-                if (m_currentType == eCharactors.Witch)
+                if (m_currentType == ProgresType.HiddenObject)
                 {
                     m_changeFrog.transform.parent = transform;
                     m_changeFrog.transform.localPosition = new Vector3(m_changeFrog.transform.localPosition.x,
@@ -367,7 +356,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                 // With the Witch current, the Frog switch is enabled and moved to this panel as
                 // its last child. This happens after InitTutorialPanel, so it lands after the
                 // tutorial panel. The z is not changed here. Nothing moves it back on close.
-                if (m_currentType == eCharactors.Witch)
+                if (m_currentType == ProgresType.HiddenObject)
                 {
                     m_changeFrog.interactable = true;
                     m_changeFrog.transform.parent = transform;
@@ -804,7 +793,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             {
                 if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + tutorialStep))
                 {
-                    if (m_currentType == eCharactors.Witch)
+                    if (m_currentType == ProgresType.HiddenObject)
                     {
                         m_changeWitch.interactable = false;
                     }
@@ -829,7 +818,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
 
                         ClosePanelTutorial();
 
-                        if (m_currentType == eCharactors.Witch)
+                        if (m_currentType == ProgresType.HiddenObject)
                         {
                         }
                         else

@@ -2,16 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Core.Level;
-using Assets.Scripts.Core.Level.GlobalObject;
 using Assets.Scripts.Core.Level.TutorialCore;
-using Assets.Scripts.Core.Level.TutorialCore.TutorialUtiliti;
 using Assets.Scripts.DataTools;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Audio;
-using Assets.Scripts.UI.ContentItem;
 using Assets.Scripts.UI.Tools;
-using Assets.Scripts.Utils;
-using MovementEffects;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -291,6 +285,87 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             m_boxPanel.SetActive(false);
         }
 
+        private void SetCurrentChapterNumber(int chapter)
+        {
+            m_currentChapterText.text = (chapter + 1).ToString();
+        }
+
+        /// <summary>
+        /// The left door leads to the previous chapter, so the first chapter has none.
+        /// </summary>
+        private void ActiveLeftDoorOnMap(int chapter)
+        {
+            m_puzzlePanelLeft.SetActive(chapter > 0);
+        }
+
+        /// <summary>
+        /// A chapter whose puzzle is complete shows the opened door to the next chapter, otherwise
+        /// the closed door to its puzzle.
+        /// </summary>
+        private void ActivePuzzleDoor(bool isPuzzleComplete)
+        {
+            m_puzzleOpenedButton.gameObject.SetActive(isPuzzleComplete);
+            m_puzzleClosedButton.gameObject.SetActive(!isPuzzleComplete);
+        }
+
+        /// <summary>
+        /// The right door shows on every chapter the player has reached.
+        /// </summary>
+        private void SetActiveRightPuzzlePanel(int chapter, bool isActiveAfterPuzzle)
+        {
+            m_puzzlePanelRight.SetActive(chapter <= Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.GetCurrentChapter());
+        }
+
+        /// <summary>
+        /// Puzzle pieces won so far show only on the player's current chapter.
+        /// </summary>
+        private void OnCurrentPuzzleSet(bool isCurrentChapter, int puzzles)
+        {
+            m_puzzleImage.gameObject.SetActive(isCurrentChapter);
+            m_puzzleText.gameObject.SetActive(isCurrentChapter);
+            m_puzzleText.text = puzzles + "/" + Singleton<ApplicationContainer>.Instance.GlobalConst.TOTAL_PUZZLES;
+        }
+
+        private void DeactivetePuzzleButon()
+        {
+            m_puzzleMapButton.gameObject.SetActive(false);
+            m_puzzleSkipButton.gameObject.SetActive(false);
+        }
+
+        private void SetActivePuzzleSkipButton(bool isActive)
+        {
+            m_puzzleSkipButton.gameObject.SetActive(isActive);
+        }
+
+        private void SetActiveToStarBuildingMenu(bool isActive)
+        {
+            m_starBuyButton.gameObject.SetActive(isActive);
+        }
+
+        private void SetActiveStarBuildingControls(bool isActive)
+        {
+            m_starMapButton.interactable = isActive;
+            m_starMainMenuButton.interactable = isActive;
+            m_starBuyButton.interactable = isActive;
+            m_deckButton.interactable = isActive;
+            m_cabinButton.interactable = isActive;
+        }
+
+        /// <summary>
+        /// Star building scroll buttons: -1 is the left one, 1 the right one, 0 neither.
+        /// </summary>
+        private void SetActiveButton(int button, bool isActive)
+        {
+            if (button < 0)
+            {
+                m_leftScrol.interactable = isActive;
+            }
+            if (button > 0)
+            {
+                m_rightScrol.interactable = isActive;
+            }
+        }
+
         #endregion
 
         #region button
@@ -422,6 +497,45 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             // intended.
             if (m_progresHintLine.fillAmount == 1)
                 m_progresHintLine.fillAmount = 0f;
+        }
+
+        private void SetHintActive(bool isHintActive)
+        {
+            m_isHintActive = isHintActive;
+        }
+
+        private void OnEraseSetInteractable(bool isInteractable)
+        {
+            m_buttonErase.interactable = isInteractable;
+        }
+
+        private void SetPlayerAvatar(int index)
+        {
+            m_playerPortrait.sprite = Singleton<ApplicationContainer>.Instance.UIController.PlayerAvatarsSmall[index];
+        }
+
+        private void SetBotAvatar(int index)
+        {
+            m_botPortrait.sprite = Singleton<ApplicationContainer>.Instance.UIController.BotAvatars[index];
+        }
+
+        private void SetBackground(Sprite background)
+        {
+            m_frameBg.sprite = background;
+        }
+
+        /// <summary>
+        /// The bot stops: its score panel hides and a running battle countdown ends unfinished.
+        /// </summary>
+        private void DeactivateBotPanel()
+        {
+            if (m_enlarge != null)
+            {
+                StopCoroutine(m_enlarge);
+                m_enlarge = null;
+            }
+            m_battleCountPanel.SetActive(false);
+            m_playerBotScorePanel.SetActive(false);
         }
 
         #endregion
@@ -647,7 +761,7 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             m_buttonMenu.interactable = true;
             // Only the changer matching the level type is re-enabled. For BabayaGaga that is the
             // frog; for any other type it is the witch.
-            if (m_currentType == ApplicationHolder.LevelType.BabayaGaga)
+            if (m_currentType == ProgresType.HiddenObject)
             {
                 m_changeFrog.interactable = true;
             }
@@ -660,6 +774,30 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
         private void RainbowProgressLineChangeSize(float coef)
         {
             m_m3_RainbowCounterProgressLine.fillAmount = coef;
+        }
+
+        private void ChangeTaskCounterOnMatchThree(int taskNum, int taskCounter)
+        {
+            if (taskNum == 1)
+            {
+                m_m3_TaskOneText.text = taskCounter.ToString();
+            }
+            else if (taskNum == 2)
+            {
+                m_m3_TaskTwoText.text = taskCounter.ToString();
+            }
+        }
+
+        private void OnDestroyM3Level()
+        {
+            foreach (var flyingObject in m_m3FlyingObjectsList)
+            {
+                if (flyingObject != null)
+                {
+                    Destroy(flyingObject);
+                }
+            }
+            m_m3FlyingObjectsList.Clear();
         }
 
         #endregion
@@ -852,6 +990,84 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
                 {
                     OnCloseCard(index);
                 })));
+        }
+
+        /// <summary>
+        /// Turns silhouette card index from one rotation to another over time.
+        /// </summary>
+        private IEnumerator RotateCard(int index, Vector3 from, Vector3 to, float time, Action onFinish)
+        {
+            for (float elapsed = 0f; elapsed < time; elapsed += Time.deltaTime)
+            {
+                m_siluetRects[index].eulerAngles = Vector3.Lerp(from, to, elapsed / time);
+                yield return null;
+            }
+            m_siluetRects[index].eulerAngles = to;
+            if (onFinish != null)
+            {
+                onFinish();
+            }
+        }
+
+        /// <summary>
+        /// Shrinks silhouette panel index away over time.
+        /// </summary>
+        private IEnumerator CloseCard(int index, float time, Action onFinish)
+        {
+            for (float elapsed = 0f; elapsed < time; elapsed += Time.deltaTime)
+            {
+                m_panelsSiluet[index].transform.localScale = Vector3.one * (1f - elapsed / time);
+                yield return null;
+            }
+            if (onFinish != null)
+            {
+                onFinish();
+            }
+        }
+
+        /// <summary>
+        /// The closed silhouette panel hides, ready for the next level, and the level hears that a
+        /// silhouette closed.
+        /// </summary>
+        private void OnCloseCard(int index)
+        {
+            m_panelsSiluet[index].gameObject.SetActive(false);
+            m_panelsSiluet[index].transform.localScale = Vector3.one;
+            m_siluetRects[index].eulerAngles = Vector3.zero;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnSiluetClose();
+        }
+
+        /// <summary>
+        /// One closed box per sorting box of the level, with the count of items it takes.
+        /// </summary>
+        private void ShowBoxes()
+        {
+            for (var i = 0; i < m_boxImages.Count; i++)
+            {
+                var hasBox = i < m_currentLevelModel.Boxes.Count;
+                m_boxImages[i].gameObject.SetActive(hasBox);
+                m_boxCheckMarks[i].gameObject.SetActive(false);
+                if (hasBox)
+                {
+                    m_boxImages[i].sprite = m_closeBoxSprites[(int)m_currentLevelModel.Boxes[i].Key];
+                    m_boxCounters[i].text = m_currentLevelModel.Boxes[i].Value.ToString();
+                }
+            }
+        }
+
+        private Vector3 GetBoxPosition(int index)
+        {
+            return m_boxImages[index].transform.position;
+        }
+
+        /// <summary>
+        /// A sorted item lowers its box's count; a full box gets its check mark.
+        /// </summary>
+        private void OnDecreaseBoxCount(int index)
+        {
+            var count = int.Parse(m_boxCounters[index].text) - 1;
+            m_boxCounters[index].text = count.ToString();
+            m_boxCheckMarks[index].gameObject.SetActive(count <= 0);
         }
 
         #endregion

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
-using Assets.Scripts.Core.Gameplay;
 using Assets.Scripts.Core.Level.TutorialCore;
 using Assets.Scripts.System.Application;
-using Assets.Scripts.System.Coins.Service;
 using Assets.Scripts.System.DataBase.Models.Level;
 using Assets.Scripts.System.Tools;
 using Assets.Scripts.UI.Tools;
-using Assets.Scripts.Core.Character;
 using I2.Loc;
 using UnityEngine.UI;
 using TMPro;
@@ -635,6 +632,24 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
             ClosePanelTutorial();
             Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStepTutorial();
             Singleton<ApplicationContainer>.Instance.EventHolder.OnLOadMirrorRoom();
+        }
+
+        public void OnPuzzleSkipButtonClick()
+        {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnSkipPuzzleButtonAction();
+        }
+
+        /// <summary>
+        /// A sorting box was clicked: it shows open, the others closed, and the level hears which.
+        /// </summary>
+        public void OnBoxClick(int index)
+        {
+            for (var i = 0; i < m_currentLevelModel.Boxes.Count; i++)
+            {
+                var boxType = (int)m_currentLevelModel.Boxes[i].Key;
+                m_boxImages[i].sprite = i == index ? m_openBoxSprites[boxType] : m_closeBoxSprites[boxType];
+            }
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxClick(index);
         }
     }
 }

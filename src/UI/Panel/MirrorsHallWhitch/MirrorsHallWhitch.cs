@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core.Level;
 using Assets.Scripts.Core.Level.TutorialCore;
+using Assets.Scripts.Core.Map;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
 using I2.Loc;
@@ -79,9 +80,8 @@ namespace Assets.Scripts.UI.Panel.MirrorsHallWhitch
             // the click does nothing.
             if (m_fragmentForBuy > 0)
             {
-                ApplicationContainer.Instance.DataBaseHolder.LevelDataController.BuyFragment();
-                // Recomputes the affordable count after the purchase spent stars.
-                InitData();
+                // The buy window spends the stars; its finish recomputes the affordable count.
+                ApplicationContainer.Instance.EventHolder.OnShowBuyWindow(m_currentChapter, m_fragmentForBuy, InitData);
             }
         }
 

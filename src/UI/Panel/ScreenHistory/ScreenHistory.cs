@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Core.DataBase;
 using Assets.Scripts.Core.Level;
 using Assets.Scripts.System.Application;
 using I2.Loc;

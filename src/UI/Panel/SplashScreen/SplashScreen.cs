@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Core.DataBase;
 using Assets.Scripts.System.Application;
 using I2.Loc;
 using UnityEngine;

@@ -1,8 +1,6 @@
-using Assets.Scripts.Core.Level.Menu;
 using Assets.Scripts.Core.Level.TutorialCore;
 using Assets.Scripts.System.Application;
 using Assets.Scripts.System.Tools;
-using Assets.Scripts.UI.Control.Button;
 using I2.Loc;
 using System.Collections.Generic;
 using UnityEngine;

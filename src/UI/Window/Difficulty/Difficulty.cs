@@ -26,6 +26,10 @@ namespace Assets.Scripts.UI.Window.Difficulty
         [SerializeField]
         Text m_discriptionHard;
         /// <summary>
+        /// Profile.Mode values: 0 has no time limit, 1 the level time, 2 a shortened time.
+        /// </summary>
+        private enum GameMode : byte { Timeless, Timed, Hard }
+        /// <summary>
         /// Holds the selected mode as a byte so it can be compared directly with
         /// CurrentProfile.Mode.
         /// </summary>
@@ -35,7 +39,7 @@ namespace Assets.Scripts.UI.Window.Difficulty
         {
             // The two visible labels change wording with the progress type; the toggle logic stays
             // the same.
-            if(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType == AppModels.ProgresType.HO_PROGRESS)
+            if(Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType == ProgresType.HiddenObject)
             {
                 m_lableEase.text = ScriptLocalization.Difficulty.Difficulty_Easy;
                 m_discriptionEase.text = ScriptLocalization.Difficulty.Difficulty_easyl_description;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.Level.Menu;
 using Assets.Scripts.System.Application;
 using UnityEngine;
 using UnityEngine.SceneManagement;

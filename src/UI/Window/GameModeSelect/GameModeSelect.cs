@@ -1,5 +1,4 @@
 using Assets.Scripts.System.Application;
-using AudioController;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.System.Application;
-using Boomlagoon.JSON;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Window.IngameMenu

@@ -86,7 +86,7 @@ namespace Assets.Scripts.UI.Window.LevelComplete
 
 			// Only one of the two objects stays active. In the non-Ho branch, m_objectM3 is shown
 			// only after the tutorial key has been stored; otherwise m_objectHo is shown instead.
-			if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType == ProgressType.Ho)
+			if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.LevelDataController.CurrentProgresType == ProgresType.HiddenObject)
 			{
 				m_objectHo.SetActive(true);
 				m_objectM3.SetActive(false);
