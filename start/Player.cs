@@ -87,6 +87,7 @@ namespace Start
 
         private void Show()
         {
+            m_out.WriteLine("screen " + (Screen.fullScreen ? "full" : "windowed"));
             foreach (GameObject root in EngineHost.Roots)
             {
                 Show(root, 0);
@@ -134,6 +135,11 @@ namespace Start
             if (toggle != null)
             {
                 sb.Append(toggle.isOn ? " on" : " off");
+            }
+            AudioSource audio = go.GetComponent<AudioSource>();
+            if (audio != null)
+            {
+                sb.Append(" volume=").Append(Num(audio.volume));
             }
             InputField input = go.GetComponent<InputField>();
             if (input != null)
