@@ -265,6 +265,14 @@ namespace Start
                 m_out.WriteLine("error: " + Label(go) + " is not active");
                 return;
             }
+            // Unity's mouse reaches an object with colliders only through an enabled one.
+            Collider[] colliders = go.GetComponents<Collider>();
+            Collider2D[] colliders2D = go.GetComponents<Collider2D>();
+            if (colliders.Length + colliders2D.Length > 0 && !Array.Exists(colliders, c => c.enabled) && !Array.Exists(colliders2D, c => c.enabled))
+            {
+                m_out.WriteLine("error: " + Label(go) + " has no enabled collider");
+                return;
+            }
             foreach (string message in messages)
             {
                 EngineHost.SendMouse(go, message);
