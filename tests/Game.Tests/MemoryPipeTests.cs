@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Bonus level 9: sub-level 2 is the pipe level, 3 the memory level (Resources/Scenario/scenario.xml).
+    public class MemoryPipeTests
+    {
+        // From the main menu to the chapter-1 map.
+        private static readonly string[] ToMap = { "wait 10", "click m_playButton", "wait 3", "click m_starMapButton", "wait 3" };
+
+        // Saved progress as LevelProgres writes it: profile Ann, levels 0-8 done, bonus level 9 auto-completed (score 0).
+        private static GameRun AtBonusLevel()
+        {
+            var run = new GameRun();
+            var prefs = new List<string>
+            {
+                Entry("name_profiles", "string", "Ann"), Entry("last_profile_name", "string", "Ann"),
+                Entry("Ann_first_enter", "int", "1"), Entry("Ann_profile_avatar", "int", "0"),
+                Entry("Ann_HiddenObject_level_count_complite", "int", "10"),
+            };
+            for (int i = 0; i < 10; i++)
+            {
+                prefs.Add(Entry("Ann_HiddenObject_level_score_" + i, "float", i < 9 ? "1000" : "0"));
+            }
+            Directory.CreateDirectory(run.DataDir);
+            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{" + string.Join(",", prefs) + "}");
+            return run;
+        }
+
+        private static string Entry(string key, string type, string value)
+        {
+            return "\"" + key + "\":{\"Type\":\"" + type + "\",\"Value\":\"" + value + "\"}";
+        }
+
+        // The id of the first `name` shown after `anchor` (same commands on the same saved data give the same ids).
+        private static string After(string shown, string anchor, string name)
+        {
+            Match match = new Regex(Regex.Escape(anchor) + "[\\s\\S]*?(#\\d+) " + Regex.Escape(name) + "\\b").Match(shown);
+            Assert.True(match.Success, anchor + " ... " + name);
+            return match.Groups[1].Value;
+        }
+
+        // Clicks the bonus level marker, then the sub-level marker with that sprite, and starts it.
+        private static string[] OpenBonus(string marker)
+        {
+            string map = AtBonusLevel().Play(ToMap.Concat(new[] { "show" }).ToArray());
+            return ToMap.Concat(new[]
+            {
+                "click " + After(map, "m_levelsObj_9", "OnClick"), "wait 2",
+                "click " + After(map, "sprite=" + marker, "OnClick"), "wait 3", "click OnOkButtonClick", "wait 1",
+            }).ToArray();
+        }
+
+        // The ids of each layer's items (bottom layer first), paired by their shared sprite.
+        private static List<string[]>[] Layers(string shown)
+        {
+            return Regex.Split(shown.Substring(shown.IndexOf("LevelMemory(Clone)")), "MemoryLayer\\(Clone\\)").Skip(1)
+                .Select(layer => Regex.Matches(layer, "(#\\d+) m_items_\\d+ sprite=(\\S+)").Cast<Match>()
+                    .GroupBy(m => m.Groups[2].Value).Select(g => g.Select(m => m.Groups[1].Value).ToArray()).ToList())
+                .ToArray();
+        }
+
+        [Fact]
+        public void MemoryPairsClearTheTopLayerThenTheNextAndCompleteTheLevel()
+        {
+            string[] open = OpenBonus("m_spriteMemory");
+            List<string[]>[] layers = Layers(AtBonusLevel().Play(open.Concat(new[] { "show" }).ToArray()));
+            Assert.Equal(2, layers.Length);
+            List<string[]> top = layers[1], bottom = layers[0];
+            var moves = new List<string>(open)
+            {
+                "mouse click " + bottom[0][0], "wait 1",                                      // under the top layer: no flip
+                "mouse click " + top[0][0], "wait 1", "mouse click " + top[1][0], "wait 2",  // no match: both turn back
+                "show",
+                "mouse click " + top[0][0], "wait 1", "mouse click " + top[0][1], "wait 2",
+                "show",
+                "mouse click " + top[1][0], "wait 1", "mouse click " + top[1][1], "wait 2",
+                "mouse click " + bottom[0][0], "wait 1", "mouse click " + bottom[0][1], "wait 2",
+                "mouse click " + bottom[1][0], "wait 1", "mouse click " + bottom[1][1], "wait 3",
+                "show",
+            };
+            string[] shows = Regex.Split(AtBonusLevel().Play(moves.ToArray()), "#\\d+ ApplicationContainer\\b").Skip(1).ToArray();
+
+            Assert.DoesNotContain("Exception", string.Join("", shows));
+            Assert.Contains(top[0][0] + " m_items", shows[0]);
+            Assert.Contains(top[1][0] + " m_items", shows[0]);
+            Assert.Matches("m_proggersLine fill=0\\.018\\b", shows[1]);                  // one pair: +20 of the 200 one-star score
+            Assert.DoesNotContain(top[0][0] + " m_items", shows[1]);
+            Assert.DoesNotContain(top[0][1] + " m_items", shows[1]);
+            Assert.Contains(bottom[0][0] + " m_items", shows[1]);
+            Assert.DoesNotContain("m_items", shows[2]);
+            Assert.Contains("LevelComplete(Clone)", shows[2]);
+        }
+    }
+}
