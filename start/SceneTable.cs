@@ -232,7 +232,7 @@ namespace Start
             { "LevelPepline.m_spritesBack", N(1) },
             { "LevelPepline.m_peplitesObject", N(7, i => P("PeplineItem")) },
             { "LevelPepline.m_startItems", Empty },
-            { "LevelPepline.m_CheckItems", Empty },
+            { "LevelPepline.m_CheckItems", N(0) },
             { "LevelPepline.m_fildLogic", Empty },
             { "PeplineItem.m_pepletElement", N(1) },
             { "Peplet.m_elements", new Spec { Count = () => s_pipeEnds[Index(1)].Length, Item = k => new Spec { Setup = go => go.transform.localPosition = s_pipeEnds[Index(2)][k] } } },

@@ -95,5 +95,35 @@ namespace Game.Tests
             Assert.DoesNotContain("m_items", shows[2]);
             Assert.Contains("LevelComplete(Clone)", shows[2]);
         }
+
+        [Fact]
+        public void TurningTheMiddlePipeJoinsSourceToOutletAndFinishes()
+        {
+            var moves = new List<string>(OpenBonus("m_spritePeiplain"))
+            {
+                "click m_buttonBottom", "click m_buttonBottom", "wait 1",  // the two tutorial texts
+                "mouse click item_43", "wait 1", "show",                   // a pipe off the path: not joined
+                "mouse click item_23", "wait 1", "show",                   // straight turned across: source-straight-outlet
+            };
+            string[] shows = Regex.Split(AtBonusLevel().Play(moves.ToArray()), "#\\d+ ApplicationContainer\\b").Skip(1).ToArray();
+
+            Assert.DoesNotContain("Exception", string.Join("", shows));
+            Assert.Contains("item_23", shows[0]);
+            Assert.DoesNotContain("LevelComplete(Clone)", shows[0]);
+            Assert.Contains("LevelComplete(Clone)", shows[1]);
+        }
+
+        [Fact]
+        public void APipeTurningTakesNoSecondClick()
+        {
+            var moves = new List<string>(OpenBonus("m_spritePeiplain"))
+            {
+                "click m_buttonBottom", "click m_buttonBottom", "wait 1",
+                "mouse click item_23", "wait 0.1", "mouse click item_23", "wait 1", "show",  // the second click falls in the 0.3 s turn
+            };
+            string shown = AtBonusLevel().Play(moves.ToArray());
+
+            Assert.Contains("LevelComplete(Clone)", shown);
+        }
     }
 }
