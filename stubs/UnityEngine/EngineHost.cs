@@ -92,10 +92,6 @@ namespace UnityEngine
 		{
 			if (go == null || go.m_asset || !go.activeInHierarchy)
 				return;
-			// The mouse reaches an object through its colliders: not while all of them are off.
-			if (go.m_components.Exists(c => c is Collider || c is Collider2D)
-				&& !go.m_components.Exists(c => c is Collider && ((Collider)c).enabled || c is Collider2D && ((Collider2D)c).enabled))
-				return;
 			foreach (Component c in go.m_components.ToArray())
 			{
 				if (c is MonoBehaviour mb && !mb.m_destroyed)
