@@ -990,10 +990,9 @@ namespace Assets.Scripts.Core.Level.HO
         }
 
         /// <summary>
-        /// Match test for one group. A crystal that is not active fails at once. Otherwise the
-        /// result comes from the last item examined: an active crystal, or a non-crystal whose type
-        /// differs from the first non-crystal type, makes it true. A non-crystal of that same type
-        /// makes it false.
+        /// Match test for one group. A plain item that is not active fails at once, and all active
+        /// make it true. Big/small items (only the active ones are checked) match when their types
+        /// differ.
         /// </summary>
         private bool CheckItem(int key)
         {
@@ -1012,7 +1011,8 @@ namespace Assets.Scripts.Core.Level.HO
             ElementType currentType = ElementType.Cristal;
             foreach (HO_Element item in list)
             {
-                if (item.CurrentType == ElementType.Cristal)
+                // Plain items (pairs, triples) match once all of the group are active.
+                if (item.CurrentType == ElementType.HoElement)
                 {
                     if (!item.IsActive)
                     {
