@@ -377,6 +377,8 @@ namespace Start
                 }
             },
             { "Options", c => Nest(c, "m_vSSliderContainer", "m_vSSlider") },
+            // A map marker's stars sit in its stars object (shown only for a finished level).
+            { "MapElement", c => Nest(c, "m_stars", "m_star_1", "m_star_2", "m_star_3") },
             { "PlayerInRating", c => Nest(c, "m_content", "m_avatar", "m_crowm", "m_name", "m_score", "m_place") },
             { "TutorialPanelUI", c =>
                 {
