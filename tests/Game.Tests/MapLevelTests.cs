@@ -17,12 +17,20 @@ namespace Game.Tests
         };
 
         private readonly List<string> m_script = new List<string>(ToMap);
+        // Saved data the start finds (an earlier session's progress), or null.
+        private string m_saved;
 
         /// <summary>Plays the script so far plus these commands from a new start; returns the last `show`.</summary>
         private string Do(params string[] more)
         {
             m_script.AddRange(more);
-            string all = new GameRun().Play(m_script.Concat(new[] { "wait 0", "show" }).ToArray());
+            var run = new GameRun();
+            if (m_saved != null)
+            {
+                Directory.CreateDirectory(run.DataDir);
+                File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), m_saved);
+            }
+            string all = run.Play(m_script.Concat(new[] { "wait 0", "show" }).ToArray());
             Assert.DoesNotContain("Exception", all);
             return all.Substring(all.LastIndexOf("waited 0s"));
         }
@@ -80,6 +88,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BonusMarkerOpensItsSubLevelMarkersWhichLoadTheirLevel()
+        {
+            // Levels 0..8 completed earlier: the bonus level 9 is open.
+            m_saved = "{\"Bob_HiddenObject_level_count_complite\": {\"Type\": \"int\", \"Value\": \"9\"}"
+                + string.Concat(Enumerable.Range(0, 9).Select(i => ", \"Bob_HiddenObject_level_score_" + i + "\": {\"Type\": \"float\", \"Value\": \"900\"}")) + "}";
+            string map = Do("wait 2");
+            Assert.Contains("sprite=m_dontComliteSprite", Block(map, "9"));
+            Assert.Contains("sprite=m_compliteSprite", Block(map, "8"));
+            Assert.Equal(4, Regex.Matches(Block(map, "9"), "BonuseMapElement\\(Clone\\)").Count);
+
+            string open = Do("click " + Marker(map, 9));
+            Assert.Contains("map_level_btn_over", open);
+            Assert.DoesNotContain("LevelBegin", open);
+
+            string halves = Regex.Match(map, "BonuseMapElement\\(Clone\\)\\n.*sprite=m_spriteHo\\n\\s*(#\\d+) OnClick").Groups[1].Value;
+            string level = Do("wait 1", "click " + halves, "wait 3");
+            Assert.Equal("LevelBegin/halves", Text(level, "m_title"));
+            Assert.Contains("HO_Halves(Clone)", level);
+        }
+
+        [Fact]
         public void Level0PairsAreFoundAndCompletingGivesStarsAndOpensTheNextMarker()
         {
             string map = Do();
@@ -120,6 +149,26 @@ namespace Game.Tests
             Assert.Matches("m_stars\\n\\s*#\\d+ m_star_1\\n\\s*#\\d+ m_star_2\\n\\s*#\\d+ m_star_3", Block(after, "0"));
             Assert.Contains("sprite=m_dontComliteSprite", Block(after, "1"));
             Assert.Contains("sprite=m_lockSprite", Block(after, "2"));
+        }
+
+        [Fact]
+        public void ReplayAddsOnlyTheStarsBeyondTheEarlierRating()
+        {
+            // Level 0 was won earlier with 300 of 1000 points: one star, shown on its marker.
+            m_saved = "{\"Bob_HiddenObject_level_count_complite\": {\"Type\": \"int\", \"Value\": \"1\"}, "
+                + "\"Bob_HiddenObject_level_score_0\": {\"Type\": \"float\", \"Value\": \"300\"}, "
+                + "\"Bob_HiddenObject_player_stars_count\": {\"Type\": \"int\", \"Value\": \"1\"}}";
+            string map = Do();
+            Assert.Equal("1", Text(map, "m_starCountText"));
+            Assert.Matches("m_stars\\n\\s*#\\d+ m_star_1\\n\\s*#\\d+ m_text", Block(map, "0"));
+
+            Do("click " + Marker(map, 0), "wait 3");
+            string level = Do("click OnOkButtonClick", "wait 2");
+            var clicks = Items(level).Where(i => i.Length == 2).SelectMany(i => i).Select(id => "mouse click " + id).ToList();
+            clicks.AddRange(new[] { "wait 8", "click m_buttonOk", "wait 3" });
+            string after = Do(clicks.ToArray());
+            Assert.Equal("3", Text(after, "m_starCountText"));
+            Assert.Matches("m_stars\\n\\s*#\\d+ m_star_1\\n\\s*#\\d+ m_star_2\\n\\s*#\\d+ m_star_3", Block(after, "0"));
         }
 
         [Fact]
