@@ -938,9 +938,9 @@ namespace Assets.Scripts.Core.Level.HO
 
             foreach (var item in itemListToVerify)
             {
-                // Item type 0 is the mixed kind. An inactive one means the selection is not
-                // complete, so the check fails at once.
-                if ((int)item.CurrentType == 0)
+                // Plain items (the kind built for associations) match once all of the group are
+                // active; an inactive one means the selection is not complete.
+                if (item.CurrentType == ElementType.HoElement)
                 {
                     if (!item.IsActive)
                     {
