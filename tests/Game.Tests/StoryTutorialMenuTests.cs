@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class StoryTutorialMenuTests
+    {
+        // A new GameRun holding profile "Ann" past her first play, `levels` levels done (as LevelProgres
+        // saves them) on map chapter `chapter`, tutorial steps 1..32 and the int states given done.
+        private static GameRun Saved(int levels, int chapter, params string[] states)
+        {
+            var run = new GameRun();
+            var prefs = new Dictionary<string, object>
+            {
+                { "name_profiles", new { Type = "string", Value = "Ann" } },
+                { "last_profile_name", new { Type = "string", Value = "Ann" } },
+            };
+            var ints = new List<string> { "profile_avatar=0", "first_enter=1", "HiddenObject_history_begin_0=1",
+                "HiddenObject_level_count_complite=" + levels, "HiddenObject_current_chapter=" + chapter };
+            ints.AddRange(Enumerable.Range(1, 32).Select(step => "tutorial_stap_number_" + step + "=1"));
+            ints.AddRange(states);
+            foreach (string state in ints)
+            {
+                string[] kv = state.Split('=');
+                prefs["Ann_" + kv[0]] = new { Type = "int", Value = kv[1] };
+            }
+            for (int level = 0; level < levels; level++)
+            {
+                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = "1000" };
+            }
+            Directory.CreateDirectory(run.DataDir);
+            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), JsonSerializer.Serialize(prefs));
+            return run;
+        }
+
+        // From the main menu to the map (Play opens the star building panel; its map button the map).
+        private static readonly string[] ToMap = { "wait 7", "click m_playButton", "click m_starMapButton", "wait 1" };
+
+        private static string[] Then(string[] first, params string[] more)
+        {
+            return first.Concat(more).ToArray();
+        }
+
+        // The #id of the click target of the map marker (chapter's m_levelsObj_N) in a shown map.
+        private static string Marker(string shown, int index)
+        {
+            return Regex.Match(shown, "m_levelsObj_" + index + "\\n(?:.*\\n)*?\\s+(#\\d+) OnClick").Groups[1].Value;
+        }
+
+        private static string After(string output, string mark)
+        {
+            return output.Substring(output.LastIndexOf(mark));
+        }
+
+        [Fact]
+        public void ChapterEndStoryFollowsItsLastLevelAndTheNextChapterBeginsWithItsStory()
+        {
+            // Ids repeat for the same saved data and commands, so a first run finds what a second one clicks.
+            string[] toLevel = Then(ToMap, "click " + Marker(Saved(8, 0).Play(Then(ToMap, "show")), 8), "wait 3", "click OnOkButtonClick", "wait 1");
+            string level = Saved(8, 0).Play(Then(toLevel, "show"));
+            Assert.Matches("LevelAssociations\\(Clone\\)", level);
+            // The associations level: the two items of each group (sprites 3g and 3g+1) make a match.
+            var clicks = new List<string>();
+            foreach (var group in Regex.Matches(level, "(#\\d+) HO_Element\\(Clone\\) sprite=m_listAssociations12_(\\d+)")
+                .GroupBy(m => int.Parse(m.Groups[2].Value) / 3))
+            {
+                clicks.AddRange(group.Select(m => "mouse click " + m.Groups[1].Value));
+                clicks.Add("wait 2");
+            }
+
+            string end = Saved(8, 0).Play(Then(Then(toLevel, clicks.ToArray()), "wait 6", "click m_buttonOk", "wait 1", "show",
+                "click m_right", "show", "click m_left", "show", "click m_right", "click m_buttonOk", "wait 2", "show"));
+
+            // (Level 8 has no silhouettes, so its matched items find no HUD slot to fly to: not the story's.)
+            end = After(end, "waited 6s");
+            Assert.DoesNotContain("Exception", end);
+            Assert.Matches("ScreenHistory\\(Clone\\)\\n\\s+#\\d+ m_beckImage sprite=m_bakEnd1_0\\n\\s+#\\d+ m_textHistory \"History/History_HO_1_end_1\"\\n\\s+#\\d+ m_avatar sprite=m_avatarsBots_2\\n\\s+#\\d+ m_right \\[button\\]\\n", end);
+            string second = end.Substring(end.IndexOf("m_right\n"));
+            Assert.Matches("m_beckImage sprite=m_bakEnd1_1\\n\\s+#\\d+ m_textHistory \"History/History_HO_1_end_2\"\\n\\s+#\\d+ m_avatar sprite=m_avatarsBots_0\\n\\s+#\\d+ m_left \\[button\\]\\n\\s+#\\d+ m_buttonOk \\[button\\]", second);
+            Assert.Matches("m_left\\n(?:.*\\n)*?\\s+#\\d+ m_beckImage sprite=m_bakEnd1_0", second);
+            string map = After(end, "waited 2s");
+            Assert.DoesNotMatch("ScreenHistory", map);
+            Assert.Matches("Chapter\\(Clone\\)", map);
+
+            // Chapter 2 (map chapter 1): its first level's marker shows the begin story, whose OK loads that level.
+            string[] toChapter2 = Then(ToMap, "click " + Marker(Saved(10, 1).Play(Then(ToMap, "show")), 0), "wait 1", "show");
+            string begin = Saved(10, 1).Play(Then(toChapter2, "click m_right", "click m_buttonOk", "wait 2", "show"));
+
+            Assert.DoesNotContain("Exception", begin);
+            Assert.Matches("m_beckImage sprite=m_bakBegin2_0\\n\\s+#\\d+ m_textHistory \"History/History_HO_2_begin_1\"\\n\\s+#\\d+ m_avatar sprite=m_avatarsBots_1", begin);
+            string loaded = After(begin, "waited 2s");
+            Assert.DoesNotMatch("ScreenHistory", loaded);
+            Assert.Matches("m_currentLevel \"11\"", loaded);
+            Assert.Matches("LevelBegin\\(Clone\\)\\n\\s+#\\d+ m_title \"LevelBegin/bot\"", loaded);
+        }
+    }
+}
