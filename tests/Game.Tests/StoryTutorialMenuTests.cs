@@ -97,5 +97,66 @@ namespace Game.Tests
             Assert.Matches("m_currentLevel \"11\"", loaded);
             Assert.Matches("LevelBegin\\(Clone\\)\\n\\s+#\\d+ m_title \"LevelBegin/bot\"", loaded);
         }
+
+        [Fact]
+        public void TutorialStepsShowOnANewProfileAndADoneStepStaysDone()
+        {
+            var run = new GameRun();
+            string first = run.Play("wait 10", "set m_inputField Ann", "click m_buttonOk", "wait 1", "click m_firstPlayButton", "wait 1",
+                "click OnOkButtonClick", "wait 1", "click m_femaleButton", "click m_ok_btn", "wait 1", "click m_right", "click m_buttonOk",
+                "wait 3", "show", "click OnClick", "wait 3", "show");
+
+            Assert.DoesNotContain("Exception", first);
+            // The map's first step points at the first marker and locks the HUD menu until it is done.
+            string map = first.Substring(0, first.IndexOf("clicked #", first.IndexOf("waited 3s")));
+            Assert.Matches("m_buttonMenu disabled \\[button\\]", map);
+            Assert.Matches("TutorialPanelUI\\(Clone\\)\\n\\s+#\\d+ m_topPanel\\n\\s+#\\d+ m_avatarTop sprite=m_avatars_0\\n\\s+#\\d+ m_textTop \"Tutorial/Tutorial_step_2_HO\"", map);
+            Assert.Matches("Tutorial\\(Clone\\)\\n\\s+#\\d+ m_panel\\n\\s+#\\d+ arrow\\(Clone\\)", map);
+            // Clicking the marker closes the step and starts the level.
+            string level = After(first, "waited 3s");
+            Assert.DoesNotMatch("Tutorial_step_2", level);
+            Assert.Matches("LevelBegin\\(Clone\\)", level);
+            // The step was saved: the next start's map shows no tutorial.
+            string again = run.Play(Then(ToMap, "show"));
+            Assert.Matches("Chapter\\(Clone\\)", again);
+            Assert.DoesNotMatch("TutorialPanelUI|Tutorial\\(Clone\\)", again);
+
+            // The first match-three level starts with its first step (101) over the board.
+            string m3 = Saved(4, 0).Play(Then(ToMap, "click " + Marker(Saved(4, 0).Play(Then(ToMap, "show")), 4), "wait 3", "show"));
+            Assert.DoesNotContain("Exception", m3);
+            Assert.Matches("LevelMatchThree\\(Clone\\)", m3);
+            Assert.Matches("m_bottomPanel\\n\\s+#\\d+ m_avatarBottom sprite=m_avatars_0\\n\\s+#\\d+ m_textBottom \"Tutorial/Tutorial_step_101\"", m3);
+            Assert.Matches("m_buttonMenu disabled", m3);
+        }
+
+        [Fact]
+        public void InGameMenuPausesContinuesRestartsAndLeavesToMapAndMainMenu()
+        {
+            string[] toLevel = Then(ToMap, "click OnClick", "wait 3", "click OnOkButtonClick", "wait 2");
+            string output = Saved(0, 0).Play(Then(toLevel, "click m_buttonMenu", "show", "wait 5", "show", "click OnContinueClick", "wait 3", "show",
+                "click m_buttonReload", "show", "click OnYesButtonClick", "wait 2", "show", "click OnOkButtonClick",
+                "click m_buttonMenu", "click OnMapClick", "wait 2", "show",
+                "click OnClick", "wait 3", "click OnOkButtonClick", "click m_buttonMenu", "click OnMainMenyClick", "wait 2", "show"));
+
+            Assert.DoesNotContain("Exception", output);
+            string[] shown = Regex.Split(output, "\\n#\\d+ ApplicationContainer\\n");
+            // Menu open: the level's clock stands still (Time.timeScale 0).
+            Assert.Matches("IngameMenu\\(Clone\\)\\n\\s+#\\d+ OnContinueClick \\[button\\]", shown[1]);
+            string clock = Regex.Match(shown[1], "m_time \"[^\"]*\"").Value;
+            Assert.Contains(clock, shown[2]);
+            // Continue: the menu closes and the clock runs again.
+            Assert.DoesNotMatch("IngameMenu", shown[3]);
+            Assert.DoesNotContain(clock, shown[3]);
+            // Restart asks first; yes builds the level anew (its clock back at the start, its intro again).
+            Assert.Matches("YesNoDialog\\(Clone\\)\\n\\s+#\\d+ m_textMessage \"Restart the level\\?\"", shown[4]);
+            Assert.Matches("m_time \"1:59\"", shown[5]);
+            Assert.Matches("LevelBegin\\(Clone\\)", shown[5]);
+            // Map: the level is gone and the chapter is back.
+            Assert.DoesNotMatch("LevelHO|IngameMenu", shown[6]);
+            Assert.Matches("Chapter\\(Clone\\)", shown[6]);
+            // Main menu: level, map and HUD unloaded.
+            Assert.Matches("MainMenu\\(Clone\\)\\n\\s+#\\d+ m_playButton", shown[7]);
+            Assert.DoesNotMatch("LevelHO|Chapter\\(Clone\\)|IngamePanel|IngameMenu", shown[7]);
+        }
     }
 }
