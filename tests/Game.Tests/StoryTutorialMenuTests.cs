@@ -158,5 +158,35 @@ namespace Game.Tests
             Assert.Matches("MainMenu\\(Clone\\)\\n\\s+#\\d+ m_playButton", shown[7]);
             Assert.DoesNotMatch("LevelHO|Chapter\\(Clone\\)|IngamePanel|IngameMenu", shown[7]);
         }
+
+        [Fact]
+        public void ChapterBeginStoryPlaysOnce()
+        {
+            string[] toStory = Then(ToMap, "click " + Marker(Saved(10, 1).Play(Then(ToMap, "show")), 0), "wait 1");
+            string[] backToMap = Then(toStory, "click m_right", "click m_buttonOk", "wait 2", "click OnOkButtonClick", "click m_buttonMenu",
+                "click OnMapClick", "wait 2");
+
+            string output = Saved(10, 1).Play(Then(backToMap, "click " + Marker(Saved(10, 1).Play(Then(backToMap, "show")), 0), "wait 2", "show"));
+
+            Assert.DoesNotContain("Exception", output);
+            string again = After(output, "waited 2s");
+            Assert.DoesNotMatch("ScreenHistory", again);
+            Assert.Matches("LevelBegin\\(Clone\\)\\n\\s+#\\d+ m_title \"LevelBegin/bot\"", again);
+        }
+
+        [Fact]
+        public void RestartAnsweredNoKeepsTheLevelAndItsClockRunning()
+        {
+            string output = Saved(0, 0).Play(Then(ToMap, "click OnClick", "wait 3", "click OnOkButtonClick", "wait 2", "click m_buttonReload",
+                "wait 3", "show", "click OnNoButtanClick", "wait 3", "show"));
+
+            Assert.DoesNotContain("Exception", output);
+            string[] shown = Regex.Split(output, "\\n#\\d+ ApplicationContainer\\n");
+            string clock = Regex.Match(shown[1], "m_time \"[^\"]*\"").Value;
+            Assert.NotEqual("m_time \"1:59\"", clock);
+            Assert.DoesNotMatch("YesNoDialog|LevelBegin", shown[2]);
+            Assert.Matches("LevelHO\\(Clone\\)", shown[2]);
+            Assert.DoesNotContain(clock, shown[2]);
+        }
     }
 }
