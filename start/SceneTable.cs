@@ -403,7 +403,7 @@ namespace Start
         {
             { "AnimationEventHolder", new[] { typeof(Animator) } },
             { "PlayerInRating", new[] { typeof(Animator) } },
-            { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D) } },
+            { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(PointerDownCall) } },
             { "MemoryItem", new[] { typeof(BoxCollider) } },
             { "PeplineItem", new[] { typeof(BoxCollider) } },
         };
