@@ -91,6 +91,10 @@ namespace Start
             {
                 Show(root, 0);
             }
+            if (EngineHost.CursorTexture != null)
+            {
+                m_out.WriteLine("cursor=" + EngineHost.CursorTexture.name);
+            }
         }
 
         private void Show(GameObject go, int depth)

@@ -466,6 +466,14 @@ namespace Start
             {
                 paths.Add("Prefabs/Match3/" + plain, new Spec());
             }
+            // One-off effects the code leaves to their clip's closing event (MatchThreeAnimObjectDestroy.DestoryGo).
+            foreach (string effect in new[] { "chips_destroy/chip_white_destroy", "chips_destroy/chip_blue_destroy", "chips_destroy/chip_red_destroy",
+                "chips_destroy/chip_green_destroy", "chips_destroy/chip_purple_destroy", "chips_destroy/chip_yellow_destroy", "freak_destroy_anim_prefab", "grass_leaves_destroy" })
+            {
+                Spec spec = paths["Prefabs/Match3/" + effect];
+                spec.Types = spec.Types.Concat(Ts("MatchThreeAnimObjectDestroy")).ToArray();
+                spec.Anim("Destroy", "Destroy", "DestoryGo", 0.5f);
+            }
             // The comet is got as a SpriteRenderer too.
             paths["Prefabs/Match3/RainbowAnimations/cometa_fly_scale"].Types = new[] { typeof(SpriteRenderer), T("AnimationEventHolder") };
             return paths;
