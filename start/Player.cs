@@ -123,6 +123,10 @@ namespace Start
                 {
                     sb.Append(" sprite=").Append(sprite.name);
                 }
+                if (image.fillAmount < 1f)
+                {
+                    sb.Append(" fill=").Append(Num(image.fillAmount));
+                }
             }
             SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
             if (renderer != null && renderer.enabled && renderer.sprite != null)
