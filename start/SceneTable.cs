@@ -405,7 +405,7 @@ namespace Start
         {
             { "AnimationEventHolder", new[] { typeof(Animator) } },
             { "PlayerInRating", new[] { typeof(Animator) } },
-            { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D) } },
+            { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(PointerDownCall) } },
             { "MemoryItem", new[] { typeof(BoxCollider) } },
             { "PeplineItem", new[] { typeof(BoxCollider) } },
         };
@@ -467,6 +467,14 @@ namespace Start
                 "box_destroy_anim", "box_Open_empty", "box_Open_feather", "DarknessDestroyAnim", "OreDestroyAnim_BIG" })
             {
                 paths.Add("Prefabs/Match3/" + plain, new Spec());
+            }
+            // One-off effects the code leaves to their clip's closing event (MatchThreeAnimObjectDestroy.DestoryGo).
+            foreach (string effect in new[] { "chips_destroy/chip_white_destroy", "chips_destroy/chip_blue_destroy", "chips_destroy/chip_red_destroy",
+                "chips_destroy/chip_green_destroy", "chips_destroy/chip_purple_destroy", "chips_destroy/chip_yellow_destroy", "freak_destroy_anim_prefab", "grass_leaves_destroy" })
+            {
+                Spec spec = paths["Prefabs/Match3/" + effect];
+                spec.Types = spec.Types.Concat(Ts("MatchThreeAnimObjectDestroy")).ToArray();
+                spec.Anim("Destroy", "Destroy", "DestoryGo", 0.5f);
             }
             // The comet is got as a SpriteRenderer too.
             paths["Prefabs/Match3/RainbowAnimations/cometa_fly_scale"].Types = new[] { typeof(SpriteRenderer), T("AnimationEventHolder") };
