@@ -414,7 +414,7 @@ namespace Assets.Scripts.Core.Level.HO
                     // partner keeps bobbing so that a match can be made.
                     if ((item as HO_Element).KeyPair < 0 ||
                         ((item as HO_Element).KeyPair != KeyPair || IsBlockedBySiluet ||
-                        (item as HO_Element).KeyPair == KeyPair && m_currentType != ElementType.Default
+                        (item as HO_Element).KeyPair == KeyPair && m_currentType != ElementType.HoElement
                         && (item as HO_Element).CurrentType == m_currentType))
                     {
                         // The stop is skipped whenever either item was chosen by the opponent, so

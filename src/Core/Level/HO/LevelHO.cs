@@ -1012,7 +1012,7 @@ namespace Assets.Scripts.Core.Level.HO
             ElementType currentType = ElementType.Cristal;
             foreach (HO_Element item in list)
             {
-                if (item.CurrentType == ElementType.Cristal)
+                if (item.CurrentType == ElementType.HoElement)
                 {
                     if (!item.IsActive)
                     {
