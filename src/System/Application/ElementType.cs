@@ -1,10 +1,10 @@
 namespace Assets.Scripts.System.Application {
     /// <summary>
-    /// Kind of a level item.
+    /// Kind of a level item; LevelAssociations reads 0 as the plain item.
     /// </summary>
     public enum ElementType {
-        Default,
         HoElement,
+        Default,
         HoElementBig,
         HoElementSmol,
         Cristal,
