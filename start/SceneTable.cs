@@ -376,6 +376,17 @@ namespace Start
                     }
                 }
             },
+            // Each half's pointer down/up calls the item's OnMouseDown/OnMouseUp with the half's number (1, 2).
+            { "HO_Halves", c =>
+                {
+                    foreach (int half in new[] { 1, 2 })
+                    {
+                        var call = ((Component)GetField(c, "m_sprite_" + half)).gameObject.AddComponent<MouseCall>();
+                        call.target = (MonoBehaviour)c;
+                        call.argument = half;
+                    }
+                }
+            },
             { "Options", c => Nest(c, "m_vSSliderContainer", "m_vSSlider") },
             { "PlayerInRating", c => Nest(c, "m_content", "m_avatar", "m_crowm", "m_name", "m_score", "m_place") },
             { "TutorialPanelUI", c =>
