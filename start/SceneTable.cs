@@ -417,6 +417,8 @@ namespace Start
             { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D) } },
             { "MemoryItem", new[] { typeof(BoxCollider) } },
             { "PeplineItem", new[] { typeof(BoxCollider) } },
+            // A leaf is clicked and dragged by its own collider (the code adds none).
+            { "LeavesHO", new[] { typeof(PolygonCollider2D) } },
         };
 
         // Handlers wired otherwise than by name: control field and fixed argument, or a new Button child.
