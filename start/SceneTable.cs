@@ -376,6 +376,17 @@ namespace Start
                     }
                 }
             },
+            // Each half's pointer down/up calls the item's OnMouseDown/OnMouseUp with the half's number (1, 2).
+            { "HO_Halves", c =>
+                {
+                    foreach (int half in new[] { 1, 2 })
+                    {
+                        var call = ((Component)GetField(c, "m_sprite_" + half)).gameObject.AddComponent<MouseCall>();
+                        call.target = (MonoBehaviour)c;
+                        call.argument = half;
+                    }
+                }
+            },
             { "Options", c => Nest(c, "m_vSSliderContainer", "m_vSSlider") },
             // A map marker's stars sit in its stars object (shown only for a finished level).
             { "MapElement", c => Nest(c, "m_stars", "m_star_1", "m_star_2", "m_star_3") },
@@ -408,6 +419,8 @@ namespace Start
             { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(PointerDownCall) } },
             { "MemoryItem", new[] { typeof(BoxCollider) } },
             { "PeplineItem", new[] { typeof(BoxCollider) } },
+            // A leaf is clicked and dragged by its own collider (the code adds none).
+            { "LeavesHO", new[] { typeof(PolygonCollider2D) } },
         };
 
         // Handlers wired otherwise than by name: control field and fixed argument, or a new Button child.

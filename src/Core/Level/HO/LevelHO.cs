@@ -1011,7 +1011,6 @@ namespace Assets.Scripts.Core.Level.HO
             ElementType currentType = ElementType.Cristal;
             foreach (HO_Element item in list)
             {
-                // Plain items (pairs, triples) match once all of the group are active.
                 if (item.CurrentType == ElementType.HoElement)
                 {
                     if (!item.IsActive)
