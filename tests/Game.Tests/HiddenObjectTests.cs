@@ -119,6 +119,12 @@ namespace Game.Tests
                 foreach (var group in groups)
                 {
                     shown = game.Show(Click(group.Select(it => it.Id)));
+                    // A moving item takes no click until it stops (its collider is off meanwhile): click it again then.
+                    var refused = group.Select(it => it.Id).Where(id => game.All.Contains("error: " + id + " ")).ToList();
+                    if (refused.Count > 0)
+                    {
+                        shown = game.Show(new[] { "wait 1" }.Concat(Click(refused)).ToArray());
+                    }
                 }
                 shown = game.Show("wait 3");
                 Assert.DoesNotContain("Exception", game.All);

@@ -72,11 +72,10 @@ namespace Game.Tests
                 clicks.Add("wait 2");
             }
 
-            string end = Saved(8, 0).Play(Then(Then(toLevel, clicks.ToArray()), "wait 6", "click m_buttonOk", "wait 1", "show",
+            string end = Saved(8, 0).Play(Then(Then(toLevel, clicks.ToArray()), "wait 12", "click m_buttonOk", "wait 1", "show",
                 "click m_right", "show", "click m_left", "show", "click m_right", "click m_buttonOk", "wait 2", "show"));
 
-            // (Level 8 has no silhouettes, so its matched items find no HUD slot to fly to: not the story's.)
-            end = After(end, "waited 6s");
+            end = After(end, "waited 12s");
             Assert.DoesNotContain("Exception", end);
             Assert.Matches("ScreenHistory\\(Clone\\)\\n\\s+#\\d+ m_beckImage sprite=m_bakEnd1_0\\n\\s+#\\d+ m_textHistory \"History/History_HO_1_end_1\"\\n\\s+#\\d+ m_avatar sprite=m_avatarsBots_2\\n\\s+#\\d+ m_right \\[button\\]\\n", end);
             string second = end.Substring(end.IndexOf("m_right\n"));
