@@ -1,7 +1,10 @@
 // Runs the start program as the player would: typed commands in, what it printed out.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace Game.Tests
@@ -9,6 +12,39 @@ namespace Game.Tests
     public class GameRun
     {
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// A run whose saved data holds profile "Ann" past her first play, with the first `levels` levels done (score
+        /// 1000; the bonus level 9 gets 0, as the game gives it) and these int states ("key=value", saved as "Ann_key"),
+        /// written as GameState and LevelProgres save them into the stand-in's PlayerPrefs file.
+        /// </summary>
+        public static GameRun Saved(int levels, params string[] states)
+        {
+            var run = new GameRun();
+            var prefs = new Dictionary<string, object>
+            {
+                { "name_profiles", new { Type = "string", Value = "Ann" } },
+                { "last_profile_name", new { Type = "string", Value = "Ann" } },
+            };
+            foreach (string state in new[] { "profile_avatar=0", "first_enter=1", "HiddenObject_level_count_complite=" + levels }.Concat(states))
+            {
+                string[] kv = state.Split('=');
+                prefs["Ann_" + kv[0]] = new { Type = "int", Value = kv[1] };
+            }
+            for (int level = 0; level < levels; level++)
+            {
+                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = level == 9 ? "0" : "1000" };
+            }
+            Directory.CreateDirectory(run.DataDir);
+            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), JsonSerializer.Serialize(prefs));
+            return run;
+        }
+
+        /// <summary>The states of these tutorial steps done.</summary>
+        public static IEnumerable<string> StepsDone(IEnumerable<int> steps)
+        {
+            return steps.Select(step => "tutorial_stap_number_" + step + "=1");
+        }
 
         /// <summary>Plays the commands in a new process of the start on this run's PlayerPrefs folder.</summary>
         public string Play(params string[] commands)

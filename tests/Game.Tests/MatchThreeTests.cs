@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -7,34 +7,10 @@ namespace Game.Tests
 {
     public class MatchThreeTests
     {
-        // Profile "Ann" who has finished levels 0..completed-1 and the match-three tutorial steps, saved as GameState and
-        // LevelProgres save them (keys "<profile>_<key>", progress keys "HiddenObject_<name>").
+        // Saved data with the match-three tutorial steps done and `erase` hammers.
         private static GameRun Saved(int completed, int erase = 5)
         {
-            var run = new GameRun();
-            var prefs = new List<string>
-            {
-                Entry("name_profiles", "string", "Ann"), Entry("last_profile_name", "string", "Ann"),
-                Entry("Ann_first_enter", "int", "1"), Entry("Ann_profile_avatar", "int", "0"),
-                Entry("Ann_player_erase_count", "int", erase.ToString()),
-                Entry("Ann_HiddenObject_level_count_complite", "int", completed.ToString()),
-            };
-            for (int i = 0; i < completed; i++)
-            {
-                prefs.Add(Entry("Ann_HiddenObject_level_score_" + i, "float", "1000"));
-            }
-            foreach (int step in new[] { 101, 102, 103, 104, 105, 114, 115 })
-            {
-                prefs.Add(Entry("Ann_tutorial_stap_number_" + step, "int", "1"));
-            }
-            Directory.CreateDirectory(run.DataDir);
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{" + string.Join(",", prefs) + "}");
-            return run;
-        }
-
-        private static string Entry(string key, string type, string value)
-        {
-            return "\"" + key + "\":{\"Type\":\"" + type + "\",\"Value\":\"" + value + "\"}";
+            return GameRun.Saved(completed, GameRun.StepsDone(new[] { 101, 102, 103, 104, 105, 114, 115 }).Concat(new[] { "player_erase_count=" + erase }).ToArray());
         }
 
         private static readonly string[] s_toMap = { "wait 10", "click m_playButton", "wait 1", "click m_starMapButton", "wait 3" };

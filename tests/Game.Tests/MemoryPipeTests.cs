@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -12,28 +11,10 @@ namespace Game.Tests
         // From the main menu to the chapter-1 map.
         private static readonly string[] ToMap = { "wait 10", "click m_playButton", "wait 3", "click m_starMapButton", "wait 3" };
 
-        // Saved progress as LevelProgres writes it: profile Ann, levels 0-8 done, bonus level 9 auto-completed (score 0).
+        // Levels 0-8 done, and the bonus level 9 as the game completes it.
         private static GameRun AtBonusLevel()
         {
-            var run = new GameRun();
-            var prefs = new List<string>
-            {
-                Entry("name_profiles", "string", "Ann"), Entry("last_profile_name", "string", "Ann"),
-                Entry("Ann_first_enter", "int", "1"), Entry("Ann_profile_avatar", "int", "0"),
-                Entry("Ann_HiddenObject_level_count_complite", "int", "10"),
-            };
-            for (int i = 0; i < 10; i++)
-            {
-                prefs.Add(Entry("Ann_HiddenObject_level_score_" + i, "float", i < 9 ? "1000" : "0"));
-            }
-            Directory.CreateDirectory(run.DataDir);
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{" + string.Join(",", prefs) + "}");
-            return run;
-        }
-
-        private static string Entry(string key, string type, string value)
-        {
-            return "\"" + key + "\":{\"Type\":\"" + type + "\",\"Value\":\"" + value + "\"}";
+            return GameRun.Saved(10);
         }
 
         // The id of the first `name` shown after `anchor` (same commands on the same saved data give the same ids).

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -8,38 +7,14 @@ namespace Game.Tests
 {
     public class StarBuildingTests
     {
-        // Saves profile "Ann" past her first play with every tutorial step done (but `skip`) and the
-        // given int states, as GameState writes them ("<profile>_<key>") into the stand-in's PlayerPrefs file.
-        private static GameRun Saved(int skip, params string[] states)
+        // Saved data with every tutorial step done but `skip` (step 31 undone keeps the cabin's upgrade menu).
+        private static GameRun Saved(int skip, int levels, params string[] states)
         {
-            var run = new GameRun();
-            var prefs = new Dictionary<string, object>
-            {
-                { "name_profiles", new { Type = "string", Value = "Ann" } },
-                { "last_profile_name", new { Type = "string", Value = "Ann" } },
-            };
-            var ints = new List<string> { "profile_avatar=0", "first_enter=1" };
-            for (int step = 1; step <= 32; step++)
-            {
-                if (step != skip)
-                {
-                    ints.Add("tutorial_stap_number_" + step + "=1");
-                }
-            }
-            ints.AddRange(states);
-            foreach (string state in ints)
-            {
-                string[] kv = state.Split('=');
-                prefs["Ann_" + kv[0]] = new { Type = "int", Value = kv[1] };
-            }
-            Directory.CreateDirectory(run.DataDir);
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), JsonSerializer.Serialize(prefs));
-            return run;
+            return GameRun.Saved(levels, GameRun.StepsDone(Enumerable.Range(1, 32).Where(step => step != skip)).Concat(states).ToArray());
         }
 
         private const string Stars = "HiddenObject_player_stars_count=";
-        private const string Levels = "HiddenObject_level_count_complite=";
-
+        
         // From the main menu to the map (Play opens the star building panel; its map button the map).
         private static readonly string[] ToMap = { "wait 7", "click m_playButton", "click m_starMapButton", "wait 1" };
         private static readonly string[] ToStarMenu = { "click m_starBuildingButton", "wait 1", "click m_starBuyButton", "wait 1" };
@@ -55,7 +30,7 @@ namespace Game.Tests
         public void BuyingUpgradesSpendStarsAndTheLastLevelGivesPuzzles()
         {
             // Step 31 not done: the cabin keeps its upgrade menu.
-            GameRun run = Saved(31, Stars + "3", Levels + "2");
+            GameRun run = Saved(31, 2, Stars + "3");
             string[] open = Then(ToMap, ToStarMenu);
 
             string first = run.Play(Then(open, "show", "click m_buyButtons_0", "wait 5", "click m_starBuyButton", "wait 1", "click m_buyButtons_0", "wait 5", "show"));
@@ -77,7 +52,7 @@ namespace Game.Tests
         [Fact]
         public void TooFewStarsLeaveTheBuyButtonsOff()
         {
-            string shown = Saved(31, Stars + "0", Levels + "2").Play(Then(Then(ToMap, ToStarMenu), "show", "click m_buyButtons_0"));
+            string shown = Saved(31, 2, Stars + "0").Play(Then(Then(ToMap, ToStarMenu), "show", "click m_buyButtons_0"));
 
             Assert.Matches("m_buyButtons_0 disabled", shown);
             Assert.Matches("error: #\\d+ m_buyButtons_0 is not interactable", shown);
@@ -86,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void StarBuildingButtonWaitsForACompletedLevel()
         {
-            string shown = Saved(0, Levels + "0").Play(Then(ToMap, "show"));
+            string shown = Saved(0, 0).Play(Then(ToMap, "show"));
 
             Assert.Matches("Chapter\\(Clone\\)", shown);
             Assert.DoesNotMatch("m_starBuildingButton", shown);
@@ -95,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void DeckAndCabinButtonsSwitchLocationsOnTheLastChapter()
         {
-            string shown = Saved(0, Levels + "12", "HiddenObject_current_chapter=10")
+            string shown = Saved(0, 12, "HiddenObject_current_chapter=10")
                 .Play("wait 7", "click m_playButton", "click m_deckButton", "wait 1", "show", "click m_cabinButton", "wait 1", "show");
 
             Assert.DoesNotContain("Exception", shown);
@@ -109,12 +84,12 @@ namespace Game.Tests
         [Fact]
         public void PlacingThePuzzlePiecesCompletesItAndOpensTheNextChapter()
         {
-            var placed = new List<string> { Levels + "10", "current_level_complete_chapter0=1", "puzzles_1=11" };
+            var placed = new List<string> { "current_level_complete_chapter0=1", "puzzles_1=11" };
             for (int i = 0; i < 9; i++)
             {
                 placed.Add("puzzle_placed_1_" + i + "=1");
             }
-            GameRun run = Saved(0, placed.ToArray());
+            GameRun run = Saved(0, 10, placed.ToArray());
             string[] open = Then(ToMap, "click m_puzzleClosedButton", "wait 1");
 
             // Piece 9 starts at (4,-3), its place is (4,2): a drop too far leaves it, a near one fixes it.
@@ -136,7 +111,7 @@ namespace Game.Tests
         public void MirrorHallBuysFragmentsWithStars()
         {
             // 13 stars at 6 a fragment: 2 fragments, 1 star left; then too few for another.
-            string shown = Saved(0, Stars + "13", Levels + "2").Play(Then(ToMap, "click OnMirrorHalClick", "wait 1", "click OnBuyButtonClick", "wait 1",
+            string shown = Saved(0, 2, Stars + "13").Play(Then(ToMap, "click OnMirrorHalClick", "wait 1", "click OnBuyButtonClick", "wait 1",
                 "set m_progres 2", "show", "click m_buyButton", "wait 3", "show", "click OnBuyButtonClick", "wait 1", "show"));
 
             Assert.DoesNotContain("Exception", shown);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,32 +7,11 @@ namespace Game.Tests
 {
     public class StoryTutorialMenuTests
     {
-        // A new GameRun holding profile "Ann" past her first play, `levels` levels done (as LevelProgres
-        // saves them) on map chapter `chapter`, tutorial steps 1..32 and the int states given done.
+        // Saved data on map chapter `chapter`, with every tutorial step and the chapter-1 begin story done.
         private static GameRun Saved(int levels, int chapter, params string[] states)
         {
-            var run = new GameRun();
-            var prefs = new Dictionary<string, object>
-            {
-                { "name_profiles", new { Type = "string", Value = "Ann" } },
-                { "last_profile_name", new { Type = "string", Value = "Ann" } },
-            };
-            var ints = new List<string> { "profile_avatar=0", "first_enter=1", "HiddenObject_history_begin_0=1",
-                "HiddenObject_level_count_complite=" + levels, "HiddenObject_current_chapter=" + chapter };
-            ints.AddRange(Enumerable.Range(1, 32).Select(step => "tutorial_stap_number_" + step + "=1"));
-            ints.AddRange(states);
-            foreach (string state in ints)
-            {
-                string[] kv = state.Split('=');
-                prefs["Ann_" + kv[0]] = new { Type = "int", Value = kv[1] };
-            }
-            for (int level = 0; level < levels; level++)
-            {
-                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = "1000" };
-            }
-            Directory.CreateDirectory(run.DataDir);
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), JsonSerializer.Serialize(prefs));
-            return run;
+            return GameRun.Saved(levels, GameRun.StepsDone(Enumerable.Range(1, 32))
+                .Concat(new[] { "HiddenObject_history_begin_0=1", "HiddenObject_current_chapter=" + chapter }).Concat(states).ToArray());
         }
 
         // From the main menu to the map (Play opens the star building panel; its map button the map).
