@@ -134,6 +134,11 @@ namespace Start
             {
                 sb.Append(" sprite=").Append(renderer.sprite.name);
             }
+            // A match-three item off its resting scale 0.7 (the idle hint pulses it).
+            if (go.GetComponent<Assets.Scripts.Core.Level.MatchThree.MatchThreeItem>() != null && Mathf.Abs(go.transform.localScale.x - 0.7f) > 0.001f)
+            {
+                sb.Append(" scale=").Append(Num(go.transform.localScale.x));
+            }
             Slider slider = go.GetComponent<Slider>();
             if (slider != null)
             {

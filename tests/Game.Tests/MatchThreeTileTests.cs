@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Level 5 tiles, the idle hint (level 4), and bonus level 9's match-three sub-level: rainbow, anchor, gnome.
+    public class MatchThreeTileTests
+    {
+        // Profile "Ann" who has finished levels 0..completed-1 (bonus level 9 auto-completed with score 0) and the
+        // match-three tutorial steps.
+        private static GameRun Saved(int completed)
+        {
+            var run = new GameRun();
+            var prefs = new List<string>
+            {
+                Entry("name_profiles", "string", "Ann"), Entry("last_profile_name", "string", "Ann"),
+                Entry("Ann_first_enter", "int", "1"), Entry("Ann_profile_avatar", "int", "0"),
+                Entry("Ann_player_erase_count", "int", "5"),
+                Entry("Ann_HiddenObject_level_count_complite", "int", completed.ToString()),
+            };
+            for (int i = 0; i < completed; i++)
+            {
+                prefs.Add(Entry("Ann_HiddenObject_level_score_" + i, "float", i == 9 ? "0" : "1000"));
+            }
+            foreach (int step in new[] { 101, 102, 103, 104, 105, 106, 107, 114, 115 })
+            {
+                prefs.Add(Entry("Ann_tutorial_stap_number_" + step, "int", "1"));
+            }
+            Directory.CreateDirectory(run.DataDir);
+            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{" + string.Join(",", prefs) + "}");
+            return run;
+        }
+
+        private static string Entry(string key, string type, string value)
+        {
+            return "\"" + key + "\":{\"Type\":\"" + type + "\",\"Value\":\"" + value + "\"}";
+        }
+
+        private static readonly string[] s_toMap = { "wait 10", "click m_playButton", "wait 1", "click m_starMapButton", "wait 3" };
+
+        // Clicks the level's marker (and for the bonus level 9 its match-three sub-level marker), starts the level,
+        // then plays the commands; returns what the `show`s printed, split at each show.
+        private static string[] Play(int level, params string[] commands)
+        {
+            // The marker ids from a first start on the same saved data (the first start saves more, so a new run).
+            var first = new List<string>(s_toMap) { "show" };
+            string map = Saved(level == 9 ? 10 : level).Play(first.ToArray());
+            var all = new List<string>(s_toMap) { "click " + Id(map, "m_levelsObj_" + level + "\\b", "OnClick"), "wait 2" };
+            if (level == 9)
+            {
+                all.AddRange(new[] { "click " + Id(map, "sprite=m_spriteMatchThree", "OnClick"), "wait 3" });
+            }
+            all.AddRange(new[] { "click OnOkButtonClick", "wait 2" });
+            all.AddRange(commands);
+            string shown = Saved(level == 9 ? 10 : level).Play(all.ToArray());
+            Assert.DoesNotContain("Exception", shown);
+            return Regex.Split(shown, "screen full");
+        }
+
+        private static string Id(string shown, string after, string name)
+        {
+            Match match = Regex.Match(shown, after + "[\\s\\S]*?(#\\d+) " + name);
+            Assert.True(match.Success, after);
+            return match.Groups[1].Value;
+        }
+
+        private static string[] Swap(string a, string b)
+        {
+            return new[] { "mouse down " + a, "mouse enter " + b, "mouse up " + a };
+        }
+
+        private static string[] Then(params object[] parts)
+        {
+            var all = new List<string>();
+            foreach (object p in parts)
+            {
+                all.AddRange(p is string[] ? (string[])p : new[] { (string)p });
+            }
+            return all.ToArray();
+        }
+
+        [Fact]
+        public void MatchOnIceCloudsAndSlimeChangesThemAndDarknessAndSlimeSpread()
+        {
+            string[] shows = Play(5, Then(Swap("M3_Chip_Red_1_4", "M3_Chip_Blue_2_4"), "wait 3", "show",
+                Swap("M3_Chip_Green_4_4", "M3_Chip_Yellow_3_4"), "wait 3", "show",
+                Swap("M3_Chip_Yellow_4_7", "M3_Chip_Green_3_7"), "wait 1", "show"));
+
+            // Red line row 2 cols 3-5 over Ice_1 at (2,5): the ice goes; an untouched move spreads darkness and slime.
+            Assert.DoesNotContain("M3_Ice_1_2_5", shows[1]);
+            Assert.Contains("M3_Ice_2_2_6 sprite=M3_Ice_2", shows[1]);
+            Assert.Equal(2, Regex.Matches(shows[1], "M3_Darkness_\\d").Count);
+            Assert.Equal(2, Regex.Matches(shows[1], "M3_Slim_\\d").Count);
+            // Green line row 3 cols 3-5 through the clouds at (3,5): the clouds spread over the whole line.
+            Assert.Matches("M3_Clouds_3_3[\\s\\S]*M3_Clouds_3_4|M3_Clouds_3_4[\\s\\S]*M3_Clouds_3_3", shows[2]);
+            Assert.DoesNotContain("M3_Clouds_3_3", shows[1]);
+            // Yellow line row 3 cols 6-8 over the slime at (3,6) and the slime spread to (3,7): both go.
+            Assert.Contains("M3_Slim_3_6", shows[2]);
+            Assert.DoesNotContain("M3_Slim_3_6", shows[3]);
+            Assert.DoesNotContain("M3_Slim_3_7", shows[3]);
+            Assert.Contains("m_m3_MovesText \"0\"", shows[3]);
+        }
+
+        [Fact]
+        public void MatchOnChainsAndIce2WeakensThemAndBesideBoxOreAndDarknessBreaksThem()
+        {
+            string[] shows = Play(5, Then(Swap("M3_Chip_Blue_1_7", "M3_Chip_Red_2_7"), "wait 3", "show",
+                Swap("M3_Chip_Blue_7_4", "M3_Chip_Red_8_4"), "wait 3", "show",
+                Swap("M3_Chip_Blue_6_0", "M3_Chip_Red_7_0"), "wait 1", "show"));
+
+            // Blue line row 2 cols 6-8: Ice_2 and Grass_2 drop to their one-layer form.
+            Assert.Contains("M3_Ice_2_2_6 sprite=M3_Ice_1", shows[1]);
+            Assert.Contains("M3_Grass_2_2_8 sprite=M3_Grass_1", shows[1]);
+            Assert.Contains("m_m3_TaskOneText \"2\"", shows[1]);
+            // Blue line row 8 cols 3-5 over Chain_2 at (8,3): one chain layer goes.
+            Assert.Contains("M3_Chain_2_8_3 sprite=M3_Chain_2", shows[1]);
+            Assert.Contains("M3_Chain_2_8_3 sprite=M3_Chain_1", shows[2]);
+            // Red line row 6 cols 0-2 beside Box_1 at (6,3): the box breaks.
+            Assert.Contains("M3_Box_1_6_3", shows[2]);
+            Assert.DoesNotContain("M3_Box_1_6_3", shows[3]);
+            Assert.Contains("box_destroy_anim", shows[3]);
+
+            // The winning red line row 7 cols 0-2 lies beside the ore at (8,0),(8,1) and the darkness at (7,3).
+            string win = Play(5, Then(Swap("M3_Chip_Red_6_2", "M3_Chip_Green_7_2"), "wait 0.5", "show"))[1];
+            Assert.DoesNotContain("M3_Rock_Ore_1_8_0", win);
+            Assert.DoesNotContain("M3_Rock_Ore_2_8_1", win);
+            Assert.Contains("OreDestroyAnim", win);
+            Assert.DoesNotContain("M3_Darkness_7_3", win);
+        }
+
+        [Fact]
+        public void IdleHintPulsesTheChipsOfAPossibleLine()
+        {
+            string[] shows = Play(4, "show", "wait 10.5", "show");
+
+            Assert.DoesNotContain("scale=", shows[1]);
+            MatchCollection pulsed = Regex.Matches(shows[2], "M3_Chip_(\\w+?)_\\d+_\\d+ sprite=\\S+ scale=0.85");
+            Assert.Equal(3, pulsed.Count);
+            Assert.Equal(pulsed[0].Groups[1].Value, pulsed[2].Groups[1].Value);
+        }
+
+        [Fact]
+        public void RainbowSwappedWithAChipFiresAtEveryChipOfThatColour()
+        {
+            string[] shows = Play(9, Then(Swap("M3_Rainbow_7_7", "M3_Chip_Yellow_7_6"), "wait 0.5", "show", "wait 8", "show"));
+
+            Assert.Contains("m_m3_MovesText \"14\"", shows[1]);
+            Assert.True(Regex.Matches(shows[1], "cometa_fly_scale").Count > 3);
+            Assert.Contains("chip_yellow_destroy", shows[1]);
+            Assert.DoesNotMatch("chip_(red|green|blue)_destroy", shows[1]);
+            Assert.DoesNotContain("M3_Rainbow", shows[2]);
+            Assert.DoesNotContain("cometa_fly_scale", shows[2]);
+            Assert.Contains("MoveEnd", shows[1]);
+        }
+
+        [Fact]
+        public void AnchorReachesItsGetterAndFreedGnomeIsCountedThenBonusWins()
+        {
+            string[] shows = Play(9, Then(Swap("M3_Chip_Green_9_5", "M3_Chip_Blue_9_6"), "wait 4", "show",
+                Swap("M3_Chip_Yellow_5_10", "M3_Chip_Red_6_10"), "wait 40", "show"));
+
+            Assert.Contains("m_m3_TaskOneImage sprite=M3_Anchor", shows[1]);
+            Assert.Contains("m_m3_TaskOneText \"0\"", shows[1]);
+            Assert.DoesNotContain("M3_Anchor_8_5", shows[1]);
+            Assert.Contains("m_m3_TaskTwoText \"1\"", shows[1]);
+            Assert.Contains("m_m3_TaskTwoText \"0\"", shows[2]);
+            Assert.Contains("LevelComplete(Clone)", shows[2]);
+        }
+    }
+}
