@@ -26,12 +26,12 @@ namespace Game.Tests
             return run.Play(all.ToArray());
         }
 
-        private static string[] Swap(string a, string b)
+        internal static string[] Swap(string a, string b)
         {
             return new[] { "mouse down " + a, "mouse enter " + b, "mouse up " + a };
         }
 
-        private static string[] Then(params object[] parts)
+        internal static string[] Then(params object[] parts)
         {
             var all = new List<string>();
             foreach (object p in parts)

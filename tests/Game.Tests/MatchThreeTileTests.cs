@@ -1,41 +1,18 @@
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.MatchThreeTests;
 
 namespace Game.Tests
 {
     // Level 5 tiles, the idle hint (level 4), and bonus level 9's match-three sub-level: rainbow, anchor, gnome.
     public class MatchThreeTileTests
     {
-        // Profile "Ann" who has finished levels 0..completed-1 (bonus level 9 auto-completed with score 0) and the
-        // match-three tutorial steps.
+        // Saved data with the match-three tutorial steps done.
         private static GameRun Saved(int completed)
         {
-            var run = new GameRun();
-            var prefs = new List<string>
-            {
-                Entry("name_profiles", "string", "Ann"), Entry("last_profile_name", "string", "Ann"),
-                Entry("Ann_first_enter", "int", "1"), Entry("Ann_profile_avatar", "int", "0"),
-                Entry("Ann_player_erase_count", "int", "5"),
-                Entry("Ann_HiddenObject_level_count_complite", "int", completed.ToString()),
-            };
-            for (int i = 0; i < completed; i++)
-            {
-                prefs.Add(Entry("Ann_HiddenObject_level_score_" + i, "float", i == 9 ? "0" : "1000"));
-            }
-            foreach (int step in new[] { 101, 102, 103, 104, 105, 106, 107, 114, 115 })
-            {
-                prefs.Add(Entry("Ann_tutorial_stap_number_" + step, "int", "1"));
-            }
-            Directory.CreateDirectory(run.DataDir);
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{" + string.Join(",", prefs) + "}");
-            return run;
-        }
-
-        private static string Entry(string key, string type, string value)
-        {
-            return "\"" + key + "\":{\"Type\":\"" + type + "\",\"Value\":\"" + value + "\"}";
+            return GameRun.Saved(completed, GameRun.StepsDone(new[] { 101, 102, 103, 104, 105, 106, 107, 114, 115 }).ToArray());
         }
 
         private static readonly string[] s_toMap = { "wait 10", "click m_playButton", "wait 1", "click m_starMapButton", "wait 3" };
@@ -64,21 +41,6 @@ namespace Game.Tests
             Match match = Regex.Match(shown, after + "[\\s\\S]*?(#\\d+) " + name);
             Assert.True(match.Success, after);
             return match.Groups[1].Value;
-        }
-
-        private static string[] Swap(string a, string b)
-        {
-            return new[] { "mouse down " + a, "mouse enter " + b, "mouse up " + a };
-        }
-
-        private static string[] Then(params object[] parts)
-        {
-            var all = new List<string>();
-            foreach (object p in parts)
-            {
-                all.AddRange(p is string[] ? (string[])p : new[] { (string)p });
-            }
-            return all.ToArray();
         }
 
         [Fact]
