@@ -405,6 +405,12 @@ namespace Start
                     Under(viewport, board);
                     Under(GetField(c, "m_playersContent"), viewport);
                     board.content = (RectTransform)GetField(c, "m_playersContent");
+                    // A row of cards kept at the viewport's right end; the viewport shows three 300-wide cards.
+                    board.content.gameObject.AddComponent<UnityEngine.UI.HorizontalLayoutGroup>();
+                    board.content.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
+                    board.content.pivot = new Vector2(1f, 0.5f);
+                    board.content.localPosition = new Vector3(450f, 0f, 0f);
+                    ((RectTransform)viewport.transform).sizeDelta = new Vector2(900f, 400f);
                     Nest(c, "m_objectPlayers", "m_leaderBord");
                     Nest(c, "m_objectM3", "m_hummerCount");
                 }

@@ -59,6 +59,7 @@ namespace UnityEngine
 			dt.m_localRotation = st.m_localRotation;
 			dt.m_localScale = st.m_localScale;
 			dt.m_sizeDelta = st.m_sizeDelta;
+			dt.m_pivot = st.m_pivot;
 			foreach (Component c in src.m_components)
 			{
 				if (c is Transform || c.m_destroyed)

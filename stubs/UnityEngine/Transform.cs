@@ -184,6 +184,13 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		[NonSerialized] internal Vector2 m_sizeDelta = new Vector2(100f, 100f);
+		[NonSerialized] internal Vector2 m_pivot = new Vector2(0.5f, 0.5f);
+
+		public Vector2 pivot
+		{
+			get { return m_pivot; }
+			set { m_pivot = value; }
+		}
 
 		public Vector2 sizeDelta
 		{

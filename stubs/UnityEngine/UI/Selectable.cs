@@ -218,10 +218,29 @@ namespace UnityEngine.UI
 			set { m_horizontal = value; }
 		}
 
+		// Read from and written to the content's place in its parent, the viewport (centre pivot):
+		// 0 shows the content's left end, 1 its right end.
 		public float horizontalNormalizedPosition
 		{
-			get { return m_horizontalNormalizedPosition; }
-			set { m_horizontalNormalizedPosition = value; }
+			get
+			{
+				if (m_content == null)
+					return m_horizontalNormalizedPosition;
+				float view = ((RectTransform)m_content.parent).sizeDelta.x, hidden = m_content.sizeDelta.x - view;
+				float contentMin = m_content.localPosition.x - m_content.pivot.x * m_content.sizeDelta.x;
+				if (hidden <= 0f)
+					return -view / 2f > contentMin ? 1f : 0f;
+				return (-view / 2f - contentMin) / hidden;
+			}
+			set
+			{
+				m_horizontalNormalizedPosition = value;
+				if (m_content == null)
+					return;
+				float view = ((RectTransform)m_content.parent).sizeDelta.x, hidden = m_content.sizeDelta.x - view;
+				Vector3 p = m_content.localPosition;
+				m_content.localPosition = new Vector3(-view / 2f - value * hidden + m_content.pivot.x * m_content.sizeDelta.x, p.y, p.z);
+			}
 		}
 
 		public RectTransform content
