@@ -36,7 +36,7 @@ namespace UnityEngine
 			{
 				string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 				if (string.IsNullOrEmpty(dir))
-					dir = Path.Combine(Path.GetTempPath(), "game-data");
+					dir = Path.Combine(AppContext.BaseDirectory, "game-data");
 				Directory.CreateDirectory(dir);
 				return dir;
 			}
