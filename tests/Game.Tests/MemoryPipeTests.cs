@@ -84,7 +84,8 @@ namespace Game.Tests
             {
                 "click m_buttonBottom", "click m_buttonBottom", "wait 1",  // the two tutorial texts
                 "mouse click item_43", "wait 1", "show",                   // a pipe off the path: not joined
-                "mouse click item_23", "wait 1", "show",                   // straight turned across: source-straight-outlet
+                "mouse click item_23", "wait 1",                           // straight turned across: source-straight-outlet
+                "mouse click item_40", "wait 1", "show",                   // the blue T joins the blue source to its outlet
             };
             string[] shows = Regex.Split(AtBonusLevel().Play(moves.ToArray()), "#\\d+ ApplicationContainer\\b").Skip(1).ToArray();
 
@@ -100,7 +101,8 @@ namespace Game.Tests
             var moves = new List<string>(OpenBonus("m_spritePeiplain"))
             {
                 "click m_buttonBottom", "click m_buttonBottom", "wait 1",
-                "mouse click item_23", "wait 0.1", "mouse click item_23", "wait 1", "show",  // the second click falls in the 0.3 s turn
+                "mouse click item_23", "wait 0.1", "mouse click item_23", "wait 1",  // the second click falls in the 0.3 s turn
+                "mouse click item_40", "wait 1", "show",                                  // the blue path
             };
             string shown = AtBonusLevel().Play(moves.ToArray());
 
