@@ -78,21 +78,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TurningTheMiddlePipeJoinsSourceToOutletAndFinishes()
+        // Red source item_22 - straight item_23 - red outlet item_24; red source item_32 and blue source item_39 sit left of
+        // the T pieces item_33 and item_40 (turned off their sources at the start); the blue outlet item_41 is right of item_40.
+        public void TurningPipesJoinsEachSourceToTheOutletOfItsColourAndFinishes()
         {
             var moves = new List<string>(OpenBonus("m_spritePeiplain"))
             {
                 "click m_buttonBottom", "click m_buttonBottom", "wait 1",  // the two tutorial texts
-                "mouse click item_43", "wait 1", "show",                   // a pipe off the path: not joined
-                "mouse click item_23", "wait 1",                           // straight turned across: source-straight-outlet
-                "mouse click item_40", "wait 1", "show",                   // the blue T joins the blue source to its outlet
+                "mouse click item_23", "wait 1", "show",                   // the red path joined, the blue outlet not
+                "mouse click item_33", "wait 1", "show",                   // red T turns down: red into the blue outlet
+                "mouse click item_40", "wait 1", "show",                   // blue T: the blue source to its outlet
             };
             string[] shows = Regex.Split(AtBonusLevel().Play(moves.ToArray()), "#\\d+ ApplicationContainer\\b").Skip(1).ToArray();
 
             Assert.DoesNotContain("Exception", string.Join("", shows));
-            Assert.Contains("item_23", shows[0]);
+            Assert.Contains("item_41", shows[0]);
             Assert.DoesNotContain("LevelComplete(Clone)", shows[0]);
-            Assert.Contains("LevelComplete(Clone)", shows[1]);
+            Assert.DoesNotContain("LevelComplete(Clone)", shows[1]);
+            Assert.Contains("LevelComplete(Clone)", shows[2]);
         }
 
         [Fact]
