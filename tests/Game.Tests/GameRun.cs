@@ -70,11 +70,21 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>The id of the first shown object with that name, for `click #id`.</summary>
-        public static string Id(string shown, string name)
+        /// <summary>
+        /// The id of the first shown object with that name (after the first line matching `after`, if given), for
+        /// `click #id`; the name itself where there is none, so the click then reports what is missing.
+        /// </summary>
+        public static string Id(string shown, string name, string after = "")
         {
-            Match match = Regex.Match(shown, "(#\\d+) " + Regex.Escape(name) + "\\b");
-            return match.Success ? match.Groups[1].Value : name;
+            Match anchor = Regex.Match(shown, after);
+            Match match = Regex.Match(shown.Substring(anchor.Index), "(#\\d+) " + Regex.Escape(name) + "\\b");
+            return anchor.Success && match.Success ? match.Groups[1].Value : name;
+        }
+
+        /// <summary>The id of map marker `index`'s click target (its chapter's m_levelsObj_index).</summary>
+        public static string Marker(string shown, int index)
+        {
+            return Id(shown, "OnClick", "m_levelsObj_" + index + "\\b");
         }
     }
 }

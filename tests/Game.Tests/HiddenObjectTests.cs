@@ -47,13 +47,6 @@ namespace Game.Tests
             }
         }
 
-        // The id of the first `child` shown after the line matching `after`.
-        private static string IdAfter(string shown, string after, string child)
-        {
-            int at = Regex.Match(shown, after).Index;
-            return Regex.Match(shown.Substring(at), "(#\\d+) " + Regex.Escape(child) + "\\b").Groups[1].Value;
-        }
-
         // Level items shown: (id, sprite) in scene order.
         private static List<(string Id, string Sprite)> Items(string shown, string name = "HO_Element\\(Clone\\)|Crystal")
         {
@@ -68,7 +61,7 @@ namespace Game.Tests
         private static string OpenLevel(Game game, int level)
         {
             string map = game.Show();
-            return game.Show("click " + IdAfter(map, "m_levelsObj_" + level + "\\n", "OnClick"), "wait 3", "click OnOkButtonClick", "wait 2");
+            return game.Show("click " + GameRun.Marker(map, level), "wait 3", "click OnOkButtonClick", "wait 2");
         }
 
         [Fact]
@@ -162,7 +155,7 @@ namespace Game.Tests
         {
             var game = new Game(10);
             string map = game.Show();
-            string shown = game.Show("click " + IdAfter(map, "sprite=m_spriteHo", "OnClick"), "wait 3", "click OnOkButtonClick", "wait 2");
+            string shown = game.Show("click " + GameRun.Id(map, "OnClick", "sprite=m_spriteHo"), "wait 3", "click OnOkButtonClick", "wait 2");
             string bomb = Items(shown).First(it => it.Sprite.Contains("dinamit")).Id;
             string[] halves = Regex.Matches(shown, "(#\\d+) m_sprite_[12] ").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(6, halves.Length);
@@ -183,8 +176,8 @@ namespace Game.Tests
             var game = new Game(10, timeless: true);
             // The chapter-1 end story comes first, back on chapter 1; then chapter 2's first marker is level 10.
             string shown = game.Show("click OnRightButtonClick", "wait 3");
-            shown = game.Show("click " + IdAfter(shown, "m_levelsObj_0\\n", "OnClick"), "wait 3", "click m_right", "wait 1", "click m_buttonOk", "wait 3", "click OnRightButtonClick", "wait 3");
-            shown = game.Show("click " + IdAfter(shown, "m_levelsObj_0\\n", "OnClick"), "wait 3", "click OnOkButtonClick", "wait 1");
+            shown = game.Show("click " + GameRun.Marker(shown, 0), "wait 3", "click m_right", "wait 1", "click m_buttonOk", "wait 3", "click OnRightButtonClick", "wait 3");
+            shown = game.Show("click " + GameRun.Marker(shown, 0), "wait 3", "click OnOkButtonClick", "wait 1");
             Assert.Contains("m_playerBotScorePanel", shown);
             Assert.Matches("m_battleCountText \"2\"", shown);
             int items = Items(shown).Count;

@@ -35,11 +35,6 @@ namespace Game.Tests
             return all.Substring(all.LastIndexOf("waited 0s"));
         }
 
-        private static string Marker(string shown, int index)
-        {
-            return Regex.Match(shown, "m_levelsObj_" + index + "\\n(?:.*\\n)*?\\s*(#\\d+) OnClick").Groups[1].Value;
-        }
-
         private static string Block(string shown, string name)
         {
             return Regex.Match(shown, "#\\d+ m_levelsObj_" + name + "\\n((?:      .*\\n)*)").Groups[1].Value;
@@ -60,7 +55,7 @@ namespace Game.Tests
         private string StartLevel0()
         {
             string map = Do();
-            Do("click " + Marker(map, 0), "wait 3");
+            Do("click " + GameRun.Marker(map, 0), "wait 3");
             return Do("click OnOkButtonClick", "wait 2");
         }
 
@@ -72,7 +67,7 @@ namespace Game.Tests
             Assert.Contains("sprite=m_lockSprite", Block(map, "1"));
             Assert.DoesNotContain("m_stars", Block(map, "0"));
 
-            string tip = Do("click " + Marker(map, 1), "wait 0.5");
+            string tip = Do("click " + GameRun.Marker(map, 1), "wait 0.5");
             Assert.Matches("Tips\\(Clone\\)\\n.*\\n.*m_message \"common/no_level_access\"", tip);
             Assert.DoesNotContain("LevelBegin", tip);
 
@@ -98,7 +93,7 @@ namespace Game.Tests
             Assert.Contains("sprite=m_compliteSprite", Block(map, "8"));
             Assert.Equal(4, Regex.Matches(Block(map, "9"), "BonuseMapElement\\(Clone\\)").Count);
 
-            string open = Do("click " + Marker(map, 9));
+            string open = Do("click " + GameRun.Marker(map, 9));
             Assert.Contains("map_level_btn_over", open);
             Assert.DoesNotContain("LevelBegin", open);
 
@@ -112,7 +107,7 @@ namespace Game.Tests
         public void Level0PairsAreFoundAndCompletingGivesStarsAndOpensTheNextMarker()
         {
             string map = Do();
-            string begin = Do("click " + Marker(map, 0), "wait 3");
+            string begin = Do("click " + GameRun.Marker(map, 0), "wait 3");
             Assert.Equal("LevelBegin/pairs", Text(begin, "m_title"));
 
             string level = Do("click OnOkButtonClick", "wait 2");
@@ -162,7 +157,7 @@ namespace Game.Tests
             Assert.Equal("1", Text(map, "m_starCountText"));
             Assert.Matches("m_stars\\n\\s*#\\d+ m_star_1\\n\\s*#\\d+ m_text", Block(map, "0"));
 
-            Do("click " + Marker(map, 0), "wait 3");
+            Do("click " + GameRun.Marker(map, 0), "wait 3");
             string level = Do("click OnOkButtonClick", "wait 2");
             var clicks = Items(level).Where(i => i.Length == 2).SelectMany(i => i).Select(id => "mouse click " + id).ToList();
             clicks.AddRange(new[] { "wait 8", "click m_buttonOk", "wait 3" });

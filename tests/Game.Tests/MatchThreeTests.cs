@@ -18,10 +18,8 @@ namespace Game.Tests
         // Opens the level's map marker, starts it, then plays the commands (a fresh start on the same save).
         private static string Play(GameRun run, int level, params string[] commands)
         {
-            var first = new List<string>(s_toMap) { "show" };
-            Match marker = Regex.Match(run.Play(first.ToArray()), "m_levelsObj_" + level + "\\b[\\s\\S]*?(#\\d+) OnClick");
-            Assert.True(marker.Success);
-            var all = new List<string>(s_toMap) { "click " + marker.Groups[1].Value, "wait 2", "click OnOkButtonClick", "wait 2" };
+            string marker = GameRun.Marker(run.Play(Then(s_toMap, "show")), level);
+            var all = new List<string>(s_toMap) { "click " + marker, "wait 2", "click OnOkButtonClick", "wait 2" };
             all.AddRange(commands);
             return run.Play(all.ToArray());
         }

@@ -24,23 +24,16 @@ namespace Game.Tests
             // The marker ids from a first start on the same saved data (the first start saves more, so a new run).
             var first = new List<string>(s_toMap) { "show" };
             string map = Saved(level == 9 ? 10 : level).Play(first.ToArray());
-            var all = new List<string>(s_toMap) { "click " + Id(map, "m_levelsObj_" + level + "\\b", "OnClick"), "wait 2" };
+            var all = new List<string>(s_toMap) { "click " + GameRun.Marker(map, level), "wait 2" };
             if (level == 9)
             {
-                all.AddRange(new[] { "click " + Id(map, "sprite=m_spriteMatchThree", "OnClick"), "wait 3" });
+                all.AddRange(new[] { "click " + GameRun.Id(map, "OnClick", "sprite=m_spriteMatchThree"), "wait 3" });
             }
             all.AddRange(new[] { "click OnOkButtonClick", "wait 2" });
             all.AddRange(commands);
             string shown = Saved(level == 9 ? 10 : level).Play(all.ToArray());
             Assert.DoesNotContain("Exception", shown);
             return Regex.Split(shown, "screen full");
-        }
-
-        private static string Id(string shown, string after, string name)
-        {
-            Match match = Regex.Match(shown, after + "[\\s\\S]*?(#\\d+) " + name);
-            Assert.True(match.Success, after);
-            return match.Groups[1].Value;
         }
 
         [Fact]

@@ -21,8 +21,7 @@ namespace Game.Tests
         public void EachStepAdvancesWithTheSwapItAsksForAndIsSaved()
         {
             GameRun run = GameRun.Saved(4);
-            Match marker = Regex.Match(run.Play(Then(s_toMap, "show")), "m_levelsObj_4\\b[\\s\\S]*?(#\\d+) OnClick");
-            string[] toLevel = Then(s_toMap, "click " + marker.Groups[1].Value, "wait 2", "click OnOkButtonClick", "wait 2", "show");
+            string[] toLevel = Then(s_toMap, "click " + GameRun.Marker(run.Play(Then(s_toMap, "show")), 4), "wait 2", "click OnOkButtonClick", "wait 2", "show");
 
             // Each of the first two swaps also meets the 3-red goal, so the level is started again for the next step.
             string[] first = Regex.Split(run.Play(Then(toLevel, Swap("M3_Chip_Red_1_5", "M3_Chip_Green_2_5"), "wait 3", "show")), "screen full");

@@ -17,22 +17,14 @@ namespace Game.Tests
             return GameRun.Saved(10);
         }
 
-        // The id of the first `name` shown after `anchor` (same commands on the same saved data give the same ids).
-        private static string After(string shown, string anchor, string name)
-        {
-            Match match = new Regex(Regex.Escape(anchor) + "[\\s\\S]*?(#\\d+) " + Regex.Escape(name) + "\\b").Match(shown);
-            Assert.True(match.Success, anchor + " ... " + name);
-            return match.Groups[1].Value;
-        }
-
         // Clicks the bonus level marker, then the sub-level marker with that sprite, and starts it.
         private static string[] OpenBonus(string marker)
         {
             string map = AtBonusLevel().Play(ToMap.Concat(new[] { "show" }).ToArray());
             return ToMap.Concat(new[]
             {
-                "click " + After(map, "m_levelsObj_9", "OnClick"), "wait 2",
-                "click " + After(map, "sprite=" + marker, "OnClick"), "wait 3", "click OnOkButtonClick", "wait 1",
+                "click " + GameRun.Marker(map, 9), "wait 2",
+                "click " + GameRun.Id(map, "OnClick", "sprite=" + marker), "wait 3", "click OnOkButtonClick", "wait 1",
             }).ToArray();
         }
 

@@ -22,12 +22,6 @@ namespace Game.Tests
             return first.Concat(more).ToArray();
         }
 
-        // The #id of the click target of the map marker (chapter's m_levelsObj_N) in a shown map.
-        private static string Marker(string shown, int index)
-        {
-            return Regex.Match(shown, "m_levelsObj_" + index + "\\n(?:.*\\n)*?\\s+(#\\d+) OnClick").Groups[1].Value;
-        }
-
         private static string After(string output, string mark)
         {
             return output.Substring(output.LastIndexOf(mark));
@@ -37,7 +31,7 @@ namespace Game.Tests
         public void ChapterEndStoryFollowsItsLastLevelAndTheNextChapterBeginsWithItsStory()
         {
             // Ids repeat for the same saved data and commands, so a first run finds what a second one clicks.
-            string[] toLevel = Then(ToMap, "click " + Marker(Saved(8, 0).Play(Then(ToMap, "show")), 8), "wait 3", "click OnOkButtonClick", "wait 1");
+            string[] toLevel = Then(ToMap, "click " + GameRun.Marker(Saved(8, 0).Play(Then(ToMap, "show")), 8), "wait 3", "click OnOkButtonClick", "wait 1");
             string level = Saved(8, 0).Play(Then(toLevel, "show"));
             Assert.Matches("LevelAssociations\\(Clone\\)", level);
             // The associations level: the two items of each group (sprites 3g and 3g+1) make a match.
@@ -63,7 +57,7 @@ namespace Game.Tests
             Assert.Matches("Chapter\\(Clone\\)", map);
 
             // Chapter 2 (map chapter 1): its first level's marker shows the begin story, whose OK loads that level.
-            string[] toChapter2 = Then(ToMap, "click " + Marker(Saved(10, 1).Play(Then(ToMap, "show")), 0), "wait 1", "show");
+            string[] toChapter2 = Then(ToMap, "click " + GameRun.Marker(Saved(10, 1).Play(Then(ToMap, "show")), 0), "wait 1", "show");
             string begin = Saved(10, 1).Play(Then(toChapter2, "click m_right", "click m_buttonOk", "wait 2", "show"));
 
             Assert.DoesNotContain("Exception", begin);
@@ -98,7 +92,7 @@ namespace Game.Tests
             Assert.DoesNotMatch("TutorialPanelUI|Tutorial\\(Clone\\)", again);
 
             // The first match-three level starts with its first step (101) over the board.
-            string m3 = Saved(4, 0).Play(Then(ToMap, "click " + Marker(Saved(4, 0).Play(Then(ToMap, "show")), 4), "wait 3", "show"));
+            string m3 = Saved(4, 0).Play(Then(ToMap, "click " + GameRun.Marker(Saved(4, 0).Play(Then(ToMap, "show")), 4), "wait 3", "show"));
             Assert.DoesNotContain("Exception", m3);
             Assert.Matches("LevelMatchThree\\(Clone\\)", m3);
             Assert.Matches("m_bottomPanel\\n\\s+#\\d+ m_avatarBottom sprite=m_avatars_0\\n\\s+#\\d+ m_textBottom \"Tutorial/Tutorial_step_101\"", m3);
@@ -138,11 +132,11 @@ namespace Game.Tests
         [Fact]
         public void ChapterBeginStoryPlaysOnce()
         {
-            string[] toStory = Then(ToMap, "click " + Marker(Saved(10, 1).Play(Then(ToMap, "show")), 0), "wait 1");
+            string[] toStory = Then(ToMap, "click " + GameRun.Marker(Saved(10, 1).Play(Then(ToMap, "show")), 0), "wait 1");
             string[] backToMap = Then(toStory, "click m_right", "click m_buttonOk", "wait 2", "click OnOkButtonClick", "click m_buttonMenu",
                 "click OnMapClick", "wait 2");
 
-            string output = Saved(10, 1).Play(Then(backToMap, "click " + Marker(Saved(10, 1).Play(Then(backToMap, "show")), 0), "wait 2", "show"));
+            string output = Saved(10, 1).Play(Then(backToMap, "click " + GameRun.Marker(Saved(10, 1).Play(Then(backToMap, "show")), 0), "wait 2", "show"));
 
             Assert.DoesNotContain("Exception", output);
             string again = After(output, "waited 2s");
