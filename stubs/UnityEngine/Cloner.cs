@@ -93,13 +93,8 @@ namespace UnityEngine
 					break;
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
-					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly && !engine)
-						continue;
-					if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-						continue;
-					if (!engine && !Serializable(f.FieldType))
-						continue;
-					list.Add(f);
+					if (IsSerialized(f, engine))
+						list.Add(f);
 				}
 			}
 			s_fields[type] = list;
@@ -110,6 +105,14 @@ namespace UnityEngine
 		{
 			string n = a.GetName().Name;
 			return !(n.StartsWith("System") || n.StartsWith("Microsoft") || n == "mscorlib" || n == "netstandard");
+		}
+
+		// Engine types copy all their state; a script's field is copied where Unity would serialize it.
+		static bool IsSerialized(FieldInfo f, bool engine)
+		{
+			if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly && !engine)
+				return false;
+			return engine || (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType);
 		}
 
 		static bool Serializable(Type t)
@@ -200,13 +203,8 @@ namespace UnityEngine
 				bool engine = b.Assembly == s_engine;
 				foreach (FieldInfo f in b.GetFields(Fields))
 				{
-					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly && !engine)
-						continue;
-					if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-						continue;
-					if (!engine && !Serializable(f.FieldType))
-						continue;
-					f.SetValue(n, CopyValue(f.GetValue(v), f.FieldType, map, depth, engine));
+					if (IsSerialized(f, engine))
+						f.SetValue(n, CopyValue(f.GetValue(v), f.FieldType, map, depth, engine));
 				}
 			}
 			return n;
