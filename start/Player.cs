@@ -134,10 +134,16 @@ namespace Start
             {
                 sb.Append(" sprite=").Append(renderer.sprite.name);
             }
-            // A match-three item off its resting scale 0.7 (the idle hint pulses it).
-            if (go.GetComponent<Assets.Scripts.Core.Level.MatchThree.MatchThreeItem>() != null && Mathf.Abs(go.transform.localScale.x - 0.7f) > 0.001f)
+            // A match-three item off its resting scale 0.7 (the idle hint pulses it), and on another cell than its name
+            // gives (a reshuffle moves items without renaming them).
+            var item = go.GetComponent<Assets.Scripts.Core.Level.MatchThree.MatchThreeItem>();
+            if (item != null && Mathf.Abs(go.transform.localScale.x - 0.7f) > 0.001f)
             {
                 sb.Append(" scale=").Append(Num(go.transform.localScale.x));
+            }
+            if (item != null && item.ItemCell != null && !go.name.EndsWith("_" + item.ItemCell.Row + "_" + item.ItemCell.Column))
+            {
+                sb.Append(" cell=").Append(item.ItemCell.Row).Append('_').Append(item.ItemCell.Column);
             }
             Slider slider = go.GetComponent<Slider>();
             if (slider != null)

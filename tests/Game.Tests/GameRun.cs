@@ -15,7 +15,7 @@ namespace Game.Tests
 
         /// <summary>
         /// A run whose saved data holds profile "Ann" past her first play, with the first `levels` levels done (score
-        /// 1000; the bonus level 9 gets 0, as the game gives it) and these int states ("key=value", saved as "Ann_key"),
+        /// 1000; the bonus levels 3 and 9 get 0, as the game gives them) and these int states ("key=value", saved as "Ann_key"),
         /// written as GameState and LevelProgres save them into the stand-in's PlayerPrefs file.
         /// </summary>
         public static GameRun Saved(int levels, params string[] states)
@@ -33,7 +33,7 @@ namespace Game.Tests
             }
             for (int level = 0; level < levels; level++)
             {
-                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = level == 9 ? "0" : "1000" };
+                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = level == 3 || level == 9 ? "0" : "1000" };
             }
             Directory.CreateDirectory(run.DataDir);
             File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), JsonSerializer.Serialize(prefs));
@@ -58,7 +58,7 @@ namespace Game.Tests
                 WorkingDirectory = AppContext.BaseDirectory,
             };
             info.Environment["GAME_DATA_DIR"] = DataDir;
-            info.Environment["GAME_SEED"] = "1";
+            info.Environment["GAME_SEED"] = "2";
             using (var process = Process.Start(info))
             {
                 var error = process.StandardError.ReadToEndAsync();

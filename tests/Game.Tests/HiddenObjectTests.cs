@@ -29,8 +29,8 @@ namespace Game.Tests
                 prefs["Bob_HiddenObject_level_count_complite"] = new JsonObject { ["Type"] = "int", ["Value"] = levelsDone.ToString() };
                 for (int i = 0; i < levelsDone; i++)
                 {
-                    // The bonus level 9 is completed with score 0 when level 8 is.
-                    prefs["Bob_HiddenObject_level_score_" + i] = new JsonObject { ["Type"] = "float", ["Value"] = i == 9 ? "0" : "1000" };
+                    // The bonus levels 3 and 9 are completed with score 0 when the level before is.
+                    prefs["Bob_HiddenObject_level_score_" + i] = new JsonObject { ["Type"] = "float", ["Value"] = i == 3 || i == 9 ? "0" : "1000" };
                 }
                 m_prefs = prefs.ToJsonString();
             }
@@ -62,6 +62,15 @@ namespace Game.Tests
         {
             string map = game.Show();
             return game.Show("click " + GameRun.Marker(map, level), "wait 3", "click OnOkButtonClick", "wait 2");
+        }
+
+        // Starts a hidden-object sub-level of the bonus level 3 (pairs with cards, match-three, halves): the n-th of its
+        // hidden-object markers.
+        private static string OpenBonus(Game game, int n)
+        {
+            string map = game.Show();
+            string marker = Regex.Matches(map.Substring(map.IndexOf("m_levelsObj_3\n")), "sprite=m_spriteHo\\n\\s*(#\\d+) OnClick")[n].Groups[1].Value;
+            return game.Show("click " + marker, "wait 3", "click OnOkButtonClick", "wait 2");
         }
 
         [Fact]
@@ -128,8 +137,8 @@ namespace Game.Tests
         [Fact]
         public void CardsMatchTheSharedItemAndTheFalseCardIsSkipped()
         {
-            var game = new Game(3);
-            string shown = OpenLevel(game, 3);
+            var game = new Game(4);
+            string shown = OpenBonus(game, 0);
             bool skipped = false;
             for (int step = 0; step < 6 && !shown.Contains("LevelComplete(Clone)"); step++)
             {
@@ -154,8 +163,7 @@ namespace Game.Tests
         public void BonusHalvesJoinAndABombScattersThemForAWhile()
         {
             var game = new Game(10);
-            string map = game.Show();
-            string shown = game.Show("click " + GameRun.Id(map, "OnClick", "sprite=m_spriteHo"), "wait 3", "click OnOkButtonClick", "wait 2");
+            string shown = OpenBonus(game, 1);
             string bomb = Items(shown).First(it => it.Sprite.Contains("dinamit")).Id;
             string[] halves = Regex.Matches(shown, "(#\\d+) m_sprite_[12] ").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(6, halves.Length);

@@ -6,7 +6,8 @@ using static Game.Tests.MatchThreeTests;
 
 namespace Game.Tests
 {
-    // Level 5 tiles, the idle hint (level 4), and bonus level 9's match-three sub-level: rainbow, anchor, gnome.
+    // Level 5 tiles, the idle hint (level 4), the reshuffle (bonus level 3's match-three sub-level, a board with no
+    // possible move), and bonus level 9's match-three sub-level: rainbow, anchor, gnome.
     public class MatchThreeTileTests
     {
         // Saved data with the match-three tutorial steps done.
@@ -17,21 +18,22 @@ namespace Game.Tests
 
         private static readonly string[] s_toMap = { "wait 10", "click m_playButton", "wait 1", "click m_starMapButton", "wait 3" };
 
-        // Clicks the level's marker (and for the bonus level 9 its match-three sub-level marker), starts the level,
+        // Clicks the level's marker (and for the bonus levels 3 and 9 its match-three sub-level marker), starts the level,
         // then plays the commands; returns what the `show`s printed, split at each show.
         private static string[] Play(int level, params string[] commands)
         {
             // The marker ids from a first start on the same saved data (the first start saves more, so a new run).
             var first = new List<string>(s_toMap) { "show" };
-            string map = Saved(level == 9 ? 10 : level).Play(first.ToArray());
+            int done = level == 9 ? 10 : level == 3 ? 4 : level;
+            string map = Saved(done).Play(first.ToArray());
             var all = new List<string>(s_toMap) { "click " + GameRun.Marker(map, level), "wait 2" };
-            if (level == 9)
+            if (level == 3 || level == 9)
             {
-                all.AddRange(new[] { "click " + GameRun.Id(map, "OnClick", "sprite=m_spriteMatchThree"), "wait 3" });
+                all.AddRange(new[] { "click " + GameRun.Id(map, "OnClick", "(?<=m_levelsObj_" + level + "\\n[\\s\\S]*)sprite=m_spriteMatchThree"), "wait 3" });
             }
             all.AddRange(new[] { "click OnOkButtonClick", "wait 2" });
             all.AddRange(commands);
-            string shown = Saved(level == 9 ? 10 : level).Play(all.ToArray());
+            string shown = Saved(done).Play(all.ToArray());
             Assert.DoesNotContain("Exception", shown);
             return Regex.Split(shown, "screen full");
         }
@@ -94,6 +96,26 @@ namespace Game.Tests
             MatchCollection pulsed = Regex.Matches(shows[2], "M3_Chip_(\\w+?)_\\d+_\\d+ sprite=\\S+ scale=0.85");
             Assert.Equal(3, pulsed.Count);
             Assert.Equal(pulsed[0].Groups[1].Value, pulsed[2].Groups[1].Value);
+        }
+
+        [Fact]
+        public void BoardWithNoPossibleMoveSaysSoAndReshufflesIntoOneWithoutALine()
+        {
+            string[] shows = Play(3, "show", "wait 9", "show");
+
+            Assert.Contains("No more matches!", shows[0]);
+            Assert.Contains("m_message \"There are no more potential matches left. The game field will now reshuffle\"", shows[1]);
+            // Each chip on its cell after the reshuffle: some have moved, and no three of a colour stand in a line.
+            var board = Regex.Matches(shows[2], "M3_Chip_\\w+?_(\\d+)_(\\d+) sprite=M3_Chip_(\\w+)(?: cell=(\\d+)_(\\d+))?").ToDictionary(
+                m => m.Groups[4].Success ? (int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value)) : (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value)),
+                m => m.Groups[3].Value);
+            Assert.Equal(9 * 13, board.Count);
+            Assert.Contains(" cell=", shows[2]);
+            foreach (var ((row, column), colour) in board)
+            {
+                Assert.False(board.GetValueOrDefault((row, column + 1)) == colour && board.GetValueOrDefault((row, column + 2)) == colour);
+                Assert.False(board.GetValueOrDefault((row + 1, column)) == colour && board.GetValueOrDefault((row + 2, column)) == colour);
+            }
         }
 
         [Fact]
