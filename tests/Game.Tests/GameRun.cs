@@ -15,7 +15,7 @@ namespace Game.Tests
 
         /// <summary>
         /// A run whose saved data holds profile "Ann" past her first play, with the first `levels` levels done (score
-        /// 1000; the bonus levels 3 and 9 get 0, as the game gives them) and these int states ("key=value", saved as "Ann_key"),
+        /// as SavedScore gives it) and these int states ("key=value", saved as "Ann_key"),
         /// written as GameState and LevelProgres save them into the stand-in's PlayerPrefs file.
         /// </summary>
         public static GameRun Saved(int levels, params string[] states)
@@ -33,11 +33,17 @@ namespace Game.Tests
             }
             for (int level = 0; level < levels; level++)
             {
-                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = level == 3 || level == 9 ? "0" : "1000" };
+                prefs["Ann_HiddenObject_level_score_" + level] = new { Type = "float", Value = SavedScore(level, 1000) };
             }
             Directory.CreateDirectory(run.DataDir);
             File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), JsonSerializer.Serialize(prefs));
             return run;
+        }
+
+        /// <summary>The score a completed level is saved with: the bonus levels 3 and 9 are done with 0 when the level before is.</summary>
+        public static string SavedScore(int level, int score)
+        {
+            return level == 3 || level == 9 ? "0" : score.ToString();
         }
 
         /// <summary>The states of these tutorial steps done.</summary>
@@ -85,6 +91,12 @@ namespace Game.Tests
         public static string Marker(string shown, int index)
         {
             return Id(shown, "OnClick", "m_levelsObj_" + index + "\\b");
+        }
+
+        /// <summary>The id of the n-th sub-level marker with that sprite under bonus marker `index`.</summary>
+        public static string SubMarker(string shown, int index, string sprite, int n = 0)
+        {
+            return Regex.Matches(shown.Substring(shown.IndexOf("m_levelsObj_" + index + "\n")), "sprite=" + sprite + "\\n\\s*(#\\d+) OnClick")[n].Groups[1].Value;
         }
     }
 }

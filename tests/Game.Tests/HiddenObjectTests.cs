@@ -29,8 +29,7 @@ namespace Game.Tests
                 prefs["Bob_HiddenObject_level_count_complite"] = new JsonObject { ["Type"] = "int", ["Value"] = levelsDone.ToString() };
                 for (int i = 0; i < levelsDone; i++)
                 {
-                    // The bonus levels 3 and 9 are completed with score 0 when the level before is.
-                    prefs["Bob_HiddenObject_level_score_" + i] = new JsonObject { ["Type"] = "float", ["Value"] = i == 3 || i == 9 ? "0" : "1000" };
+                    prefs["Bob_HiddenObject_level_score_" + i] = new JsonObject { ["Type"] = "float", ["Value"] = GameRun.SavedScore(i, 1000) };
                 }
                 m_prefs = prefs.ToJsonString();
             }
@@ -68,9 +67,7 @@ namespace Game.Tests
         // hidden-object markers.
         private static string OpenBonus(Game game, int n)
         {
-            string map = game.Show();
-            string marker = Regex.Matches(map.Substring(map.IndexOf("m_levelsObj_3\n")), "sprite=m_spriteHo\\n\\s*(#\\d+) OnClick")[n].Groups[1].Value;
-            return game.Show("click " + marker, "wait 3", "click OnOkButtonClick", "wait 2");
+            return game.Show("click " + GameRun.SubMarker(game.Show(), 3, "m_spriteHo", n), "wait 3", "click OnOkButtonClick", "wait 2");
         }
 
         [Fact]

@@ -85,9 +85,9 @@ namespace Game.Tests
         [Fact]
         public void BonusMarkerOpensItsSubLevelMarkersWhichLoadTheirLevel()
         {
-            // Levels 0..8 completed earlier (the bonus level 3 with 0, as the game gives it): the bonus level 9 is open.
+            // Levels 0..8 completed earlier: the bonus level 9 is open.
             m_saved = "{\"Bob_HiddenObject_level_count_complite\": {\"Type\": \"int\", \"Value\": \"9\"}"
-                + string.Concat(Enumerable.Range(0, 9).Select(i => ", \"Bob_HiddenObject_level_score_" + i + "\": {\"Type\": \"float\", \"Value\": \"" + (i == 3 ? 0 : 900) + "\"}")) + "}";
+                + string.Concat(Enumerable.Range(0, 9).Select(i => ", \"Bob_HiddenObject_level_score_" + i + "\": {\"Type\": \"float\", \"Value\": \"" + GameRun.SavedScore(i, 900) + "\"}")) + "}";
             string map = Do("wait 2");
             Assert.Contains("sprite=m_dontComliteSprite", Block(map, "9"));
             Assert.Contains("sprite=m_compliteSprite", Block(map, "8"));
@@ -98,7 +98,7 @@ namespace Game.Tests
             Assert.DoesNotContain("LevelBegin", open);
 
             // The bonus level 3's third sub-level: pairs with cards, match-three, halves.
-            string halves = Regex.Matches(Block(map, "3"), "sprite=m_spriteHo\\n\\s*(#\\d+) OnClick")[1].Groups[1].Value;
+            string halves = GameRun.SubMarker(map, 3, "m_spriteHo", 1);
             string level = Do("wait 1", "click " + halves, "wait 3");
             Assert.Equal("LevelBegin/halves", Text(level, "m_title"));
             Assert.Contains("HO_Halves(Clone)", level);

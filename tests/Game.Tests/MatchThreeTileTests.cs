@@ -29,7 +29,7 @@ namespace Game.Tests
             var all = new List<string>(s_toMap) { "click " + GameRun.Marker(map, level), "wait 2" };
             if (level == 3 || level == 9)
             {
-                all.AddRange(new[] { "click " + GameRun.Id(map, "OnClick", "(?<=m_levelsObj_" + level + "\\n[\\s\\S]*)sprite=m_spriteMatchThree"), "wait 3" });
+                all.AddRange(new[] { "click " + GameRun.SubMarker(map, level, "m_spriteMatchThree"), "wait 3" });
             }
             all.AddRange(new[] { "click OnOkButtonClick", "wait 2" });
             all.AddRange(commands);
