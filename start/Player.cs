@@ -290,10 +290,11 @@ namespace Start
                 m_out.WriteLine("error: " + Label(go) + " is not active");
                 return;
             }
-            // Unity's mouse reaches an object with colliders only through an enabled one.
+            // Unity's mouse reaches an object with colliders only through an enabled one; the mouse up goes to the
+            // object that the mouse went down on, whatever its colliders are now.
             Collider[] colliders = go.GetComponents<Collider>();
             Collider2D[] colliders2D = go.GetComponents<Collider2D>();
-            if (colliders.Length + colliders2D.Length > 0 && !Array.Exists(colliders, c => c.enabled) && !Array.Exists(colliders2D, c => c.enabled))
+            if (words[1] != "up" && colliders.Length + colliders2D.Length > 0 && !Array.Exists(colliders, c => c.enabled) && !Array.Exists(colliders2D, c => c.enabled))
             {
                 m_out.WriteLine("error: " + Label(go) + " has no enabled collider");
                 return;

@@ -422,7 +422,8 @@ namespace Start
         {
             { "AnimationEventHolder", new[] { typeof(Animator) } },
             { "PlayerInRating", new[] { typeof(Animator) } },
-            { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(PointerDownCall) } },
+            // A chip's BoxCollider2D is added by the code itself (LevelItem.Initialize(Sprite)), so SetCollider reaches it.
+            { "MatchThreeElement", new[] { typeof(SpriteRenderer), typeof(PointerDownCall) } },
             { "MemoryItem", new[] { typeof(BoxCollider) } },
             { "PeplineItem", new[] { typeof(BoxCollider) } },
             // A leaf is clicked and dragged by its own collider (the code adds none).

@@ -7,7 +7,7 @@ using static Game.Tests.MatchThreeTests;
 namespace Game.Tests
 {
     // Level 5 tiles, the idle hint (level 4), the reshuffle (bonus level 3's match-three sub-level, a board with no
-    // possible move), and bonus level 9's match-three sub-level: rainbow, anchor, gnome.
+    // possible move), and bonus level 9's match-three sub-level: a bomb at the edge, rainbow, anchor, gnome.
     public class MatchThreeTileTests
     {
         // Saved data with the match-three tutorial steps done.
@@ -116,6 +116,25 @@ namespace Game.Tests
                 Assert.False(board.GetValueOrDefault((row, column + 1)) == colour && board.GetValueOrDefault((row, column + 2)) == colour);
                 Assert.False(board.GetValueOrDefault((row + 1, column)) == colour && board.GetValueOrDefault((row + 2, column)) == colour);
             }
+        }
+
+        [Fact]
+        public void ChipClickedWhileTheBoardReshufflesIsRefused()
+        {
+            string[] shows = Play(3, "mouse down M3_Chip_Green_1_0", "wait 9", "mouse down M3_Chip_Green_1_0");
+
+            Assert.Matches("error: #\\d+ M3_Chip_Green_1_0 has no enabled collider[\\s\\S]*mouse down #\\d+ M3_Chip_Green_1_0", shows[0]);
+        }
+
+        [Fact]
+        public void BombSwappedIntoTheTopRowBlastsItsPatternCutAtTheEdges()
+        {
+            string[] shows = Play(9, Then(Swap("M3_Bomb_2_2_11", "M3_Chip_Yellow_1_11"), "wait 0.4", "show"));
+
+            // Bomb_2's diamond centred on (1,11): its top row and right column lie off the field.
+            var blasted = Regex.Split(shows[1], "#\\d+ M3_Cell_(?=\\d+_\\d+\\n)").Skip(1)
+                .Where(cell => Regex.IsMatch(cell, "_destroy\\(|bomb_explosion")).Select(cell => cell.Substring(0, cell.IndexOf('\n')));
+            Assert.Equal(new[] { "1_9", "1_10", "1_11", "1_12", "2_10", "2_11", "2_12", "3_11" }, blasted);
         }
 
         [Fact]

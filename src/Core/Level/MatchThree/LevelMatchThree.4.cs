@@ -499,12 +499,12 @@ namespace Assets.Scripts.Core.Level.MatchThree
             currentCell.CellModel.ItemOnCell.CurrentMatchThreeType = MatchThreeElementType.M3_None;
 
             // проходимся от стартового полжения до конечного
-            int i1 = 0;
-            // i1 and j1 walk the pattern while i and j walk the field. Both start at 0 and at the
-            // clamped bounds together.
+            int i1 = uStart - (y - coef);
+            // i1 and j1 walk the pattern while i and j walk the field. They start at the pattern
+            // rows and columns that the clamp cut off, so the pattern stays centred on the bomb.
             for (int i = uStart; i <= dEnd; i++)
             {
-                int j1 = 0;
+                int j1 = lStart - (x - coef);
                 for (int j = lStart; j <= rEnd; j++)
                 {
                     // A positive markup value marks a cell inside the blast shape; zero leaves it
