@@ -145,6 +145,12 @@ namespace Start
             {
                 sb.Append(" cell=").Append(item.ItemCell.Row).Append('_').Append(item.ItemCell.Column);
             }
+            // A star building location scrolled off its centre.
+            if (go.transform.parent != null && go.transform.parent.GetComponent<Assets.Scripts.Core.Level.StarBuildingController>() != null
+                && go.transform.localPosition.x != 0f)
+            {
+                sb.Append(" x=").Append(Num(go.transform.localPosition.x));
+            }
             Slider slider = go.GetComponent<Slider>();
             if (slider != null)
             {

@@ -374,6 +374,21 @@ namespace Start
                         Under(((System.Collections.IList)GetField(c, "m_siluetImagesBigSmall"))[i], panels[i]);
                         Under(((System.Collections.IList)GetField(c, "m_siluetRects"))[i], panels[i]);
                     }
+                    // Each star building scroll button's EventTrigger: the pointer entering calls OnScrollButtonEnter with its
+                    // coef (the left button -1, the right one 1), leaving calls OnScrollButtonExit.
+                    foreach (var scroll in new[] { ("m_leftScrol", -1), ("m_rightScrol", 1) })
+                    {
+                        GameObject button = ((Component)GetField(c, scroll.Item1)).gameObject;
+                        var trigger = button.AddComponent<PointerCall>();
+                        trigger.enter = button.AddComponent<InspectorCall>();
+                        trigger.enter.target = (MonoBehaviour)c;
+                        trigger.enter.method = "OnScrollButtonEnter";
+                        trigger.enter.hasArgument = true;
+                        trigger.enter.argument = scroll.Item2;
+                        trigger.exit = button.AddComponent<InspectorCall>();
+                        trigger.exit.target = (MonoBehaviour)c;
+                        trigger.exit.method = "OnScrollButtonExit";
+                    }
                 }
             },
             // Each half's pointer down/up calls the item's OnMouseDown/OnMouseUp with the half's number (1, 2).

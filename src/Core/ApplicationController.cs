@@ -111,6 +111,7 @@ namespace Assets.Scripts.Core
             // callers must confirm the player can afford it.
             starCount -= maxFragments * ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetPriceMirrorFragment();
             ApplicationContainer.Instance.DataBaseHolder.LevelDataController.SetStarCount(starCount);
+            ApplicationContainer.Instance.EventHolder.UpdateStarCount();
             // Fragments are added to the chapter's stored count rather than replacing it; the
             // refresh event fires only after both values are saved, so listeners read the new
             // totals.

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
 namespace Game.Tests
@@ -14,8 +15,8 @@ namespace Game.Tests
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
         /// <summary>
-        /// A run whose saved data holds profile "Ann" past her first play, with the first `levels` levels done (score
-        /// as SavedScore gives it) and these int states ("key=value", saved as "Ann_key"),
+        /// A run whose saved data holds profile "Ann" past her first play and the steps of PlaySteps, with the first
+        /// `levels` levels done (score as SavedScore gives it) and these int states ("key=value", saved as "Ann_key"),
         /// written as GameState and LevelProgres save them into the stand-in's PlayerPrefs file.
         /// </summary>
         public static GameRun Saved(int levels, params string[] states)
@@ -26,7 +27,7 @@ namespace Game.Tests
                 { "name_profiles", new { Type = "string", Value = "Ann" } },
                 { "last_profile_name", new { Type = "string", Value = "Ann" } },
             };
-            foreach (string state in new[] { "profile_avatar=0", "first_enter=1", "HiddenObject_level_count_complite=" + levels }.Concat(states))
+            foreach (string state in new[] { "profile_avatar=0", "first_enter=1", "HiddenObject_level_count_complite=" + levels }.Concat(StepsDone(PlaySteps)).Concat(states))
             {
                 string[] kv = state.Split('=');
                 prefs["Ann_" + kv[0]] = new { Type = "int", Value = kv[1] };
@@ -44,6 +45,22 @@ namespace Game.Tests
         public static string SavedScore(int level, int score)
         {
             return level == 3 || level == 9 ? "0" : score.ToString();
+        }
+
+        /// <summary>The star-building tutorial steps that Play shows until they are done.</summary>
+        public static readonly int[] PlaySteps = { 14, 18, 16, 21 };
+
+        /// <summary>Adds these int states ("key=value", saved as "profile_key") to this run's saved data.</summary>
+        public void AddStates(string profile, IEnumerable<string> states)
+        {
+            string path = Path.Combine(DataDir, "playerprefs.json");
+            JsonObject prefs = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+            foreach (string state in states)
+            {
+                string[] kv = state.Split('=');
+                prefs[profile + "_" + kv[0]] = new JsonObject { ["Type"] = "int", ["Value"] = kv[1] };
+            }
+            File.WriteAllText(path, prefs.ToJsonString());
         }
 
         /// <summary>The states of these tutorial steps done.</summary>

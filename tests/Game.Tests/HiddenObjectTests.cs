@@ -24,6 +24,7 @@ namespace Game.Tests
                 m_run.Play("wait 10", "set m_inputField Bob", "click m_buttonOk", "wait 1", "click m_firstPlayButton", "wait 2",
                     mode, "click OnOkButtonClick", "wait 2", "click m_maleButton", "click m_ok_btn", "wait 3",
                     "click m_right", "wait 1", "click m_buttonOk", "wait 3");
+                m_run.AddStates("Bob", GameRun.StepsDone(GameRun.PlaySteps));
                 string path = Path.Combine(m_run.DataDir, "playerprefs.json");
                 JsonObject prefs = JsonNode.Parse(File.ReadAllText(path)).AsObject();
                 prefs["Bob_HiddenObject_level_count_complite"] = new JsonObject { ["Type"] = "int", ["Value"] = levelsDone.ToString() };

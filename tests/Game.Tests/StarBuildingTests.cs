@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -47,6 +49,31 @@ namespace Game.Tests
             string second = run.Play(Then(open, "show"));
             Assert.Matches("m_itemImages_0 sprite=cabinlamp", second);
             Assert.Matches("m_itemImages_2 sprite=cabinclock", second);
+        }
+
+        [Fact]
+        public void PlayOpensTheCurrentLocationWhereABuySpendsAStarAndIsSaved()
+        {
+            GameRun run = Saved(31, 2, Stars + "5");
+            string shown = run.Play("wait 7", "click m_playButton", "wait 1", "click m_starBuyButton", "wait 1", "click m_buyButtons_1", "wait 5", "show");
+
+            Assert.Matches("m_locations_0\\n\\s+#\\d+ m_location_1_0", shown);
+            Assert.Matches("m_starCountText2 \"4\"", shown);
+            Assert.Equal("1", (string)JsonNode.Parse(File.ReadAllText(Path.Combine(run.DataDir, "playerprefs.json")))["Ann_cabin_lamp"]["Value"]);
+        }
+
+        [Fact]
+        public void PointerOverAScrollButtonScrollsTheLocationUntilItLeaves()
+        {
+            string[] shows = Regex.Split(Saved(31, 2).Play("wait 7", "click m_playButton", "wait 1", "mouse enter m_rightScrol", "wait 1", "show",
+                "mouse exit m_rightScrol", "mouse enter m_leftScrol", "wait 0.2", "mouse exit m_leftScrol", "wait 1", "show"), "screen full");
+
+            // The right button moves the cabin to the left border (-2.542 on the 16:9 screen), which turns it off.
+            Assert.Matches("m_rightScrol disabled", shows[1]);
+            Assert.Matches("m_locations_0 x=-2.542\\n", shows[1]);
+            // The left button moves it back only while the pointer stays over it.
+            Assert.Matches("m_rightScrol \\[button\\]", shows[2]);
+            Assert.Matches("m_locations_0 x=-0\\.\\d+\\n", shows[2]);
         }
 
         [Fact]
@@ -112,7 +139,7 @@ namespace Game.Tests
         {
             // 13 stars at 6 a fragment: 2 fragments, 1 star left; then too few for another.
             string shown = Saved(0, 2, Stars + "13").Play(Then(ToMap, "click OnMirrorHalClick", "wait 1", "click OnBuyButtonClick", "wait 1",
-                "set m_progres 2", "show", "click m_buyButton", "wait 3", "show", "click OnBuyButtonClick", "wait 1", "show"));
+                "set m_progres 2", "show", "click m_buyButton", "wait 3", "show", "click OnBuyButtonClick", "wait 1", "show", "click OnButtonClose", "wait 1", "show"));
 
             Assert.DoesNotContain("Exception", shown);
             Assert.Matches("MirrorsHallWhitch\\(Clone\\)", shown);
@@ -121,6 +148,10 @@ namespace Game.Tests
             string after = shown.Substring(shown.IndexOf("waited 3s"));
             Assert.Matches("m_starCountText \"1\"", after);
             Assert.DoesNotMatch("BuyWindow", after);
+            // The map's count after the hall closes.
+            string map = shown.Substring(shown.LastIndexOf("clicked #"));
+            Assert.DoesNotMatch("MirrorsHallWhitch", map);
+            Assert.Matches("m_starCountText \"1\"", map);
         }
     }
 }

@@ -86,7 +86,8 @@ namespace Game.Tests
             string level = After(first, "waited 3s");
             Assert.DoesNotMatch("Tutorial_step_2", level);
             Assert.Matches("LevelBegin\\(Clone\\)", level);
-            // The step was saved: the next start's map shows no tutorial.
+            // The step was saved: the next start's map shows no tutorial (the star-building steps that Play shows done).
+            run.AddStates("Ann", GameRun.StepsDone(GameRun.PlaySteps));
             string again = run.Play(Then(ToMap, "show"));
             Assert.Matches("Chapter\\(Clone\\)", again);
             Assert.DoesNotMatch("TutorialPanelUI|Tutorial\\(Clone\\)", again);

@@ -44,6 +44,25 @@ namespace Assets.Scripts.UI.Panel.IngamePanel
         }
 
         /// <summary>
+        /// The pointer over a star building scroll button (its EventTrigger): the open location
+        /// scrolls while the pointer stays, coef 1 (the right button) towards the left border, -1
+        /// towards the right one.
+        /// </summary>
+        public void OnScrollButtonEnter(float coef)
+        {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnSetIsMouseOver(true);
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnScrollStBCabin(coef, null, null);
+        }
+
+        /// <summary>
+        /// The pointer leaving a star building scroll button stops the scroll.
+        /// </summary>
+        public void OnScrollButtonExit()
+        {
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnSetIsMouseOver(false);
+        }
+
+        /// <summary>
         /// Обработчик события "Пропустить карту".
         /// </summary>
         public void OnSkipCardButtonClick()

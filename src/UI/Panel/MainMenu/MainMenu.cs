@@ -6,7 +6,7 @@ namespace Assets.Scripts.UI.Panel.MainMenu
 {
     /// <summary>
     /// Main menu. A profile that has not played yet gets the first Play button (difficulty, avatar
-    /// and story first); otherwise Play goes to the map.
+    /// and story first); otherwise Play opens the star-building screen at its current location.
     /// </summary>
     public class MainMenu : ObjectPanel
     {
@@ -34,6 +34,7 @@ namespace Assets.Scripts.UI.Panel.MainMenu
         public void OnPlayButtonClick()
         {
             ApplicationContainer.Instance.EventHolder.OnPlayButtonClick();
+            ApplicationContainer.Instance.EventHolder.OnStarBuildingOpen();
         }
 
         public void OnFirstPlayButtonClick()
