@@ -24,10 +24,9 @@ namespace Game.Tests
                 m_run.Play("wait 10", "set m_inputField Bob", "click m_buttonOk", "wait 1", "click m_firstPlayButton", "wait 2",
                     mode, "click OnOkButtonClick", "wait 2", "click m_maleButton", "click m_ok_btn", "wait 3",
                     "click m_right", "wait 1", "click m_buttonOk", "wait 3");
-                m_run.AddStates("Bob", GameRun.StepsDone(GameRun.PlaySteps));
+                m_run.AddStates("Bob", GameRun.StepsDone(GameRun.PlaySteps).Concat(new[] { "HiddenObject_level_count_complite=" + levelsDone }));
                 string path = Path.Combine(m_run.DataDir, "playerprefs.json");
                 JsonObject prefs = JsonNode.Parse(File.ReadAllText(path)).AsObject();
-                prefs["Bob_HiddenObject_level_count_complite"] = new JsonObject { ["Type"] = "int", ["Value"] = levelsDone.ToString() };
                 for (int i = 0; i < levelsDone; i++)
                 {
                     prefs["Bob_HiddenObject_level_score_" + i] = new JsonObject { ["Type"] = "float", ["Value"] = GameRun.SavedScore(i, 1000) };
