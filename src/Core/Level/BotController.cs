@@ -129,7 +129,7 @@ namespace Assets.Scripts.Core.Level
         {
             if (m_levelModel.CardSpot == 0)
                 foreach (LevelItem element in m_hoElements)
-                    if (element == item && !element.IsActiveByBot)
+                    if (element == item && !element.IsActiveByBot && m_move != null)
                     {
                         StopCoroutine(m_move);
                         AnalyzeItems();
