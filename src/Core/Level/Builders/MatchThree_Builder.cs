@@ -246,8 +246,8 @@ namespace Assets.Scripts.Core.Level.Builders
 
             // Random cells are filled in a second pass so every fixed piece from the first pass is
             // already on the board when GetAllMatches checks for a starting match. This pass
-            // starts at row 1, so a random marker in row 0 gets no piece here.
-            for (int row = 1; row < levelModel.rowsCount; row++)
+            // covers every row, including row 0.
+            for (int row = 0; row < levelModel.rowsCount; row++)
             {
                 for (int column = 0; column < levelModel.columnsCount; column++)
                 {
@@ -261,7 +261,7 @@ namespace Assets.Scripts.Core.Level.Builders
 
                     var currentMatchThreeItemType = MatchThreeElementType.M3_None;
                     // The first draw picks an index into LevelColors, so it yields only listed
-                    // colors, unlike the re-roll below. An empty LevelColors list makes
+                    // colors, like the re-roll below. An empty LevelColors list makes
                     // LevelColors[0] throw.
                     var tmpCurrentItem = UnityEngine.Random.Range(0, levelModelList.Count());
 
@@ -295,11 +295,9 @@ namespace Assets.Scripts.Core.Level.Builders
                         // ends only once a roll produces no match.
                         if (arrayToDestroy.Count >= 3)
                         {
-                            // A re-roll draws from the whole numeric span from the first to the
-                            // last entry of LevelColors, not only from the listed entries. For
-                            // example, colors {2, 5} can yield 3 or 4. The upper bound is
-                            // exclusive, which is why one is added to Last().
-                            currentItem = UnityEngine.Random.Range(levelModelList.First(), (levelModelList.Last() + 1));
+                            // A re-roll picks an index into LevelColors, so it draws only from
+                            // the listed entries. The upper bound of Range is exclusive.
+                            currentItem = levelModelList[UnityEngine.Random.Range(0, levelModelList.Count())];
                             currentName = Enum.GetName(typeof(MatchThreeElementType), currentItem);
 
                             currentMatchThreeItemType = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), currentName);
