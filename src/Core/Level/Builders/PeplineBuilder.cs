@@ -3,6 +3,7 @@ using Assets.Scripts.System.Application;
 using Assets.Scripts.System.DataBase.Models.Level;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Level.Builders
@@ -53,7 +54,7 @@ namespace Assets.Scripts.Core.Level.Builders
                     int colorIndex = -1;
                     float pepline = -1;
                     lines = m_currentLevelModel.ItemsPepline[i][j].Split(':');
-                    float.TryParse(lines[0], out pepline);
+                    float.TryParse(lines[0], NumberStyles.Float, CultureInfo.InvariantCulture, out pepline);
                     if (pepline < 0) continue;
                     if (lines.Length > 1)
                     {
