@@ -32,6 +32,7 @@ namespace Assets.Scripts.Core.Level.HO
         private float m_bombDeativationTime;
         private float m_bombDeativationDuration = 1f;
         private float m_startZ;
+        private bool m_isCristalFound;
 
         public int KeyPair
         {
@@ -65,6 +66,11 @@ namespace Assets.Scripts.Core.Level.HO
         {
             if (m_currentType == ElementType.Cristal)
             {
+                if (m_isCristalFound)
+                {
+                    return;
+                }
+                m_isCristalFound = true;
                 ApplicationContainer.Instance.AudioController.PlaySound("ho/crystal_find_1");
                 ApplicationContainer.Instance.EventHolder.OnCristalFaund();
                 if (ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 12) == false)
@@ -174,6 +180,10 @@ namespace Assets.Scripts.Core.Level.HO
                     m_right = this.transform.localPosition.x + m_offsetOscillation;
                     m_left = this.transform.localPosition.x - m_offsetOscillation;
                     IsActive = true;
+                    if (m_oscillation != null)
+                    {
+                        StopCoroutine(m_oscillation);
+                    }
                     m_oscillation = StartCoroutine(BotOscillation());
                     ApplicationContainer.Instance.EventHolder.OnItemActive(this);
                 }
