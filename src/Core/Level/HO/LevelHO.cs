@@ -1481,9 +1481,11 @@ namespace Assets.Scripts.Core.Level.HO
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBuildLevelCompliteEvent -= BuildLevelComplit;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBombDoneEvent -= RestartRandomMove;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnCardLevelCompleteEvent -= OnComplete;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnCardLevelLoseEvent -= LoseLevelBot;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnSiluetCloseEvent -= OnSiluetClose;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeImageInSiluetEvent -= CalculateSiluetItems;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnStartBotEvent -= StartBot;
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowAutoHintEvent -= NeedShowAutoHint;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxClickEvent -= BoxClick;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxEnterEvent -= BoxEnter;
             if (m_cardsController != null)
