@@ -29,13 +29,14 @@ namespace Assets.Scripts.Core.Level.HO
 
         private IEnumerator Move(Vector3 endPos, float moveSped, float force)
         {
+            yield return null;
             bool move = true;
             while (move)
             {
                 // With the default force of 1 the speed stays constant; any other force compounds
                 // every frame.
                 moveSped *= force;
-                transform.localPosition = Vector2.MoveTowards(transform.localPosition, endPos, Time.deltaTime * moveSped);
+                transform.localPosition = Vector3.MoveTowards(transform.localPosition, endPos, Time.deltaTime * moveSped);
 
                 // Exact equality holds here because MoveTowards returns the target itself once it
                 // is within one step.
