@@ -398,7 +398,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 }                
             }
 
-            if (aCellList.Count >= 3 || bCellList.Count >= 3)
+            if ((aCellList.Count >= 3 || bCellList.Count >= 3) && BombCenterCell == null)
             {
                 if (isMovedByHand)
                 {
