@@ -139,7 +139,14 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 }
             }
             // Random.Range with integers excludes the maximum, so coef runs from 0 to Count - 1.
-            // If no cell qualifies, Count is 0 and indexing listCell throws.
+            // If no cell qualifies, the rainbow stays pending for a later move end, and input is
+            // turned back on, as no flight lands to do it.
+            if (listCell.Count == 0)
+            {
+                m_rainbowWhenMoveEnd++;
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnMatchThreeItemsActivityChangeColiders(true);
+                return;
+            }
             int coef = Random.Range(0, listCell.Count);
             StartCoroutine(AddRainbowFly(listCell[coef]));
         }

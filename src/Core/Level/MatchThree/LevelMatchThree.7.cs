@@ -548,9 +548,8 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                 var cloudAlive = GetTileCount(MatchThreeElementType.M3_Clouds) > 0;
                 var doRainbow = false;
 
-                // AddRainbowToField is expected to decrement m_rainbowWhenMoveEnd; otherwise this
-                // loop never exits.
-                while (m_rainbowWhenMoveEnd > 0) {
+                // Each pending rainbow is tried once; one that finds no chip stays pending.
+                for (int pending = m_rainbowWhenMoveEnd; pending > 0; pending--) {
                     doRainbow = true;
                     AddRainbowToField();
 
