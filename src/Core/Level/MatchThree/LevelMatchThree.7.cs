@@ -465,11 +465,14 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 
                     if (listOfMatches.Count > 0) {
                         shuffleComplete = false;
-                        foreach (var cell2 in tempArr) {
-                            if (cell2.CellModel.CellType == TypeOfCell.Cell_Full) {
-                                if (cell2.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().Contains("Chip")) {
-                                    if (cell2.CellModel.IceOnCell == null) {
-                                        cell2.CellModel.ItemOnCell = null;
+                        for (int i = 1; i < kh.rowsCount; i++) {
+                            for (int j = 0; j < kh.columnsCount; j++) {
+                                var cell2 = tempArr[i, j];
+                                if (cell2.CellModel.CellType == TypeOfCell.Cell_Full) {
+                                    if (cell2.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().Contains("Chip")) {
+                                        if (cell2.CellModel.IceOnCell == null) {
+                                            cell2.CellModel.ItemOnCell = null;
+                                        }
                                     }
                                 }
                             }
