@@ -149,7 +149,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 					if (m_movesCount > 0 && tempCellList.Count() == 0)
 					{
 						this.StartCoroutine(this.LastBombing());
-						yield return null;
+						yield break;
 					}
 				}
 				this.StartCoroutine(this.LastBombing());
@@ -750,9 +750,9 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 
 		private void ItemNeighborDestroy(MatchThreeCell cell)
 		{
-			// Only items marked as breaking from a nearby match are cleared. This reads ItemOnCell
-			// without a null check.
-			if (cell.CellModel.ItemOnCell.IsDestroyByNeighbour)
+			// Only items marked as breaking from a nearby match are cleared. Cells with no item
+			// are skipped.
+			if (cell.CellModel.ItemOnCell != null && cell.CellModel.ItemOnCell.IsDestroyByNeighbour)
 			{
 				ItemMatch((cell.CellModel.ItemOnCell as MatchThreeItem), false, null);
 			}
