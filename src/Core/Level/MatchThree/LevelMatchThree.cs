@@ -385,7 +385,8 @@ namespace Assets.Scripts.Core.Level.MatchThree
 
 
 
-            // This restarts the enumerator created in Initialize. No new one is made here.
+            // A new enumerator is made here so the rebuilt board is analyzed from the start.
+            m_AnalysisCoroutine = AnalyzAll();
             StartCoroutine(m_AnalysisCoroutine);
         }
 
