@@ -557,8 +557,8 @@ namespace Assets.Scripts.Core.Level.MatchThree
                             }
                         }
                     }
-                    // Requires Row > 1, so tiles on row 1 never spread up into row 0.
-                    if (cell.Row > 1)
+                    // Requires Row > 0, so only tiles on row 0 never spread up.
+                    if (cell.Row > 0)
                     {
                         if (m_cellArray[cell.Row - 1, cell.Column] != null && tilesArray[cell.Row - 1, cell.Column] == null)
                         {
