@@ -51,9 +51,9 @@ namespace Assets.Scripts.Core.Level.MatchThree
         private void FactoryAction(MatchThreeCell currentFactory, bool needNewAnchor) {
             MatchThreeCell nextCell = null;
             // Walks down from the spawner and stops at the first missing or non-empty cell, so
-            // nextCell is the lowest empty cell in an unbroken run. The bound excludes the last
+            // nextCell is the lowest empty cell in an unbroken run. The bound includes the last
             // row, and if the cell just below is not empty nothing spawns.
-            for (int i = currentFactory.Row + 1; i < m_currentLevelModel.rowsCount - 1; i++) {
+            for (int i = currentFactory.Row + 1; i < m_currentLevelModel.rowsCount; i++) {
                 if ((m_tilesArray[i,currentFactory.Column] != null) && (m_tilesArray[i,currentFactory.Column].CellModel.CellType == TypeOfCell.Cell_Emty)) {
                     nextCell = m_tilesArray[i,currentFactory.Column];
                 } else {
@@ -96,10 +96,10 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 moveModel.OneItemMatchCell = currentChip.ItemCell;
                 moveModel.StartColumn = currentFactory.Column;
                 ApplicationContainer.Instance.EventHolder.OnItemMatchFactory();
-                // These flags are set after the anchor branch, so IsMatchable ends up true here
-                // even for an anchor.
+                // These flags are set after the anchor branch, so IsMatchable stays false for an
+                // anchor.
                 currentChip.IsDestroyByBomb = true;
-                currentChip.IsMatchable = true;
+                currentChip.IsMatchable = newType != MatchThreeElementType.M3_Anchor;
                 currentChip.IsDestroyByNeighbour = false;
                 currentChip.IsCanDestroyNeighbor = true;
                 ApplicationContainer.Instance.EventHolder.OnSetIsFalling(true);
