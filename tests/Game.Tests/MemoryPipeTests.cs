@@ -47,7 +47,8 @@ namespace Game.Tests
             var moves = new List<string>(open)
             {
                 "mouse click " + bottom[0][0], "wait 1",                                      // under the top layer: no flip
-                "mouse click " + top[0][0], "wait 1", "mouse click " + top[1][0], "wait 2",  // no match: both turn back
+                "mouse click " + top[0][0], "wait 1", "mouse click " + top[1][0], "wait 0.5",  // no match: both turn back
+                "show", "wait 1.5",
                 "show",
                 "mouse click " + top[0][0], "wait 1", "mouse click " + top[0][1], "wait 2",
                 "show",
@@ -59,14 +60,17 @@ namespace Game.Tests
             string[] shows = Regex.Split(AtBonusLevel().Play(moves.ToArray()), "#\\d+ ApplicationContainer\\b").Skip(1).ToArray();
 
             Assert.DoesNotContain("Exception", string.Join("", shows));
-            Assert.Contains(top[0][0] + " m_items", shows[0]);
-            Assert.Contains(top[1][0] + " m_items", shows[0]);
-            Assert.Matches("m_proggersLine fill=0\\.018\\b", shows[1]);                  // one pair: +20 of the 200 one-star score
-            Assert.DoesNotContain(top[0][0] + " m_items", shows[1]);
-            Assert.DoesNotContain(top[0][1] + " m_items", shows[1]);
-            Assert.Contains(bottom[0][0] + " m_items", shows[1]);
-            Assert.DoesNotContain("m_items", shows[2]);
-            Assert.Contains("LevelComplete(Clone)", shows[2]);
+            // While the two cards turn back, the blocker takes every click.
+            Assert.Contains("m_block\n", shows[0]);
+            Assert.DoesNotContain("m_block\n", shows[1]);
+            Assert.Contains(top[0][0] + " m_items", shows[1]);
+            Assert.Contains(top[1][0] + " m_items", shows[1]);
+            Assert.Matches("m_proggersLine fill=0\\.018\\b", shows[2]);                  // one pair: +20 of the 200 one-star score
+            Assert.DoesNotContain(top[0][0] + " m_items", shows[2]);
+            Assert.DoesNotContain(top[0][1] + " m_items", shows[2]);
+            Assert.Contains(bottom[0][0] + " m_items", shows[2]);
+            Assert.DoesNotContain("m_items", shows[3]);
+            Assert.Contains("LevelComplete(Clone)", shows[3]);
         }
 
         [Fact]

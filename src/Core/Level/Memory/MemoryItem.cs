@@ -62,8 +62,8 @@ namespace Assets.Scripts.Core.Level.Memory
                 RotateTo(new Vector3(180f, 0, 0), 0.4f, () =>
                 {
                     m_isActive = true;
-                    ApplicationContainer.Instance.EventHolder.OnItemActive(this);
                     ApplicationContainer.Instance.EventHolder.OnShowHidBlock(false);
+                    ApplicationContainer.Instance.EventHolder.OnItemActive(this);
                 });
             }
             else
@@ -86,6 +86,7 @@ namespace Assets.Scripts.Core.Level.Memory
             {
                 if (((MemoryItem)item).Key != m_key)
                 {
+                    ApplicationContainer.Instance.EventHolder.OnShowHidBlock(true);
                     UnActive();
                     ((MemoryItem)item).UnActive();
                 }
