@@ -72,7 +72,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 
 			ApplicationContainer.Instance.EventHolder.OnBuildLevelComplite();
 
-            // m_CheckItems is only appended to, never cleared here, so each Initialize or restart
+            // m_CheckItems is only appended to here, never cleared, so a repeated Initialize
             // adds the mix segments again on top of earlier entries.
             foreach (var temp in m_fildLogic)
                 if (temp.IsMix)
@@ -131,6 +131,8 @@ namespace Assets.Scripts.Core.Level.Pepline
                 ApplicationContainer.Instance.GlobalConst.SIZE_PEPLINE_FIELD.y];
             m_builder = new PeplineBuilder();
             m_builder.Build(m_currentLevelModel, m_peplitesObject, transform, m_fildLogic, m_startItems, m_fishItems, GetSprite);
+            m_CheckItems.Clear();
+            m_isWin = false;
 
 			ApplicationContainer.Instance.EventHolder.OnBuildLevelComplite();
 
@@ -223,8 +225,7 @@ namespace Assets.Scripts.Core.Level.Pepline
 			ApplicationContainer.Instance.EventHolder.OnReloadButtonClickEvent += OnRestart;
 			ApplicationContainer.Instance.EventHolder.OnBuildLevelCompliteEvent += BuildLevelComplit;
 			ApplicationContainer.Instance.EventHolder.OnSetTutorialStepEvent += ShowTurorial;
-            // This resume handler and the tutorial-step handler are subscribed here but not
-            // removed in UnInitEvent.
+            // This resume handler and the tutorial-step handler are removed in UnInitEvent.
             ApplicationContainer.Instance.EventHolder.OnResumePipelineTimerEvent += ResumeTimer;
         }
 
@@ -393,6 +394,8 @@ namespace Assets.Scripts.Core.Level.Pepline
             ApplicationContainer.Instance.EventHolder.OnReloadButtonClickEvent -= OnRestart;
             ApplicationContainer.Instance.EventHolder.OnCheckFinishEvent -= CheckFinish;
             ApplicationContainer.Instance.EventHolder.OnBuildLevelCompliteEvent -= BuildLevelComplit;
+            ApplicationContainer.Instance.EventHolder.OnSetTutorialStepEvent -= ShowTurorial;
+            ApplicationContainer.Instance.EventHolder.OnResumePipelineTimerEvent -= ResumeTimer;
         }
 
         public override void UnloadData()
