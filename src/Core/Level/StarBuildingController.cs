@@ -511,13 +511,13 @@ namespace Assets.Scripts.Core.Level
             if (endScroll != null && endScroll.IsNeedToScroll)
             {
                 // The location moves opposite to the target so that the target comes to the
-                // centre. The result is then pushed to a border.
+                // centre. The result is then clamped to the borders.
                 var toPosX = endScroll.transform.position.x * -1;
-                if (toPosX > 0 && toPosX > m_leftBorder)
+                if (toPosX > 0 && toPosX > m_rightBorder)
                 {
                     toPosX = m_rightBorder;
                 }
-                else if (toPosX < 0 && toPosX < m_rightBorder)
+                else if (toPosX < 0 && toPosX < m_leftBorder)
                 {
                     toPosX = m_leftBorder;
                 }
