@@ -32,9 +32,10 @@ namespace Assets.Scripts.Core.Level.TutorialCore
 
         private void ShowLevelTutorial(TutorialData data)
         {
+            // A second show before a close first releases the previous overlay so its offsets are
+            // restored before a fresh one is created.
+            CloseLevelTutorial();
             m_isActive = true;
-            // Reuses an existing overlay, so a second show before a close stacks offsets on the
-            // same instance.
             if (m_levelTutorial == null)
             {
                 m_levelTutorial = Instantiate(m_levelTutorialObject).GetComponent<Tutorial>();
