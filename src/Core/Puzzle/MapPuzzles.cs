@@ -133,14 +133,7 @@ namespace Assets.Scripts.Core.Puzzle
             {
                 m_puzzles[i].gameObject.SetActive(true);
 
-                if (ApplicationContainer.Instance.DataBaseHolder.GameState.GetStateIntValue(ApplicationContainer.Instance.GlobalConst.PUZZLE_PLACED + "_" + m_currentChapter + "_" + i, 0) < 1)
-                {
-                    m_puzzles[i].InitializePuzzle(i, true, null);
-                }
-                else
-                {
-                    m_puzzles[i].InitializePuzzle(i, false, OnPuzzlePlaced);
-                }
+                m_puzzles[i].InitializePuzzle(i, true, null);
 
                 // The saved-key check guards against counting pieces that were placed before the
                 // skip a second time.
