@@ -18,6 +18,7 @@ namespace Assets.Scripts.Core.Puzzle {
         public void Initialize() {
             DontDestroyOnLoad(this.gameObject);
 
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnUnloadPuzzleEvent -= OnFadeFinish;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnUnloadPuzzleEvent += OnFadeFinish;
 
             // The puzzle shown belongs to the chapter after the one currently opened, so every
