@@ -27,7 +27,7 @@ namespace Game.Tests
             string[] shown = Play(Concat(Concat(new[] { "click m_firstPlayButton", "click m_Timeless", "click OnOkButtonClick",
                 "click OnOptionsButtonClick" }, change), Concat(Concat(new[] { "show", "click OnCloseButtonClick", "click OnOptionsButtonClick", "show" }, change),
                 new[] { "click OnOkButtonClick", "click OnOptionsButtonClick", "show", "click OnCloseButtonClick",
-                "click m_firstPlayButton", "click OnOkButtonClick", "click m_maleButton", "click m_ok_btn", "click m_right", "click m_buttonOk", "wait 2", "show" })));
+                "click m_firstPlayButton", "click OnOkButtonClick", "click m_maleButton", "click m_ok_btn", "click m_right", "click m_buttonOk", "wait 0.5", "show", "wait 1", "show" })));
 
             string changed = "^full[\\s\\S]*m_musicSlider value=0.2\\s+#\\d+ m_soundSlider value=0.3\\s+#\\d+ m_vSSliderContainer\\s+#\\d+ m_vSSlider value=2\\s+#\\d+ m_fullScreenToggle on";
             Assert.Matches(changed, shown[0]);
@@ -35,6 +35,8 @@ namespace Game.Tests
             Assert.Matches(changed, shown[2]);
             // The AudioController plays the map's music and sounds at the profile's volumes.
             Assert.Matches("m_soundsParent\\s+#\\d+ \\w+ volume=0.3\\s+#\\d+ m_musicParent\\s+#\\d+ \\w+ volume=0.2", shown[3]);
+            // A sound's object goes when its clip ends, though the map's music started after it.
+            Assert.Matches("m_soundsParent\\s+#\\d+ m_musicParent", shown[4]);
         }
 
         [Fact]

@@ -26,6 +26,8 @@ namespace Assets.Scripts.System.Application {
 
         private List<string> m_playingSoundsList = new List<string>();
 
+        private List<Coroutine> m_musicFadeCoroutines = new List<Coroutine>();
+
         public void Initialize() {
         
         }
@@ -43,9 +45,14 @@ namespace Assets.Scripts.System.Application {
         }
 
         public void PlayMusic(AudioClip clip) {
-            // Stopping all coroutines also ends fades in progress, including fade-outs of older
+            // Stopping the fade coroutines also ends fades in progress, including fade-outs of older
             // tracks, which are then never destroyed by them.
-            StopAllCoroutines();
+            foreach (var fade in m_musicFadeCoroutines) {
+                if (fade != null) {
+                    StopCoroutine(fade);
+                }
+            }
+            m_musicFadeCoroutines.Clear();
             StopMusic();
             GameObject sampleGameObject = new GameObject();
             sampleGameObject.transform.parent = m_musicParent.transform;
@@ -114,15 +121,15 @@ namespace Assets.Scripts.System.Application {
         }
 
         private void FadeOut(AudioSource audioSource) {
-            StartCoroutine(ChangeVolume(audioSource, 0f));
+            m_musicFadeCoroutines.Add(StartCoroutine(ChangeVolume(audioSource, 0f)));
         }
 
         private void FadeOutAndDestroy(AudioSource audioSource) {
-            StartCoroutine(ChangeVolume(audioSource, 0f, true));
+            m_musicFadeCoroutines.Add(StartCoroutine(ChangeVolume(audioSource, 0f, true)));
         }
         
         private void FadeIn(AudioSource audioSource) {
-            StartCoroutine(ChangeVolume(audioSource, ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.MusicVolume));
+            m_musicFadeCoroutines.Add(StartCoroutine(ChangeVolume(audioSource, ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.MusicVolume)));
         }
 
         /// <summary>
