@@ -121,9 +121,8 @@ namespace Assets.Scripts.Core.Level
                     List<LevelModel> allSublevel = ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelModel(m_levelModel.LevelNumber, ProgresType.HiddenObject).GetSubLevels(ApplicationContainer.Instance.DataBaseHolder.LevelDataController.CurrentProgresType);
 
                     // Bonus sublevels store their index as a tenth added to the score, so for 37.2
-                    // the fractional part 0.2 times 10 gives index 2. This only works for indices
-                    // 1 to 4, because RoundToInt rounds a fraction of 0.5 or more up.
-                    float tempIndex = previousScore - Mathf.RoundToInt(previousScore);
+                    // the fractional part 0.2 times 10 gives index 2.
+                    float tempIndex = previousScore - Mathf.FloorToInt(previousScore);
                     tempIndex *= 10;
                     maxLevelScore = allSublevel.Find(el => el.IndexBonuseLevel == Mathf.RoundToInt(tempIndex)).TotalScore;
                 }

@@ -286,9 +286,8 @@ namespace Assets.Scripts.Core.Map
 
 
                 // For bonus levels the fractional part of the score picks the sub-level, so 153.2
-                // gives 0.2, times 10 gives index 2. Rounding means a fraction of 0.5 or more
-                // yields a negative index and no match.
-                float tempIndex = m_score - Mathf.RoundToInt(m_score);
+                // gives 0.2, times 10 gives index 2.
+                float tempIndex = m_score - Mathf.FloorToInt(m_score);
                 tempIndex *= 10;
 
                 // Find returns null when no sub-level has that index, and reading TotalScore then

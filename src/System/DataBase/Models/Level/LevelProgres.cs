@@ -82,9 +82,10 @@ namespace Assets.Scripts.System.DataBase.Models.Level
       {
         m_levelScore.Add(score);
         m_levelCountComplite++;
-        // This lookup returns null when no definition exists for the next number, so .Type would
-        // throw after the last level.
-        if (ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelModel(m_levelCountComplite, ProgresType.HiddenObject).Type == "bonuse")
+        // This lookup returns null when no definition exists for the next number, so it is
+        // checked before .Type is read.
+        LevelModel nextLevel = ApplicationContainer.Instance.DataBaseHolder.LevelDataController.GetLevelModel(m_levelCountComplite, ProgresType.HiddenObject);
+        if (nextLevel != null && nextLevel.Type == "bonuse")
         {
           m_levelCountComplite++;
           ApplicationContainer.Instance.DataBaseHolder.GameState.SetState(m_key + m_separator + ApplicationContainer.Instance.GlobalConst.LEVEL_COUNT_COMPLITE, m_levelCountComplite);
@@ -102,8 +103,8 @@ namespace Assets.Scripts.System.DataBase.Models.Level
           // For a bonus level, the fraction of the score carries the sub-level index, read as
           // round(fraction * 10). For example, 120.3 is sub-level 3. A stored fraction of 0 means
           // no sub-level is recorded yet.
-          float newIndex = (score - Mathf.RoundToInt(score));
-          float storedIndex = (m_levelScore[level] - Mathf.RoundToInt(m_levelScore[level]));
+          float newIndex = (score - Mathf.FloorToInt(score));
+          float storedIndex = (m_levelScore[level] - Mathf.FloorToInt(m_levelScore[level]));
           // When the sub-level is the same, or none is stored, the higher score simply wins.
           if (newIndex == storedIndex || storedIndex == 0)
           {
@@ -150,11 +151,11 @@ namespace Assets.Scripts.System.DataBase.Models.Level
 
       if (!ApplicationContainer.Instance.DataBaseHolder.GameState.HasKey(ApplicationContainer.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 13))
       {
-        fragments = m_starCount / m_starCount;
+        fragments = Mathf.Min(1, m_starCount / PriceFragmentMirror);
       }
       else
       {
-        fragments = m_starCount / m_priceMirrorFragment;
+        fragments = m_starCount / PriceFragmentMirror;
       }
       m_starCount = m_starCount - PriceFragmentMirror * fragments;
       SetStars(m_starCount);
