@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Assets.Scripts.System.Application;
@@ -494,19 +495,19 @@ namespace Assets.Scripts.System.DataBase.Tools
             }
             if (node.Attributes.GetNamedItem("speed") != null)
             {
-                // float.TryParse uses the current culture, so a decimal point may not parse on
-                // some systems and leaves 0.
-                float.TryParse(node.Attributes.GetNamedItem("speed").Value, out dataFloat);
+                // Parsed with the invariant culture, so a decimal point is read the same on every
+                // system. An unparsable value leaves 0.
+                float.TryParse(node.Attributes.GetNamedItem("speed").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out dataFloat);
                 model.Speed = dataFloat;
             }
             if (node.Attributes.GetNamedItem("botSpeed") != null)
             {
-                float.TryParse(node.Attributes.GetNamedItem("botSpeed").Value, out dataFloat);
+                float.TryParse(node.Attributes.GetNamedItem("botSpeed").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out dataFloat);
                 model.BotSpeed = dataFloat;
             }
             if (node.Attributes.GetNamedItem("botWaitTime") != null)
             {
-                float.TryParse(node.Attributes.GetNamedItem("botWaitTime").Value, out dataFloat);
+                float.TryParse(node.Attributes.GetNamedItem("botWaitTime").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out dataFloat);
                 model.BotWaitTime = dataFloat;
             }
             if (node.Attributes.GetNamedItem("botFighter") != null)
