@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -26,6 +28,20 @@ namespace Game.Tests
             Assert.Matches("m_profileName \"Ann\"", shown[1]);
             Assert.DoesNotMatch("CreateProfile", shown[1]);
             Assert.Matches("m_profileName \"Ann\"", run.Play("wait 7", "show"));
+        }
+
+        [Fact]
+        public void SavedScoreIsKeptWhenTheProfileIsSavedAfterARestart()
+        {
+            GameRun run = GameRun.Saved(1);
+            string path = Path.Combine(run.DataDir, "playerprefs.json");
+            JsonObject prefs = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+            prefs["Ann_profile_score"] = new JsonObject { ["Type"] = "float", ["Value"] = "850" };
+            File.WriteAllText(path, prefs.ToJsonString());
+
+            run.Play("wait 10", "click OnOptionsButtonClick", "set m_musicSlider 0.2");
+
+            Assert.Equal("850", JsonNode.Parse(File.ReadAllText(path))["Ann_profile_score"]["Value"].ToString());
         }
 
         [Fact]

@@ -78,7 +78,7 @@ namespace Assets.Scripts.System.DataBase.Tools
 			{
 				return new Profile(profileName,
 				PlayerPrefs.GetInt(profileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_AVATAR, -1),
-				PlayerPrefs.GetInt(profileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_SCORE, 0),
+				PlayerPrefs.GetFloat(profileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_SCORE, 0),
 				(byte)PlayerPrefs.GetInt(profileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_MODE, 1),
 				PlayerPrefs.GetInt(profileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PLAYER_WOTCH_COUNT, 0),
 				PlayerPrefs.GetInt(profileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PLAYER_HINT_COUNT, 5),
@@ -98,7 +98,7 @@ namespace Assets.Scripts.System.DataBase.Tools
 		public void SetProfile(Profile profile)
 		{
 			PlayerPrefs.SetInt(profile.ProfileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_AVATAR, profile.AvatarIndex);
-			// Score is written as a float, but GetProfile reads it with GetInt. A key stored under
+			// Score is written as a float, and GetProfile reads it with GetFloat. A key stored under
 			// one type reads back as the default under the other.
 			PlayerPrefs.SetFloat(profile.ProfileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_SCORE, profile.Score);
 			PlayerPrefs.SetInt(profile.ProfileName + m_separator + Singleton<ApplicationContainer>.Instance.GlobalConst.PROFILE_MODE, profile.Mode);

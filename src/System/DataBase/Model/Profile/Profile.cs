@@ -25,10 +25,10 @@ namespace Assets.Scripts.System.DataBase.Model.Profile
 		private List<string> m_stateKeys;
 
 		/// <summary>
-		/// Score is passed as an int but stored as a float. The list of state keys is kept by
+		/// Score is passed and stored as a float. The list of state keys is kept by
 		/// reference, not copied, so later changes by the caller show up in this profile.
 		/// </summary>
-		public Profile(string name, int inderxAvatar, int score, byte mode, int wotchCount, int hintCount, int eraseCount,
+		public Profile(string name, int inderxAvatar, float score, byte mode, int wotchCount, int hintCount, int eraseCount,
 		               float musicVolume, float soundVolume, float vSDifficulty, bool isFullScreen, List<string> satateKes)
 		{
 			m_name = name;
