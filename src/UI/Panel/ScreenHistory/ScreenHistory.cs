@@ -334,7 +334,16 @@ namespace Assets.Scripts.UI.Panel.ScreenHistory
                         break;
                 }
             }
-            // If both keys already exist, the previous m_currentImages and m_isStart are reused.
+            else if (m_currentImages == null)
+            {
+                m_isStart = true;
+                var begins = new[] { m_bakBegin1, m_bakBegin2, m_bakBegin3, m_bakBegin4, m_bakBegin5, m_bakBegin6,
+                    m_bakBegin7, m_bakBegin8, m_bakBegin9, m_bakBegin10, m_bakBegin11 };
+                if (m_currentChapter >= 0 && m_currentChapter < begins.Length)
+                    m_currentImages = begins[m_currentChapter];
+            }
+            // If both keys already exist, the previous m_currentImages and m_isStart are reused,
+            // or the chapter's begin sequence if nothing was shown yet this session.
             SetData();
         }
 
