@@ -41,6 +41,8 @@ namespace Assets.Scripts.UI.Tools
             yield return new WaitForSeconds(m_time);
             tempFrame.ScaleTo(Vector2.zero, 0.5f);
             yield return new WaitForSeconds(0.6f);
+            if (onFinish != null)
+                onFinish();
             Destroy(tempFrame.gameObject);
         }
     }
