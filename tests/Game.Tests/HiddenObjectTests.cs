@@ -19,8 +19,7 @@ namespace Game.Tests
 
             public Game(int levelsDone, bool timeless = false)
             {
-                // A changed mode only closes the difficulty window; the next first play goes on to the avatar.
-                string mode = timeless ? "click m_Timeless\nclick OnOkButtonClick\nwait 1\nclick m_firstPlayButton\nwait 2" : "wait 0";
+                string mode = timeless ? "click m_Timeless" : "wait 0";
                 m_run.Play("wait 10", "set m_inputField Bob", "click m_buttonOk", "wait 1", "click m_firstPlayButton", "wait 2",
                     mode, "click OnOkButtonClick", "wait 2", "click m_maleButton", "click m_ok_btn", "wait 3",
                     "click m_right", "wait 1", "click m_buttonOk", "wait 3");

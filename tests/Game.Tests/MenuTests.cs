@@ -49,6 +49,9 @@ namespace Game.Tests
             Assert.Matches("Difficulty\\(Clone\\)\\s+#\\d+ m_Timed on", shown[0]);
             Assert.Matches("AvatarChoice\\(Clone\\)", shown[1]);
             Assert.DoesNotMatch("Difficulty\\(Clone\\)", shown[1]);
+            // A mode changed on the first visit goes on to the avatar too.
+            string timeless = new GameRun().Play(Concat(s_newProfile, new[] { "click m_firstPlayButton", "click m_Timeless", "click OnOkButtonClick", "show" }));
+            Assert.Matches("AvatarChoice\\(Clone\\)", timeless);
             // Story slides of chapter 1's beginning, avatars as Scenario/storyAvatars lists them (0, then 1).
             Assert.Matches("ScreenHistory\\(Clone\\)\\s+#\\d+ m_beckImage sprite=m_bakBegin1_0\\s+#\\d+ m_textHistory \"History/History_HO_1_begin_1\"\\s+#\\d+ m_avatar sprite=m_avatarsBots_0", shown[2]);
             Assert.DoesNotMatch("m_buttonOk", shown[2]);

@@ -106,8 +106,6 @@ namespace Assets.Scripts.UI.Window.Difficulty
             if(Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode != m_isMod)
             {
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnSetMode(m_isMod);
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnWindowClose(this);
-                return;
             }
             // On the very first visit the avatar choice window opens next.
             if(!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_ENTER))
