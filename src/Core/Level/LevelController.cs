@@ -53,6 +53,12 @@ namespace Assets.Scripts.Core.Level
 
         private void InitEvents()
         {
+            // UnInitEvents leaves these four in place, so they are removed before a repeated
+            // Initialize adds them again.
+            ApplicationContainer.Instance.EventHolder.OnShowAutoHintForFalseCardEvent -= ShowSkipButtonHintCircle;
+            ApplicationContainer.Instance.EventHolder.OnUnloadLevelEvent -= UnloadLevel;
+            ApplicationContainer.Instance.EventHolder.OnExitToMapEvent -= UnloadLevel;
+            ApplicationContainer.Instance.EventHolder.OnShowMainMenuEvent -= UnInitEvents;
             ApplicationContainer.Instance.EventHolder.OnLevelLoadEvent += LoadLevel;
             ApplicationContainer.Instance.EventHolder.OnBonuselevelLoadEvent += LoadBonuseLevel;
             ApplicationContainer.Instance.EventHolder.OnHintButtonClickEvent += ShowHintCircle;
