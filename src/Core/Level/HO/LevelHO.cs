@@ -13,7 +13,7 @@ using UnityEngine;
 namespace Assets.Scripts.Core.Level.HO
 {
     /// <summary>
-    /// Runs one find-the-matching-items level: builds it by kh.Type, times it, matches and scores
+    /// Runs one find-the-matching-items level: builds it by m_levelModel.Type, times it, matches and scores
     /// groups, gives hints, and can pit the player against a bot.
     /// </summary>
     public class LevelHO : LevelBase
@@ -145,11 +145,10 @@ namespace Assets.Scripts.Core.Level.HO
 
         private Dictionary<Sprite, BoxType> m_sortingBoxSprites { get { return m_sortingBoxSpritesList.dictionary; } }
 
-        private LevelModel kh { get { return m_levelModel; } set { m_levelModel = value; } }
 
         public bool IsSiluet { get { return m_hasSiluet; } }
 
-        public bool IsAssociations { get { return kh.Type == "associations"; } }
+        public bool IsAssociations { get { return m_levelModel.Type == "associations"; } }
 
         public CardsController CardsController { get { return m_cardsController; } }
 
@@ -178,12 +177,12 @@ namespace Assets.Scripts.Core.Level.HO
             Singleton<ApplicationContainer>.Instance.EventHolder.OnShowAutoHintEvent += NeedShowAutoHint;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxClickEvent += BoxClick;
             Singleton<ApplicationContainer>.Instance.EventHolder.OnBoxEnterEvent += BoxEnter;
-            kh = model;
-            m_hasSiluet = kh.Siluet > 0;
-            m_hasBot = kh.BotSpeed > 0f;
-            m_hasFalseCard = kh.FalseCard > 0;
-            m_hasCardSpot = kh.CardSpot > 0;
-            m_hasBoxes = kh.Boxes.Count > 0;
+            m_levelModel = model;
+            m_hasSiluet = m_levelModel.Siluet > 0;
+            m_hasBot = m_levelModel.BotSpeed > 0f;
+            m_hasFalseCard = m_levelModel.FalseCard > 0;
+            m_hasCardSpot = m_levelModel.CardSpot > 0;
+            m_hasBoxes = m_levelModel.Boxes.Count > 0;
             if (model.IsColor)
             {
                 m_isColor = true;
@@ -202,7 +201,7 @@ namespace Assets.Scripts.Core.Level.HO
             m_onConpleteLaunched = false;
             if (m_hasBot)
             {
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnSetBotAvatar(kh.BotFighter);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnSetBotAvatar(m_levelModel.BotFighter);
             }
             StartLevel();
         }
@@ -217,7 +216,7 @@ namespace Assets.Scripts.Core.Level.HO
             m_onConpleteLaunched = false;
             base.OnRestart();
             Singleton<ApplicationContainer>.Instance.EventHolder.OnDestroyItem();
-            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(kh);
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnLevelStart(m_levelModel);
             StartLevel();
         }
 
@@ -230,7 +229,7 @@ namespace Assets.Scripts.Core.Level.HO
             List<Vector2> list = base.OnHint();
             int num = 0;
             int num2 = 0;
-            if (kh.Type != "heap")
+            if (m_levelModel.Type != "heap")
             {
                 num2 = m_itemsDictionary.Keys.Max();
             }
@@ -271,7 +270,7 @@ namespace Assets.Scripts.Core.Level.HO
                     return null;
                 }
 
-                if (kh.Type == "halves")
+                if (m_levelModel.Type == "halves")
                 {
                     // In halves bot levels a pair the bot is already going for is skipped for the
                     // second-highest key. With a single key there is nothing else to hint, so null
@@ -314,14 +313,14 @@ namespace Assets.Scripts.Core.Level.HO
                 }
             }
 
-            if (kh.Type == "halves")
+            if (m_levelModel.Type == "halves")
             {
                 m_itemsDictionary[num2][0].IsHinted = true;
                 list3 = ((HO_Halves)m_itemsDictionary[num2][0]).GetHintPos();
                 if (m_hasBoxes)
                 {
                     BoxType boxType = ((HO_Halves)m_itemsDictionary[num2][0]).BoxType;
-                    int index = kh.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
+                    int index = m_levelModel.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
                     Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
                     list3.Add(vector);
                 }
@@ -335,7 +334,7 @@ namespace Assets.Scripts.Core.Level.HO
                 num2 = m_itemsDictionary.Keys.Min();
             }
 
-            if (kh.Type == "bigsmall")
+            if (m_levelModel.Type == "bigsmall")
             {
                 Vector2 vector2 = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).transform.localPosition;
                 Vector2 vector3 = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementSmol).transform.localPosition;
@@ -344,7 +343,7 @@ namespace Assets.Scripts.Core.Level.HO
                 if (m_hasBoxes)
                 {
                     BoxType boxType = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).BoxType;
-                    int index = kh.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
+                    int index = m_levelModel.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
                     Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
                     list.Add(vector);
                 }
@@ -354,7 +353,7 @@ namespace Assets.Scripts.Core.Level.HO
                 foreach (HO_Element item3 in m_itemsDictionary[num2])
                 {
                     item3.IsHinted = true;
-                    if (kh.Type == "heap")
+                    if (m_levelModel.Type == "heap")
                     {
                         // Heap hints pull the first item to the left edge and the second to the
                         // right, 100 units closer to the camera. Double heaps use the top-left and
@@ -362,11 +361,11 @@ namespace Assets.Scripts.Core.Level.HO
                         Vector3 vector4 = Vector3.zero;
                         if (num == 0)
                         {
-                            vector4 = (kh.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, 0f, item3.transform.localPosition.z - 100f));
+                            vector4 = (m_levelModel.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, 0f, item3.transform.localPosition.z - 100f));
                         }
                         else
                         {
-                            vector4 = (kh.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, 0f, item3.transform.localPosition.z - 100f));
+                            vector4 = (m_levelModel.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, 0f, item3.transform.localPosition.z - 100f));
                         }
 
                         item3.MoveTo(vector4, null, 0.4f);
@@ -382,7 +381,7 @@ namespace Assets.Scripts.Core.Level.HO
                     if (m_hasBoxes)
                     {
                         BoxType boxType = item3.BoxType;
-                        int index = kh.Boxes.FindIndex((KeyValuePair<BoxType, int> it) => it.Key == boxType);
+                        int index = m_levelModel.Boxes.FindIndex((KeyValuePair<BoxType, int> it) => it.Key == boxType);
                         Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
                         if (!list.Contains(vector))
                         {
@@ -390,14 +389,14 @@ namespace Assets.Scripts.Core.Level.HO
                         }
                     }
 
-                    if (kh.Type != "heap" && !m_hasCardSpot)
+                    if (m_levelModel.Type != "heap" && !m_hasCardSpot)
                     {
                         // Pulls a hinted item 100 units toward the camera only while it is still
                         // above -100, so repeated hints don't keep pushing it. E.g. z -50 becomes
                         // -150, and a later hint leaves -150 as it is.
                         float num3 = (item3.transform.localPosition.z > -100f) ? (item3.transform.localPosition.z - 100f) : item3.transform.localPosition.z;
                         item3.transform.localPosition = new Vector3(item3.transform.localPosition.x, item3.transform.localPosition.y, num3);
-                        if (kh.IsMoving)
+                        if (m_levelModel.IsMoving)
                         {
                             // A moving item stops while hinted. RandomMoveItem is passed as the
                             // callback.
@@ -446,7 +445,7 @@ namespace Assets.Scripts.Core.Level.HO
                 return null;
             }
             int num = m_itemsDictionary.Keys.Max();
-            if (kh.Type == "halves")
+            if (m_levelModel.Type == "halves")
             {
                 // For halves, either half being active or the pair being hinted means the player
                 // is on it.
@@ -569,12 +568,12 @@ namespace Assets.Scripts.Core.Level.HO
             m_usedIndexSprites = new List<int>();
             // The fake-sprite list exists only on colour levels, the only ones that ask GetSprite
             // for fakes.
-            if (kh.IsColor)
+            if (m_levelModel.IsColor)
             {
                 m_usedFakeIndexSprites = new List<int>();
             }
 
-            if (kh.CountOfLeaves > 0)
+            if (m_levelModel.CountOfLeaves > 0)
             {
                 m_gridPos = new List<Vector2>();
                 m_listLeavs = new List<LeavesHO>();
@@ -601,51 +600,51 @@ namespace Assets.Scripts.Core.Level.HO
                 // Builds the same key that ShowHintHelp writes for card-spot levels with a false
                 // card. isFirstEnter therefore stays true until that level's first automatic hint
                 // has stored it.
-                if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + kh.Type + text + text2 + text3))
+                if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + m_levelModel.Type + text + text2 + text3))
                 {
                     isFirstEnter = true;
                 }
             }
 
-            switch (kh.Type)
+            switch (m_levelModel.Type)
             {
                 case "pairs":
                     if (m_hasCardSpot && m_hasBot)
                     {
                         if (m_hasSiluet)
                         {
-                            m_cardSpotBotBuilder.BuildCardSpotBot(kh, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_siluets);
+                            m_cardSpotBotBuilder.BuildCardSpotBot(m_levelModel, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_siluets);
                         }
                         else
                         {
-                            m_cardSpotBotBuilder.BuildCardSpotBot(kh, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_listSprits);
+                            m_cardSpotBotBuilder.BuildCardSpotBot(m_levelModel, m_itemsDictionary, m_cardsController, ref m_cardsList, ref m_cardsListBot, ref m_centralCard, m_cardObject, m_levelItemObj, m_listSprits);
                         }
                     }
                     else
                     {
                         // The count argument is the number of items per matching group: 2 for
                         // pairs and 3 for triples.
-                        m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, isFirstEnter);
+                        m_bilder.Build(m_levelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, isFirstEnter);
                     }
 
                     break;
                 case "tripples":
-                    m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 3, m_gridPos, m_listLeavs);
+                    m_bilder.Build(m_levelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 3, m_gridPos, m_listLeavs);
                     break;
                 case "blackwhite":
-                    m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, isFirstEnter);
+                    m_bilder.Build(m_levelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs, m_cristalForTutorial, m_cardObject, m_cardsList, m_cardsController, isFirstEnter);
                     break;
                 case "heap":
-                    m_bilder.BuildHeap(kh, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, kh.IsDouble, kh.IsBlackWhite);
+                    m_bilder.BuildHeap(m_levelModel, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, m_levelModel.IsDouble, m_levelModel.IsBlackWhite);
                     break;
                 case "tripplespairs":
-                    m_bilder.Build(kh, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs);
+                    m_bilder.Build(m_levelModel, m_levelItemObj, transform, m_itemsDictionary, m_fakeItemsDictionary, GetSprite, GetCristalSprite, m_leaves, m_dinamitSprite, 2, m_gridPos, m_listLeavs);
                     break;
                 case "bigsmall":
-                    m_bilder.BuildBigSmall(kh, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, kh.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
+                    m_bilder.BuildBigSmall(m_levelModel, m_levelItemObj, transform, m_itemsDictionary, GetSprite, GetCristalSprite, m_levelModel.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
                     break;
                 case "halves":
-                    m_bilder.BuildHalves(kh.PairCount, m_halvesObj, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHalves, GetCristalSprite, kh.CountOfBombs, m_dinamitSprite, kh.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
+                    m_bilder.BuildHalves(m_levelModel.PairCount, m_halvesObj, m_levelItemObj, transform, m_itemsDictionary, GetSpriteHalves, GetCristalSprite, m_levelModel.CountOfBombs, m_dinamitSprite, m_levelModel.CountOfLeaves, m_leaves, m_gridPos, m_listLeavs);
                     break;
             }
 
@@ -672,7 +671,7 @@ namespace Assets.Scripts.Core.Level.HO
 
             // The random-move timer is created only for moving levels. Once it exists, every
             // restart stops it and starts a fresh cycle.
-            if (m_timeRundomMove == null && kh.IsMoving)
+            if (m_timeRundomMove == null && m_levelModel.IsMoving)
             {
                 m_timeRundomMove = AddTimer();
                 RandomMoveItem();
@@ -688,7 +687,7 @@ namespace Assets.Scripts.Core.Level.HO
                 // Mode 1 gets the full level time. Higher modes lose the HARD_MOD_COOFICIENT share
                 // of it, e.g. Time 120 with a coefficient of 0.25 gives 90. Mode 0 calls Init with
                 // no limit, so nothing is lost on time.
-                float time = (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1) ? kh.Time : (kh.Time - kh.Time * Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT);
+                float time = (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 1) ? m_levelModel.Time : (m_levelModel.Time - m_levelModel.Time * Singleton<ApplicationContainer>.Instance.GlobalConst.HARD_MOD_COOFICIENT);
                 m_timer.Init(time, delegate
                 {
                     LoseLevel(LocalizationManager.GetTermTranslation("common/ho_time_over"));
@@ -706,19 +705,19 @@ namespace Assets.Scripts.Core.Level.HO
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnRestartBot();
                 m_playerScore = 0;
                 m_botScore = 0;
-                if (kh.CardSpot == 0)
+                if (m_levelModel.CardSpot == 0)
                 {
                     // Bot target without card spots: integer division of one less than the pair
                     // count by two. E.g. 9 pairs give 4 and 10 pairs give 4. With card spots the
                     // target is the CardSpot value itself.
-                    m_aimScoreForBot = (kh.PairCount - 1) / 2;
+                    m_aimScoreForBot = (m_levelModel.PairCount - 1) / 2;
                 }
                 else
                 {
-                    m_aimScoreForBot = kh.CardSpot;
+                    m_aimScoreForBot = m_levelModel.CardSpot;
                 }
             }
-            if (kh.Type == "bigsmall")
+            if (m_levelModel.Type == "bigsmall")
             {
                 // bigsmall shows remaining pairs counted by halves of each group. Card-spot bot
                 // levels show the bot target, and the rest show the number of groups left.
@@ -740,7 +739,7 @@ namespace Assets.Scripts.Core.Level.HO
             m_timer.OnChangeTimEvent += ChangeLevelTime;
             // Silhouette levels start with every item blocked. CalculateSiluetItems then unblocks
             // only the pairs whose sprites are shown in the silhouettes.
-            if (m_hasSiluet && kh.CardSpot == 0)
+            if (m_hasSiluet && m_levelModel.CardSpot == 0)
             {
                 foreach (KeyValuePair<int, List<LevelItem>> itemsDictionary in m_itemsDictionary)
                 {
@@ -791,10 +790,10 @@ namespace Assets.Scripts.Core.Level.HO
                     m_siluetSprite = new List<Sprite>();
                 }
 
-                // Walks the last kh.Siluet keys in the order the dictionary lists them. The num2
+                // Walks the last m_levelModel.Siluet keys in the order the dictionary lists them. The num2
                 // >= 0 check covers fewer pairs than silhouette slots, e.g. Siluet 3 with 2 keys
                 // visits indices 1 and 0 only.
-                for (int num2 = list.Count - 1; num2 > list.Count - 1 - kh.Siluet; num2--)
+                for (int num2 = list.Count - 1; num2 > list.Count - 1 - m_levelModel.Siluet; num2--)
                 {
                     if (num2 >= 0)
                     {
@@ -821,7 +820,7 @@ namespace Assets.Scripts.Core.Level.HO
                     m_siluetSprite.Remove(replace);
                 }
 
-                if (kh.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
+                if (m_levelModel.Type == "bigsmall" && m_itemsDictionary.ContainsKey(keyPair))
                 {
                     // Only bigsmall reports which slot changed, and only while the pair for
                     // keyPair still exists. In every other case -1 is sent.
@@ -829,7 +828,7 @@ namespace Assets.Scripts.Core.Level.HO
                 }
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeSiluetItems(m_siluetSprite, isFirstTime, num);
             }
-            if (kh.IsStaying)
+            if (m_levelModel.IsStaying)
             {
                 m_isSiluetCalculationBlocked = false;
             }
@@ -899,7 +898,7 @@ namespace Assets.Scripts.Core.Level.HO
             }
             else
             {
-                if (kh.IsColor)
+                if (m_levelModel.IsColor)
                 {
                     list2 = m_listColorSprite;
                 }
@@ -938,7 +937,7 @@ namespace Assets.Scripts.Core.Level.HO
 
                 m_usedIndexSprites.Add(num);
                 list.Add(list2[num]);
-                if (kh.IsColor)
+                if (m_levelModel.IsColor)
                 {
                     // Colour sprites come in runs of three. num % 3 is the picked sprite's place
                     // in its run, and the other two sprites of that run are marked used. A third
@@ -1002,7 +1001,7 @@ namespace Assets.Scripts.Core.Level.HO
                 return false;
             }
             List<LevelItem> list = m_itemsDictionary[key];
-            if (kh.Type == "bigsmall")
+            if (m_levelModel.Type == "bigsmall")
             {
                 // For bigsmall, only the active items of the group take part.
                 list = m_itemsDictionary[key].FindAll((LevelItem it) => ((HO_Element)it).IsActive);
@@ -1105,7 +1104,7 @@ namespace Assets.Scripts.Core.Level.HO
                         if (m_hasBoxes)
                         {
                             m_boxLastActiveItem = (HO_Element)item;
-                            if (m_clickedBoxIndex >= 0 && kh.Boxes[m_clickedBoxIndex].Key == item.BoxType)
+                            if (m_clickedBoxIndex >= 0 && m_levelModel.Boxes[m_clickedBoxIndex].Key == item.BoxType)
                             {
                                 Singleton<ApplicationContainer>.Instance.EventHolder.OnDecreaseBoxCount(m_clickedBoxIndex);
                             }
@@ -1113,7 +1112,7 @@ namespace Assets.Scripts.Core.Level.HO
                             {
                                 if (m_clickedBoxIndex >= 0)
                                 {
-                                    if (kh.Boxes[m_clickedBoxIndex].Key != item.BoxType)
+                                    if (m_levelModel.Boxes[m_clickedBoxIndex].Key != item.BoxType)
                                     {
                                         m_boxLastActiveItem = null;
                                         Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
@@ -1285,7 +1284,7 @@ namespace Assets.Scripts.Core.Level.HO
                 m_scoreBoneseFactor = 1;
             });
             Singleton<ApplicationContainer>.Instance.EventHolder.OnAddScore(m_currentScore);
-            if (kh.Type == "bigsmall")
+            if (m_levelModel.Type == "bigsmall")
             {
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnChangePairInIngamePanel(CalculateCount());
             }
@@ -1309,7 +1308,7 @@ namespace Assets.Scripts.Core.Level.HO
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
                 int num = 50;
-                if(kh.LevelNumber < 1)
+                if(m_levelModel.LevelNumber < 1)
                 {
                     num = 10;
                 }
@@ -1323,25 +1322,25 @@ namespace Assets.Scripts.Core.Level.HO
             {
                 // Mode 0 ranks stars against the best bot score plus 150, sorted highest first.
                 // The shown score instead uses elapsed time, clamped to 0..Time.
-                kh.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
-                m_score = kh.BotScore[0].Value + 150;
+                m_levelModel.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
+                m_score = m_levelModel.BotScore[0].Value + 150;
                 int num2 = 50;
-                if(kh.LevelNumber < 1)
+                if(m_levelModel.LevelNumber < 1)
                 {
                     num2 = 10;
                 }
-                m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(kh.Time - m_timer.CurrentTime, 0f, kh.Time) * num2) + m_bonuseScore;
+                m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(m_levelModel.Time - m_timer.CurrentTime, 0f, m_levelModel.Time) * num2) + m_bonuseScore;
             }
             // More than TotalScore times the three-star factor gives 3 stars, more than the
             // two-star factor gives 2, otherwise 1. A win never gives 0 stars.
-            int starCount = (((float)kh.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < (float)m_score) ? 3 : (((float)kh.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < (float)m_score) ? 2 : 1));
+            int starCount = (((float)m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < (float)m_score) ? 3 : (((float)m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < (float)m_score) ? 2 : 1));
             m_levelData.Score = m_scoreLevelComplete;
             m_levelData.CristalFound = m_cristalfound;
             m_levelData.TimeLeft = m_timer.CurrentTime;
             m_levelData.StarCount = starCount;
             m_levelData.NoHintBonuse = m_bonuseHint;
-            m_levelData.BotScore = kh.BotScore;
-            m_levelData.LevelNumber = kh.LevelNumber;
+            m_levelData.BotScore = m_levelModel.BotScore;
+            m_levelData.LevelNumber = m_levelModel.LevelNumber;
         }
 
         /// <summary>
@@ -1380,7 +1379,7 @@ namespace Assets.Scripts.Core.Level.HO
                 fakeRandomKey = UnityEngine.Random.Range(m_fakeItemsDictionary.Keys.Min(), m_fakeItemsDictionary.Keys.Max());
             }
 
-            if (kh.Type == "halves")
+            if (m_levelModel.Type == "halves")
             {
                 m_timeRundomMove.Init(1f, delegate
                 {
@@ -1543,57 +1542,57 @@ namespace Assets.Scripts.Core.Level.HO
             if (m_hasBot)
             {
                 text = "bot";
-                list.Add(kh.BotFighter.ToString());
+                list.Add(m_levelModel.BotFighter.ToString());
             }
             else
             {
-                text = kh.Type;
-                if (kh.IsBlackWhite)
+                text = m_levelModel.Type;
+                if (m_levelModel.IsBlackWhite)
                 {
                     list.Add("isBW");
                 }
 
-                if (kh.IsDouble)
+                if (m_levelModel.IsDouble)
                 {
                     list.Add("isDouble");
                 }
 
-                if (kh.CountOfBombs > 0)
+                if (m_levelModel.CountOfBombs > 0)
                 {
                     list.Add("isBomb");
                 }
 
-                if (kh.CountOfLeaves > 0)
+                if (m_levelModel.CountOfLeaves > 0)
                 {
                     list.Add("isLeaves");
                 }
 
-                if (kh.IsColor)
+                if (m_levelModel.IsColor)
                 {
                     list.Add("isColor");
                 }
 
-                if (kh.IsMoving)
+                if (m_levelModel.IsMoving)
                 {
                     list.Add("isMoving");
                 }
 
-                if (kh.IsStaying)
+                if (m_levelModel.IsStaying)
                 {
                     list.Add("isStaying");
                 }
 
-                if (kh.CardSpot > 0)
+                if (m_levelModel.CardSpot > 0)
                 {
                     list.Add("isCard");
                 }
 
-                if (kh.Boxes.Count > 0)
+                if (m_levelModel.Boxes.Count > 0)
                 {
                     list.Add("isBoxes");
                 }
 
-                if (kh.Siluet > 0)
+                if (m_levelModel.Siluet > 0)
                 {
                     list.Add("isSiluet");
                 }
@@ -1615,7 +1614,7 @@ namespace Assets.Scripts.Core.Level.HO
                 }
                 else if (!m_hasBot)
                 {
-                    ShowHintHelp(kh.Type);
+                    ShowHintHelp(m_levelModel.Type);
                 }
             });
         }
@@ -1628,8 +1627,8 @@ namespace Assets.Scripts.Core.Level.HO
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
             {
                 num = Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.VSDifficulty;
-                num2 = kh.BotSpeedCoef;
-                num3 = kh.BotWaitCoef;
+                num2 = m_levelModel.BotSpeedCoef;
+                num3 = m_levelModel.BotWaitCoef;
                 Debug.Log("overall " + num);
                 Debug.Log("botspeed " + num2);
                 Debug.Log("botwait " + num3);
@@ -1638,7 +1637,7 @@ namespace Assets.Scripts.Core.Level.HO
             // the shortfall of each factor below 1. E.g. wait 2, difficulty 0.8, wait coefficient
             // 0.5 give 2 + 2 * 0.2 + 2 * 0.5 = 3.4. Outside mode 0 all factors are 1, so both
             // values are used unchanged.
-            InitializeBotController(kh.BotSpeed * num * num2, kh.BotWaitTime + (kh.BotWaitTime * (1f - num) + kh.BotWaitTime * (1f - num3)));
+            InitializeBotController(m_levelModel.BotSpeed * num * num2, m_levelModel.BotWaitTime + (m_levelModel.BotWaitTime * (1f - num) + m_levelModel.BotWaitTime * (1f - num3)));
             m_timer.Resume();
             if (m_hasCardSpot)
             {
@@ -1646,7 +1645,7 @@ namespace Assets.Scripts.Core.Level.HO
             }
             else
             {
-                ShowHintHelp(kh.Type);
+                ShowHintHelp(m_levelModel.Type);
             }
         }
 
@@ -1660,11 +1659,11 @@ namespace Assets.Scripts.Core.Level.HO
             if (m_botController == null)
             {
                 m_botController = Instantiate(m_botControllerObject, transform).GetComponent<BotController>();
-                m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, kh);
+                m_botController.Initialize(OnHintForBot, botSpeed, botWaitTime, m_levelModel);
             }
             else
             {
-                m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, kh);
+                m_botController.RestartBot(OnHintForBot, botSpeed, botWaitTime, m_levelModel);
             }
         }
 
@@ -1684,7 +1683,7 @@ namespace Assets.Scripts.Core.Level.HO
                     Singleton<ApplicationContainer>.Instance.UIController.ShowMessageDialog(message, delegate
                     {
                         message = string.Empty;
-                        Singleton<ApplicationContainer>.Instance.UIController.ShowBotDifficulty(kh, delegate
+                        Singleton<ApplicationContainer>.Instance.UIController.ShowBotDifficulty(m_levelModel, delegate
                         {
                             base.LoseLevel(message);
                         });
@@ -1829,7 +1828,7 @@ namespace Assets.Scripts.Core.Level.HO
 
         private void NeedShowAutoHint()
         {
-            ShowHintHelp(kh.Type);
+            ShowHintHelp(m_levelModel.Type);
         }
 
         /// <summary>
@@ -1884,7 +1883,7 @@ namespace Assets.Scripts.Core.Level.HO
 
         private void RestartRandomMove()
         {
-            if (m_timeRundomMove == null && kh.IsMoving)
+            if (m_timeRundomMove == null && m_levelModel.IsMoving)
             {
                 m_timeRundomMove = AddTimer();
                 RandomMoveItem();

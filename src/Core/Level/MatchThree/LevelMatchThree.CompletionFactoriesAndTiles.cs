@@ -193,7 +193,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 			// Builds a fresh copy, so later edits to m_gnomesList do not touch the level model's
 			// lists.
 			m_gnomesList = new List<List<string>>();
-			foreach (var list1 in this.kh.ModelForMatchTree.GnomesList)
+			foreach (var list1 in this.m_levelModel.ModelForMatchTree.GnomesList)
 			{
 				var tempList = new List<string>();
 				foreach (var list2 in list1)
@@ -225,7 +225,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 		/// </summary>
 		private void MovesToScoreLevelComplete()
 		{
-			int num = kh.movesCount - m_movesCount;
+			int num = m_levelModel.movesCount - m_movesCount;
 			if (num > 0)
 			{
 				int num1 = num / 2;
@@ -311,7 +311,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 		/// </summary>
 		private void ChangeFactoryConnectOnColumn(int column)
 		{
-			for(int i = this.kh.rowsCount-1; i > 0; i--)
+			for(int i = this.m_levelModel.rowsCount-1; i > 0; i--)
 			{
 				MatchThreeCell cell = m_fieldCellsArray[i, column];
 				if(cell.CellModel.CellType != TypeOfCell.Cell_Absent && cell.CellModel.CellType != TypeOfCell.Cell_Factory)
@@ -356,14 +356,14 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				m_matchThreeAnalyzer.GetCellsArray(m_fieldCellsArray);
 				while (true)
 				{
-					for (int i = 0; i < kh.columnsCount; i++)
+					for (int i = 0; i < m_levelModel.columnsCount; i++)
 					{
 						bool success = Singleton<ApplicationContainer>.Instance.EventHolder.OnAnalyzAllCellsInColumn(m_fieldCellsArray[0, i]);
 						tempNum++;
 					}
 					// Every pass adds columnsCount, so this holds on each pass and the counter is
 					// reset.
-					if (tempNum >= kh.columnsCount)
+					if (tempNum >= m_levelModel.columnsCount)
 					{
 						tempNum = 0;
 
@@ -446,7 +446,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 								// Darkness covers the item: its collider is turned off, it is
 								// hidden, and the cell becomes a virtual hold.
 								cell.CellModel.ItemOnCell.SetCollider(false);
-								(tile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Darkness", MatchThreeElementType.M3_Darkness, kh, false));
+								(tile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Darkness", MatchThreeElementType.M3_Darkness, m_levelModel, false));
 								tile.transform.position = cell.transform.position + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_OVER;
 							CreateTileMoveAnimation(tile, tile.transform.position, result[resultNum].Value);
 							m_fieldCellsArray[cell.Row, cell.Column].CellModel.ItemOnCell.ItemHoldType = ItemHoldType.Item_Hold_Not_Visible;
@@ -456,7 +456,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 								ChangeFactoryConnectOnColumn(cell.Column);
 								break;
 							case MatchThreeElementType.M3_Slim:
-								(tile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Slime", MatchThreeElementType.M3_Slim, kh, false));
+								(tile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Slime", MatchThreeElementType.M3_Slim, m_levelModel, false));
 								tile.transform.position = cell.transform.position + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
 							CreateTileMoveAnimation(tile, tile.transform.position, result[resultNum].Value);
 							// Under slime the item stays visible but can only move diagonally.
@@ -503,7 +503,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 					switch (tileType)
 					{
 						case MatchThreeElementType.M3_Clouds:
-							(tile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", MatchThreeElementType.M3_Clouds, kh, false));
+							(tile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", MatchThreeElementType.M3_Clouds, m_levelModel, false));
 							tile.transform.position = cell.transform.position + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
 							CreateTileScaleAnimation(tile);
 							break;
@@ -549,7 +549,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 					Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_DIAGONAL_TOP_LEFT,
 					m_fieldCellsArray,
-					false, kh))
+					false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row - 1, cell.Column - 1], tileType, needAngles);
 				}
@@ -557,7 +557,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_DIAGONAL_TOP_RIGHT,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row - 1, cell.Column + 1], tileType, needAngles);
 				}
@@ -565,7 +565,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_DIAGONAL_BOTTOM_LEFT,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row + 1, cell.Column - 1], tileType, needAngles);
 				}
@@ -573,7 +573,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_DIAGONAL_BOTTOM_RIGHT,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row + 1, cell.Column + 1], tileType, needAngles);
 				}
@@ -581,7 +581,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Vector2.left,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row, cell.Column - 1], tileType, needAngles);
 				}
@@ -590,7 +590,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Vector2.right,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row, cell.Column + 1], tileType, needAngles);
 				}
@@ -599,7 +599,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Vector2.up,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row - 1, cell.Column], tileType, needAngles);
 				}
@@ -608,7 +608,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				if (m_matchThreeAnalyzer.CheckNeighbourForCell(cell.Row, cell.Column, tileType,
 				Vector2.down,
 				m_fieldCellsArray,
-				false, kh))
+				false, m_levelModel))
 				{
 					ReloadTileOnCell(m_fieldCellsArray[cell.Row + 1, cell.Column], tileType, needAngles);
 				}
@@ -653,24 +653,24 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				{
 					case MatchThreeElementType.M3_Darkness:
 						(tile as TileDarkness).DestroyQuarters();
-						(tile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Darkness", tileType, kh, false));
+						(tile as TileDarkness).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Darkness", tileType, m_levelModel, false));
 						tile.transform.localPosition = cell.transform.localPosition + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_OVER;
 						break;
 					case MatchThreeElementType.M3_Slim:
 						(tile as TileSlime).DestroyQuarters();
-						(tile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Slime", tileType, kh, false));
+						(tile as TileSlime).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Slime", tileType, m_levelModel, false));
 						tile.transform.localPosition = cell.transform.localPosition + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
 						break;
 					case MatchThreeElementType.M3_Clouds:
 						(tile as TileClouds).DestroyQuarters();
-						(tile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", tileType, kh, false));
+						(tile as TileClouds).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "RaysOfGoodness", tileType, m_levelModel, false));
 						tile.transform.localPosition = cell.transform.localPosition + Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_UNDER;
 						break;
 					case MatchThreeElementType.M3_Rock_Ore_1:
 					case MatchThreeElementType.M3_Rock_Ore_2:
 					case MatchThreeElementType.M3_Rock_Ore_3:
 						(tile as TileOre).DestroyQuarters();
-						(tile as TileOre).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Ore", tileType, kh, false), GetSprite(tileType), false, needAngles);
+						(tile as TileOre).Initialize(GenerateTiledSprites(new Vector2(cell.Row, cell.Column), "Ore", tileType, m_levelModel, false), GetSprite(tileType), false, needAngles);
 						// Ore uses the offset alone as local position, not the cell position plus
 						// the offset like the other tiles.
 						tile.transform.localPosition = Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_TILE_POS_OVER;
@@ -719,14 +719,14 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 				{
 					neighborCells.Add(m_fieldCellsArray[cell.Row, cell.Column - 1]);
 				}
-				if (cell.Column != kh.columnsCount - 1
+				if (cell.Column != m_levelModel.columnsCount - 1
 					&& m_fieldCellsArray[cell.Row, cell.Column + 1] != null
 					&& m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_Absent
 					)
 				{
 					neighborCells.Add(m_fieldCellsArray[cell.Row, cell.Column + 1]);
 				}
-				if (cell.Row != kh.rowsCount - 1
+				if (cell.Row != m_levelModel.rowsCount - 1
 					&& m_fieldCellsArray[cell.Row + 1, cell.Column] != null
 					&& m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Absent
 					)

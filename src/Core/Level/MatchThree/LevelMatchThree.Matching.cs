@@ -363,7 +363,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         private void CheckGnomes(MatchThreeCell currentCell)
         {
-            string gnomeCell = kh.ModelForMatchTree.GnomesMarkup[currentCell.Row, currentCell.Column];
+            string gnomeCell = m_levelModel.ModelForMatchTree.GnomesMarkup[currentCell.Row, currentCell.Column];
             if (gnomeCell != null)
             {
                 if (gnomeCell.Contains("/"))

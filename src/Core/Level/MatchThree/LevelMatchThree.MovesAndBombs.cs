@@ -93,7 +93,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 if (cell != null)
                 {
                     // если это не последний снизу ряд то
-                    if (moveModel.EndCell.Row < kh.rowsCount)
+                    if (moveModel.EndCell.Row < m_levelModel.rowsCount)
                     {
                         // делаем свап с нижней ячейкой
                         SwapCollapse(m_fieldCellsArray[moveModel.EndCell.Row + 1, moveModel.EndCell.Column], null, false);
@@ -310,7 +310,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         {
             // On a few levels, the first bomb explosion also completes a tutorial step. The stored
             // key makes this happen once per step, even across sessions.
-            if (kh.LevelNumber == 4)
+            if (m_levelModel.LevelNumber == 4)
             {
                 // The key is the tutorial step prefix plus a step offset; the offsets differ per
                 // level.
@@ -322,7 +322,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     Singleton<ApplicationContainer>.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (kh.LevelNumber == 9)
+            else if (m_levelModel.LevelNumber == 9)
             {
                 if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 107))
                 {
@@ -331,7 +331,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     Singleton<ApplicationContainer>.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (kh.LevelNumber == 14)
+            else if (m_levelModel.LevelNumber == 14)
             {
                 if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 110))
                 {
@@ -340,7 +340,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     Singleton<ApplicationContainer>.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (kh.LevelNumber == 19)
+            else if (m_levelModel.LevelNumber == 19)
             {
                 if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 112))
                 {
@@ -349,7 +349,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
                     Singleton<ApplicationContainer>.Instance.EventHolder.OnStartCheckForPotentialMatches();
                 }
             }
-            else if (kh.LevelNumber == 63)
+            else if (m_levelModel.LevelNumber == 63)
             {
                 if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 125))
                 {
@@ -461,10 +461,10 @@ namespace Assets.Scripts.Core.Level.MatchThree
             rEnd += coef;
             // Right and bottom bounds stop at the last index, for example column 7 on an 8-column
             // field.
-            if (rEnd >= kh.columnsCount) rEnd = kh.columnsCount - 1;
+            if (rEnd >= m_levelModel.columnsCount) rEnd = m_levelModel.columnsCount - 1;
             int dEnd = y;
             dEnd += coef;
-            if (dEnd >= kh.rowsCount) dEnd = kh.rowsCount - 1;
+            if (dEnd >= m_levelModel.rowsCount) dEnd = m_levelModel.rowsCount - 1;
             // объявляем двумерный массив
             int sizeOfBombExplosion = coef * 2 + 1;
             // The pattern is square with odd side 2*coef+1, so the bomb sits at its center. Coef 3

@@ -188,12 +188,12 @@ namespace Assets.Scripts.Core.Level.MatchThree {
             // Working grid the trial swaps run on. Array.Copy copies cell references, so every
             // AnalyzSwap below still moves items on the live cells and must be undone by the
             // mirrored swap before the next direction is tried.
-            var tempArray = new MatchThreeCell[kh.rowsCount, kh.columnsCount];
+            var tempArray = new MatchThreeCell[m_levelModel.rowsCount, m_levelModel.columnsCount];
             Array.Copy(m_fieldCellsArray, tempArray, m_fieldCellsArray.Length);
 
 
-            for (int i = 0; i < kh.rowsCount; i++) {
-                for (int j = 0; j < kh.columnsCount; j++) {
+            for (int i = 0; i < m_levelModel.rowsCount; i++) {
+                for (int j = 0; j < m_levelModel.columnsCount; j++) {
                     if (tempArray[i, j].CellModel.IceOnCell == null) {
                         var cellType = tempArray[i, j].CellModel.CellType;
 
@@ -230,7 +230,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                             AnalyzSwap(tempArray[i - 1, j], tempArray[i, j]);
                         }
 
-                        if (i != kh.rowsCount - 1
+                        if (i != m_levelModel.rowsCount - 1
                             && tempArray[i + 1, j].CellModel.IceOnCell == null
                             && tempArray[i + 1, j].CellModel.CellType == TypeOfCell.Cell_Full
                             && tempArray[i, j].CellModel.ItemOnCell.CurrentMatchThreeType != tempArray[i + 1, j].CellModel.ItemOnCell.CurrentMatchThreeType) {
@@ -272,7 +272,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                             AnalyzSwap(tempArray[i, j - 1], tempArray[i, j]);
                         }
 
-                        if (j != kh.columnsCount - 1
+                        if (j != m_levelModel.columnsCount - 1
                             && tempArray[i, j + 1].CellModel.IceOnCell == null
                             && tempArray[i, j + 1].CellModel.CellType == TypeOfCell.Cell_Full
                             && tempArray[i, j].CellModel.ItemOnCell.CurrentMatchThreeType != tempArray[i, j + 1].CellModel.ItemOnCell.CurrentMatchThreeType) {
@@ -365,8 +365,8 @@ namespace Assets.Scripts.Core.Level.MatchThree {
         private List<MatchThreeItem> NoMorePotentionalMatches(int tempInt) {
             var allPotentionalMatchesList = new List<List<MatchThreeItem>>();
 
-            for (int i = 0; i < kh.rowsCount; i++) {
-                for (int j = 0; j < kh.columnsCount; j++) {
+            for (int i = 0; i < m_levelModel.rowsCount; i++) {
+                for (int j = 0; j < m_levelModel.columnsCount; j++) {
                     if (m_fieldCellsArray[i, j] != null && m_fieldCellsArray[i, j].CellModel.CellType == TypeOfCell.Cell_Full) {
                         switch (m_fieldCellsArray[i, j].CellModel.ItemOnCell.CurrentMatchThreeType) {
                             case MatchThreeElementType.M3_Bomb_1:
@@ -420,8 +420,8 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 
             var tempCellList = new List<MatchThreeItem>();
             // Row 0 is left out of the shuffle and stays as it is.
-            for (int i = 1; i < kh.rowsCount; i++) {
-                for (int j = 0; j < kh.columnsCount; j++) {
+            for (int i = 1; i < m_levelModel.rowsCount; i++) {
+                for (int j = 0; j < m_levelModel.columnsCount; j++) {
                     if (m_fieldCellsArray[i, j].CellModel.CellType == TypeOfCell.Cell_Full) {
                         // Only plain chips without ice are lifted out; bombs, rainbows, iced
                         // pieces and other items stay in place.
@@ -434,7 +434,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                     }
                 }
             }
-            var tempArr = new MatchThreeCell[kh.rowsCount, kh.columnsCount];
+            var tempArr = new MatchThreeCell[m_levelModel.rowsCount, m_levelModel.columnsCount];
             // Clone is shallow, so tempArr shares cells with the field and filling it fills the
             // real board.
             tempArr = (MatchThreeCell[,])m_fieldCellsArray.Clone();
@@ -446,8 +446,8 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                 shuffleComplete = true;
                 tempTempList = tempCellList.OrderBy(x => random.Next()).ToList();
                 int kostyl = 0;
-                for (int i = 1; i < kh.rowsCount; i++) {
-                    for (int j = 0; j < kh.columnsCount; j++) {
+                for (int i = 1; i < m_levelModel.rowsCount; i++) {
+                    for (int j = 0; j < m_levelModel.columnsCount; j++) {
                         if (tempArr[i, j].CellModel.CellType == TypeOfCell.Cell_Full) {
                             if (tempArr[i, j].CellModel.ItemOnCell == null) {
                                 // The count of empty full cells equals the number of lifted chips,
@@ -465,8 +465,8 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 
                     if (listOfMatches.Count > 0) {
                         shuffleComplete = false;
-                        for (int i = 1; i < kh.rowsCount; i++) {
-                            for (int j = 0; j < kh.columnsCount; j++) {
+                        for (int i = 1; i < m_levelModel.rowsCount; i++) {
+                            for (int j = 0; j < m_levelModel.columnsCount; j++) {
                                 var cell2 = tempArr[i, j];
                                 if (cell2.CellModel.CellType == TypeOfCell.Cell_Full) {
                                     if (cell2.CellModel.ItemOnCell.CurrentMatchThreeType.ToString().Contains("Chip")) {
@@ -481,8 +481,8 @@ namespace Assets.Scripts.Core.Level.MatchThree {
                     }
                 }
             }
-            for (int i = 1; i < kh.rowsCount; i++) {
-                for (int j = 0; j < kh.columnsCount; j++) {
+            for (int i = 1; i < m_levelModel.rowsCount; i++) {
+                for (int j = 0; j < m_levelModel.columnsCount; j++) {
                     if (m_fieldCellsArray[i, j].CellModel.CellType == TypeOfCell.Cell_Full) {
 
                         MatchThreeCell tempObject = m_fieldCellsArray[i, j];

@@ -321,11 +321,11 @@ namespace Assets.Scripts.Core.Level.MatchThree
                 {
                     neighborsArray.Add(m_fieldCellsArray[cell.Row, cell.Column - 1]);
                 }
-                if (cell.Column != kh.columnsCount - 1 && m_fieldCellsArray[cell.Row, cell.Column + 1] != null && m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_Emty)
+                if (cell.Column != m_levelModel.columnsCount - 1 && m_fieldCellsArray[cell.Row, cell.Column + 1] != null && m_fieldCellsArray[cell.Row, cell.Column + 1].CellModel.CellType != TypeOfCell.Cell_Emty)
                 {
                     neighborsArray.Add(m_fieldCellsArray[cell.Row, cell.Column + 1]);
                 }
-                if (cell.Row != kh.rowsCount - 1 && m_fieldCellsArray[cell.Row + 1, cell.Column] != null && m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Emty)
+                if (cell.Row != m_levelModel.rowsCount - 1 && m_fieldCellsArray[cell.Row + 1, cell.Column] != null && m_fieldCellsArray[cell.Row + 1, cell.Column].CellModel.CellType != TypeOfCell.Cell_Emty)
                 {
                     neighborsArray.Add(m_fieldCellsArray[cell.Row + 1, cell.Column]);
                 }
@@ -500,7 +500,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         private void AddRainbowScore(float score)
         {
-            if (!m_isLevelComplete && kh.LevelNumber >= 2)
+            if (!m_isLevelComplete && m_levelModel.LevelNumber >= 2)
             {
                 m_rainbowScore += score;
                 if (m_rainbowScore >= Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_SCORE_FOR_RAINBOW)
@@ -559,29 +559,29 @@ namespace Assets.Scripts.Core.Level.MatchThree
             {
                 // Sorts the bot scores in descending order, so index 0 holds the best bot, and the
                 // player's score is set to beat it by 150. An empty BotScore list throws here.
-                kh.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) =>
+                m_levelModel.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) =>
                 {
                     return b.Value - a.Value;
                 });
-                m_score = kh.BotScore[0].Value + 150;
+                m_score = m_levelModel.BotScore[0].Value + 150;
                 MovesToScoreLevelComplete();
             }
             // Stars are awarded from the level's TotalScore multiplied by each threshold constant:
             // 3 if the score is above the three-star bar, 2 if it is above the two-star bar, and 1
             // otherwise.
-            int countStar = kh.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 :
-                            kh.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
+            int countStar = m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score ? 3 :
+                            m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score ? 2 : 1;
             // The bonus is stars minus one hammer, so 0 to 2 hammers, granted only after level 5.
             // The value is still stored in HammerCount on every level.
             int tempEraseCount = countStar - 1;
-            if (kh.LevelNumber > 5)
+            if (m_levelModel.LevelNumber > 5)
             {
                 m_eraseCount += tempEraseCount;
             }
             Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeEraseCount(m_eraseCount);
             m_levelData.Score = m_scoreLevelComplete;
             m_levelData.LevelNumber = m_levelModel.LevelNumber;
-            m_levelData.BotScore = kh.BotScore;
+            m_levelData.BotScore = m_levelModel.BotScore;
             m_levelData.StarCount = countStar;
             m_levelData.HammerCount = tempEraseCount;
             if(m_eraseActive)

@@ -78,7 +78,6 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         private Vector3 m_hammerAnimOffset = new Vector3(0.55f, -0.35f, -50f);
         private LevelModel m_levelModel;
-        private LevelModel kh { get { return m_levelModel; } }
         private LevelModel level { get { return m_levelModel; } }
         private IEnumerator m_CheckPotentialMatchesCoroutine;
         private IEnumerator m_AnimatePotentialMatchesCoroutine;
