@@ -193,12 +193,12 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 			// Builds a fresh copy, so later edits to m_gnomesList do not touch the level model's
 			// lists.
 			m_gnomesList = new List<List<string>>();
-			foreach (var list1 in this.m_levelModel.ModelForMatchTree.GnomesList)
+			foreach (var gnomeGroup in this.m_levelModel.ModelForMatchTree.GnomesList)
 			{
 				var tempList = new List<string>();
-				foreach (var list2 in list1)
+				foreach (var gnome in gnomeGroup)
 				{
-					tempList.Add(list2);
+					tempList.Add(gnome);
 				}
 				m_gnomesList.Add(tempList);
 			}
@@ -225,13 +225,13 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 		/// </summary>
 		private void MovesToScoreLevelComplete()
 		{
-			int num = m_levelModel.movesCount - m_movesCount;
-			if (num > 0)
+			int movesUsed = m_levelModel.movesCount - m_movesCount;
+			if (movesUsed > 0)
 			{
-				int num1 = num / 2;
-				for (int i = 0; i < num; i++)
+				int halfMoves = movesUsed / 2;
+				for (int i = 0; i < movesUsed; i++)
 				{
-					if (i <= num1)
+					if (i <= halfMoves)
 					{
 						m_scoreLevelComplete += Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_SCORE_FOR_ONE_MOVE_V1;
 					}
@@ -241,7 +241,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 					}
 				}
 
-				if (num % 2 > 0)
+				if (movesUsed % 2 > 0)
 				{
 					m_scoreLevelComplete += Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_SCORE_FOR_ONE_MOVE_V2;
 				}
@@ -257,10 +257,10 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 		{
 			if (m_movesCount > 0)
 			{
-				int num1 = m_movesCount / 2;
+				int halfMoves = m_movesCount / 2;
 				for (int i = 0; i < m_movesCount; i++)
 				{
-					if (i <= num1)
+					if (i <= halfMoves)
 					{
 						m_score += Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_SCORE_FOR_ONE_MOVE_V1;
 					}
