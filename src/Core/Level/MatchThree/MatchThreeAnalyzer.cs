@@ -33,9 +33,8 @@ namespace Assets.Scripts.Core.Level.MatchThree
             m_ItemMove = itemMove;
             InitEvents();
             HoldCheckList = new List<List<MatchThreeCell>>();
-            // One list per column index; this fixed count of 13 is the most columns
-            // AnalyzAllCellsInColumn can index without going out of range.
-            for (int i = 0; i < 13; i++)
+            // One list per column index, as many as a match-three field has columns.
+            for (int i = 0; i < Singleton<ApplicationContainer>.Instance.GlobalConst.MATCHTHREE_COLUMNS_COUNT; i++)
             {
                 HoldCheckList.Add(new List<MatchThreeCell>());
             }
