@@ -93,8 +93,7 @@ namespace Assets.Scripts.Core.Level.Builders
                     // has no name in MatchThreeElementType fails in Enum.Parse.
                     var currentName = Enum.GetName(typeof(MatchThreeElementType), currentValue);
 
-                    var cellsMarkup = MatchThreeElementType.M3_None;
-                    cellsMarkup = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), currentName);
+                    var cellsMarkup = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), currentName);
 
                     if (cellsMarkup != MatchThreeElementType.M3_None)
                     {
@@ -335,8 +334,7 @@ namespace Assets.Scripts.Core.Level.Builders
 
                         var currentName = Enum.GetName(typeof(MatchThreeElementType), currentCountValue);
 
-                        var currentItem = MatchThreeElementType.M3_None;
-                        currentItem = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), currentName);
+                        var currentItem = (MatchThreeElementType)Enum.Parse(typeof(MatchThreeElementType), currentName);
                         if (currentItem != MatchThreeElementType.M3_Emty_Tile)
                         {
                             // Entries of M3_Emty_Tile create nothing. Every other type gets a

@@ -62,9 +62,8 @@ namespace Assets.Scripts.Core.Level.Builders
                     }
 
                     int type = (int)pepline;
-                    PeplineItem item = new PeplineItem();
 
-                    item = UnityEngine.Object.Instantiate(pepletsObject[type], transform).GetComponent<PeplineItem>();
+                    PeplineItem item = UnityEngine.Object.Instantiate(pepletsObject[type], transform).GetComponent<PeplineItem>();
                     if (colorIndex >= 0)
                     {
                         // Counts colour changes between consecutive coloured cells in read order,

@@ -70,8 +70,7 @@ namespace Assets.Scripts.Core.Level.MatchThree
         /// </summary>
         public Sprite GetSprite(MatchThreeElementType currentType)
         {
-            Sprite sprite = new Sprite();
-            sprite = m_spriteAtlas.GetSprite(currentType.ToString());
+            Sprite sprite = m_spriteAtlas.GetSprite(currentType.ToString());
             return sprite;
         }
 

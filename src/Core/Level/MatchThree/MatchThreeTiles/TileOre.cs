@@ -98,9 +98,8 @@ namespace Assets.Scripts.Core.Level.MatchThree.MatchThreeTiles
         /// </summary>
         public void StartMoving()
         {
-            List<Sprite> spriteList = null;
             // The returned list must hold at least eight sprites or the indexing below throws.
-            spriteList = ApplicationContainer.Instance.EventHolder.OnGenerateSquareTile("Ore", CurrentMatchThreeType);
+            List<Sprite> spriteList = ApplicationContainer.Instance.EventHolder.OnGenerateSquareTile("Ore", CurrentMatchThreeType);
             m_quarter1.sprite = spriteList[0];
             m_quarter2.sprite = spriteList[2];
             m_quarter3.sprite = spriteList[4];
