@@ -226,28 +226,28 @@ namespace Assets.Scripts.Core.Level.HO
         public override List<Vector2> OnHint()
         {
             m_bonuseScore = 0;
-            List<Vector2> list = base.OnHint();
-            int num = 0;
-            int num2 = 0;
+            List<Vector2> result = base.OnHint();
+            int heapItemIndex = 0;
+            int hintKey = 0;
             if (m_levelModel.Type != "heap")
             {
-                num2 = m_itemsDictionary.Keys.Max();
+                hintKey = m_itemsDictionary.Keys.Max();
             }
             else
             {
-                List<int> list2 = m_itemsDictionary.Keys.ToList();
+                List<int> keys = m_itemsDictionary.Keys.ToList();
                 // Heap hints walk the keys from the last one backwards, one per hint, and wrap to
                 // the end once every key has been hinted. E.g. with 4 keys: indices 3, 2, 1, 0,
                 // then 3 again.
-                if (list2.Count <= m_hintUsed)
+                if (keys.Count <= m_hintUsed)
                 {
                     m_hintUsed = 0;
                 }
-                num2 = list2[list2.Count - m_hintUsed - 1];
+                hintKey = keys[keys.Count - m_hintUsed - 1];
             }
 
             m_hintUsed++;
-            List<Vector2> list3 = new List<Vector2>();
+            List<Vector2> hintPositions = new List<Vector2>();
             if (m_hasBot)
             {
                 if (m_hasCardSpot)
@@ -256,15 +256,15 @@ namespace Assets.Scripts.Core.Level.HO
                     // the player, and return null when none has.
                     foreach (List<LevelItem> value in m_itemsDictionary.Values)
                     {
-                        List<LevelItem> list4 = value.FindAll((LevelItem it) => it.IsAvailableForPlayer);
-                        if (list4.Count >= 2)
+                        List<LevelItem> playerItems = value.FindAll((LevelItem it) => it.IsAvailableForPlayer);
+                        if (playerItems.Count >= 2)
                         {
-                            foreach (LevelItem item in list4)
+                            foreach (LevelItem item in playerItems)
                             {
-                                list.Add(item.transform.position);
+                                result.Add(item.transform.position);
                             }
 
-                            return list;
+                            return result;
                         }
                     }
                     return null;
@@ -275,12 +275,12 @@ namespace Assets.Scripts.Core.Level.HO
                     // In halves bot levels a pair the bot is already going for is skipped for the
                     // second-highest key. With a single key there is nothing else to hint, so null
                     // is returned.
-                    if (((HO_Halves)m_itemsDictionary[num2][0]).IsTargetedByBot)
+                    if (((HO_Halves)m_itemsDictionary[hintKey][0]).IsTargetedByBot)
                     {
                         if (m_itemsDictionary.Keys.Count >= 2)
                         {
-                            List<int> list5 = m_itemsDictionary.Keys.ToList();
-                            num2 = list5[list5.Count - 2];
+                            List<int> keys = m_itemsDictionary.Keys.ToList();
+                            hintKey = keys[keys.Count - 2];
                         }else{
                             return null;
                         }
@@ -290,22 +290,22 @@ namespace Assets.Scripts.Core.Level.HO
                 {
                     // Other bot levels skip the highest key only when every one of its items is
                     // already targeted by the bot.
-                    bool flag = true;
-                    foreach (LevelItem item2 in m_itemsDictionary[num2])
+                    bool allTargetedByBot = true;
+                    foreach (LevelItem groupItem in m_itemsDictionary[hintKey])
                     {
-                        if (!item2.IsTargetedByBot)
+                        if (!groupItem.IsTargetedByBot)
                         {
-                            flag = false;
+                            allTargetedByBot = false;
                             break;
                         }
                     }
 
-                    if (flag)
+                    if (allTargetedByBot)
                     {
                         if (m_itemsDictionary.Keys.Count >= 2)
                         {
-                            List<int> list6 = m_itemsDictionary.Keys.ToList();
-                            num2 = list6[list6.Count - 2];
+                            List<int> keys = m_itemsDictionary.Keys.ToList();
+                            hintKey = keys[keys.Count - 2];
                         }else{
                             return null;
                         }
@@ -315,77 +315,77 @@ namespace Assets.Scripts.Core.Level.HO
 
             if (m_levelModel.Type == "halves")
             {
-                m_itemsDictionary[num2][0].IsHinted = true;
-                list3 = ((HO_Halves)m_itemsDictionary[num2][0]).GetHintPos();
+                m_itemsDictionary[hintKey][0].IsHinted = true;
+                hintPositions = ((HO_Halves)m_itemsDictionary[hintKey][0]).GetHintPos();
                 if (m_hasBoxes)
                 {
-                    BoxType boxType = ((HO_Halves)m_itemsDictionary[num2][0]).BoxType;
+                    BoxType boxType = ((HO_Halves)m_itemsDictionary[hintKey][0]).BoxType;
                     int index = m_levelModel.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
-                    Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
-                    list3.Add(vector);
+                    Vector2 boxPosition = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
+                    hintPositions.Add(boxPosition);
                 }
 
-                return list3;
+                return hintPositions;
             }
 
             // Keeps the key at or above the lowest one present.
-            if (num2 < m_itemsDictionary.Keys.Min())
+            if (hintKey < m_itemsDictionary.Keys.Min())
             {
-                num2 = m_itemsDictionary.Keys.Min();
+                hintKey = m_itemsDictionary.Keys.Min();
             }
 
             if (m_levelModel.Type == "bigsmall")
             {
-                Vector2 vector2 = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).transform.localPosition;
-                Vector2 vector3 = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementSmol).transform.localPosition;
-                list.Add(vector2);
-                list.Add(vector3);
+                Vector2 bigPosition = m_itemsDictionary[hintKey].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).transform.localPosition;
+                Vector2 smallPosition = m_itemsDictionary[hintKey].Find((LevelItem it) => it.CurrentType == ElementType.HoElementSmol).transform.localPosition;
+                result.Add(bigPosition);
+                result.Add(smallPosition);
                 if (m_hasBoxes)
                 {
-                    BoxType boxType = m_itemsDictionary[num2].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).BoxType;
+                    BoxType boxType = m_itemsDictionary[hintKey].Find((LevelItem it) => it.CurrentType == ElementType.HoElementBig).BoxType;
                     int index = m_levelModel.Boxes.FindIndex((KeyValuePair<BoxType, int> item) => item.Key == boxType);
-                    Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
-                    list.Add(vector);
+                    Vector2 boxPosition = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
+                    result.Add(boxPosition);
                 }
             }
             else
             {
-                foreach (HO_Element item3 in m_itemsDictionary[num2])
+                foreach (HO_Element hintedItem in m_itemsDictionary[hintKey])
                 {
-                    item3.IsHinted = true;
+                    hintedItem.IsHinted = true;
                     if (m_levelModel.Type == "heap")
                     {
                         // Heap hints pull the first item to the left edge and the second to the
                         // right, 100 units closer to the camera. Double heaps use the top-left and
                         // bottom-right corners instead. Single heaps use y 0.
-                        Vector3 vector4 = Vector3.zero;
-                        if (num == 0)
+                        Vector3 targetPosition = Vector3.zero;
+                        if (heapItemIndex == 0)
                         {
-                            vector4 = (m_levelModel.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, 0f, item3.transform.localPosition.z - 100f));
+                            targetPosition = (m_levelModel.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y, hintedItem.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x, 0f, hintedItem.transform.localPosition.z - 100f));
                         }
                         else
                         {
-                            vector4 = (m_levelModel.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y, item3.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, 0f, item3.transform.localPosition.z - 100f));
+                            targetPosition = (m_levelModel.IsDouble ? new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y, hintedItem.transform.localPosition.z - 100f) : new Vector3(Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x, 0f, hintedItem.transform.localPosition.z - 100f));
                         }
 
-                        item3.MoveTo(vector4, null, 0.4f);
-                        list.Add(new Vector2(vector4.x, vector4.y));
-                        item3.SetLayerIndex(num);
-                        num++;
+                        hintedItem.MoveTo(targetPosition, null, 0.4f);
+                        result.Add(new Vector2(targetPosition.x, targetPosition.y));
+                        hintedItem.SetLayerIndex(heapItemIndex);
+                        heapItemIndex++;
                     }
                     else
                     {
-                        list.Add(new Vector2(item3.transform.position.x, item3.transform.position.y));
+                        result.Add(new Vector2(hintedItem.transform.position.x, hintedItem.transform.position.y));
                     }
 
                     if (m_hasBoxes)
                     {
-                        BoxType boxType = item3.BoxType;
+                        BoxType boxType = hintedItem.BoxType;
                         int index = m_levelModel.Boxes.FindIndex((KeyValuePair<BoxType, int> it) => it.Key == boxType);
-                        Vector2 vector = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
-                        if (!list.Contains(vector))
+                        Vector2 boxPosition = (Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(index);
+                        if (!result.Contains(boxPosition))
                         {
-                            list.Add(vector);
+                            result.Add(boxPosition);
                         }
                     }
 
@@ -394,24 +394,24 @@ namespace Assets.Scripts.Core.Level.HO
                         // Pulls a hinted item 100 units toward the camera only while it is still
                         // above -100, so repeated hints don't keep pushing it. E.g. z -50 becomes
                         // -150, and a later hint leaves -150 as it is.
-                        float num3 = (item3.transform.localPosition.z > -100f) ? (item3.transform.localPosition.z - 100f) : item3.transform.localPosition.z;
-                        item3.transform.localPosition = new Vector3(item3.transform.localPosition.x, item3.transform.localPosition.y, num3);
+                        float hintZ = (hintedItem.transform.localPosition.z > -100f) ? (hintedItem.transform.localPosition.z - 100f) : hintedItem.transform.localPosition.z;
+                        hintedItem.transform.localPosition = new Vector3(hintedItem.transform.localPosition.x, hintedItem.transform.localPosition.y, hintZ);
                         if (m_levelModel.IsMoving)
                         {
                             // A moving item stops while hinted. RandomMoveItem is passed as the
                             // callback.
-                            item3.StopMove(RandomMoveItem);
+                            hintedItem.StopMove(RandomMoveItem);
                         }
                     }
 
                     if (!m_hasCardSpot)
                     {
-                        item3.SetLayerIndex(m_hintUsed);
+                        hintedItem.SetLayerIndex(m_hintUsed);
                     }
                 }
             }
 
-            return list;
+            return result;
         }
 
         /// <summary>
@@ -429,37 +429,37 @@ namespace Assets.Scripts.Core.Level.HO
             {
                 foreach (List<LevelItem> value in m_itemsDictionary.Values)
                 {
-                    List<LevelItem> list = value.FindAll((LevelItem it) => it.IsAvailableForBot);
-                    if (list.Count >= 2)
+                    List<LevelItem> botItems = value.FindAll((LevelItem it) => it.IsAvailableForBot);
+                    if (botItems.Count >= 2)
                     {
                         // The first item is one only the bot can reach, and the second is one both
                         // sides can reach.
                         LevelItem item = value.Find((LevelItem it) => !it.IsAvailableForPlayer && it.IsAvailableForBot);
-                        LevelItem item2 = value.Find((LevelItem it) => it.IsAvailableForPlayer && it.IsAvailableForBot);
-                        List<LevelItem> list2 = new List<LevelItem>();
-                        list2.Add(item);
-                        list2.Add(item2);
-                        return list2;
+                        LevelItem sharedItem = value.Find((LevelItem it) => it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        List<LevelItem> botPair = new List<LevelItem>();
+                        botPair.Add(item);
+                        botPair.Add(sharedItem);
+                        return botPair;
                     }
                 }
                 return null;
             }
-            int num = m_itemsDictionary.Keys.Max();
+            int botKey = m_itemsDictionary.Keys.Max();
             if (m_levelModel.Type == "halves")
             {
                 // For halves, either half being active or the pair being hinted means the player
                 // is on it.
-                if (((HO_Halves)m_itemsDictionary[num][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[num][0]).IsActive_2 || m_itemsDictionary[num][0].IsHinted)
+                if (((HO_Halves)m_itemsDictionary[botKey][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[botKey][0]).IsActive_2 || m_itemsDictionary[botKey][0].IsHinted)
                 {
                     if (m_itemsDictionary.Keys.Count >= 2)
                     {
-                        List<int> list3 = m_itemsDictionary.Keys.ToList();
-                        num = list3[list3.Count - 2];
-                        if (((HO_Halves)m_itemsDictionary[num][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[num][0]).IsActive_2 || m_itemsDictionary[num][0].IsHinted)
+                        List<int> keys = m_itemsDictionary.Keys.ToList();
+                        botKey = keys[keys.Count - 2];
+                        if (((HO_Halves)m_itemsDictionary[botKey][0]).IsActive_1 || ((HO_Halves)m_itemsDictionary[botKey][0]).IsActive_2 || m_itemsDictionary[botKey][0].IsHinted)
                         {
                             if (m_itemsDictionary.Keys.Count >= 3)
                             {
-                                num = list3[list3.Count - 3];
+                                botKey = keys[keys.Count - 3];
                             }
                             else
                             {
@@ -475,32 +475,32 @@ namespace Assets.Scripts.Core.Level.HO
             }
             else
             {
-                bool flag = false;
-                foreach (LevelItem item in m_itemsDictionary[num])
+                bool switchedToSecondKey = false;
+                foreach (LevelItem item in m_itemsDictionary[botKey])
                 {
                     if (item.IsActive || item.IsHinted)
                     {
                         if (m_itemsDictionary.Keys.Count >= 2)
                         {
-                            List<int> list4 = m_itemsDictionary.Keys.ToList();
-                            num = list4[list4.Count - 2];
-                            flag = true;
+                            List<int> keys = m_itemsDictionary.Keys.ToList();
+                            botKey = keys[keys.Count - 2];
+                            switchedToSecondKey = true;
                             break;
                         }
                         return null;
                     }
                 }
 
-                if (flag)
+                if (switchedToSecondKey)
                 {
-                    foreach (LevelItem item2 in m_itemsDictionary[num])
+                    foreach (LevelItem secondKeyItem in m_itemsDictionary[botKey])
                     {
-                        if (item2.IsActive || item2.IsHinted)
+                        if (secondKeyItem.IsActive || secondKeyItem.IsHinted)
                         {
                             if (m_itemsDictionary.Keys.Count >= 3)
                             {
-                                List<int> list5 = m_itemsDictionary.Keys.ToList();
-                                num = list5[list5.Count - 3];
+                                List<int> keys = m_itemsDictionary.Keys.ToList();
+                                botKey = keys[keys.Count - 3];
                                 break;
                             }
                             return null;
@@ -509,13 +509,13 @@ namespace Assets.Scripts.Core.Level.HO
                 }
             }
 
-            List<LevelItem> list6 = new List<LevelItem>();
-            foreach (LevelItem item3 in m_itemsDictionary[num])
+            List<LevelItem> pairItems = new List<LevelItem>();
+            foreach (LevelItem pairItem in m_itemsDictionary[botKey])
             {
-                list6.Add(item3);
+                pairItems.Add(pairItem);
             }
 
-            return list6;
+            return pairItems;
         }
 
         private void OnSiluetClose()
@@ -585,22 +585,22 @@ namespace Assets.Scripts.Core.Level.HO
             bool isFirstEnter = false;
             if (m_hasCardSpot && m_hasFalseCard)
             {
-                string text = "_cardSpot";
-                string text2 = string.Empty;
-                string text3 = "_falseCard";
+                string modeSuffix = "_cardSpot";
+                string variantSuffix = string.Empty;
+                string extraSuffix = "_falseCard";
                 if (m_hasSiluet)
                 {
-                    text2 = "_siluet";
+                    variantSuffix = "_siluet";
                 }
                 else if (m_isColor)
                 {
-                    text2 = "_isColor";
+                    variantSuffix = "_isColor";
                 }
 
                 // Builds the same key that ShowHintHelp writes for card-spot levels with a false
                 // card. isFirstEnter therefore stays true until that level's first automatic hint
                 // has stored it.
-                if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + m_levelModel.Type + text + text2 + text3))
+                if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + m_levelModel.Type + modeSuffix + variantSuffix + extraSuffix))
                 {
                     isFirstEnter = true;
                 }
@@ -783,30 +783,30 @@ namespace Assets.Scripts.Core.Level.HO
         {
             if (!m_isSiluetCalculationBlocked)
             {
-                List<int> list = m_itemsDictionary.Keys.ToList();
-                int num = -1;
+                List<int> keys = m_itemsDictionary.Keys.ToList();
+                int changedIndex = -1;
                 if (m_siluetSprite == null)
                 {
                     m_siluetSprite = new List<Sprite>();
                 }
 
-                // Walks the last m_levelModel.Siluet keys in the order the dictionary lists them. The num2
+                // Walks the last m_levelModel.Siluet keys in the order the dictionary lists them. The keyIndex
                 // >= 0 check covers fewer pairs than silhouette slots, e.g. Siluet 3 with 2 keys
                 // visits indices 1 and 0 only.
-                for (int num2 = list.Count - 1; num2 > list.Count - 1 - m_levelModel.Siluet; num2--)
+                for (int keyIndex = keys.Count - 1; keyIndex > keys.Count - 1 - m_levelModel.Siluet; keyIndex--)
                 {
-                    if (num2 >= 0)
+                    if (keyIndex >= 0)
                     {
                         if (replace == null)
                         {
-                            m_siluetSprite.Add(m_itemsDictionary[list[num2]][0].SpriteRenderer.sprite);
+                            m_siluetSprite.Add(m_itemsDictionary[keys[keyIndex]][0].SpriteRenderer.sprite);
                         }
-                        else if (!m_siluetSprite.Contains(m_itemsDictionary[list[num2]][0].SpriteRenderer.sprite))
+                        else if (!m_siluetSprite.Contains(m_itemsDictionary[keys[keyIndex]][0].SpriteRenderer.sprite))
                         {
-                            m_siluetSprite[m_siluetSprite.IndexOf(replace)] = m_itemsDictionary[list[num2]][0].SpriteRenderer.sprite;
+                            m_siluetSprite[m_siluetSprite.IndexOf(replace)] = m_itemsDictionary[keys[keyIndex]][0].SpriteRenderer.sprite;
                         }
 
-                        foreach (LevelItem item in m_itemsDictionary[list[num2]])
+                        foreach (LevelItem item in m_itemsDictionary[keys[keyIndex]])
                         {
                             item.IsBlockedBySiluet = false;
                         }
@@ -815,7 +815,7 @@ namespace Assets.Scripts.Core.Level.HO
 
                 // Once fewer pairs remain than silhouettes, the replaced sprite is dropped instead
                 // of kept, so the list never outgrows the remaining pairs.
-                if (m_siluetSprite.Count > list.Count)
+                if (m_siluetSprite.Count > keys.Count)
                 {
                     m_siluetSprite.Remove(replace);
                 }
@@ -824,9 +824,9 @@ namespace Assets.Scripts.Core.Level.HO
                 {
                     // Only bigsmall reports which slot changed, and only while the pair for
                     // keyPair still exists. In every other case -1 is sent.
-                    num = m_siluetSprite.IndexOf(replace);
+                    changedIndex = m_siluetSprite.IndexOf(replace);
                 }
-                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeSiluetItems(m_siluetSprite, isFirstTime, num);
+                Singleton<ApplicationContainer>.Instance.EventHolder.OnChangeSiluetItems(m_siluetSprite, isFirstTime, changedIndex);
             }
             if (m_levelModel.IsStaying)
             {
@@ -851,24 +851,24 @@ namespace Assets.Scripts.Core.Level.HO
             }
 
             // An empty list leaves the previous range as it was.
-            int num = list.Count / 3;
+            int bandSize = list.Count / 3;
             switch (group)
             {
                 case 1:
                     m_indexGroupMin = 0;
-                    m_indexGroupMax = num;
+                    m_indexGroupMax = bandSize;
                     break;
                 case 2:
-                    m_indexGroupMin = num;
-                    m_indexGroupMax = num * 2;
+                    m_indexGroupMin = bandSize;
+                    m_indexGroupMax = bandSize * 2;
                     break;
                 case 3:
-                    m_indexGroupMin = num * 2;
-                    m_indexGroupMax = num * 3;
+                    m_indexGroupMin = bandSize * 2;
+                    m_indexGroupMax = bandSize * 3;
                     break;
                 default:
                     m_indexGroupMin = 0;
-                    m_indexGroupMax = num;
+                    m_indexGroupMax = bandSize;
                     break;
             }
         }
@@ -879,50 +879,50 @@ namespace Assets.Scripts.Core.Level.HO
         /// </summary>
         private List<Sprite> GetSprite(bool hasGroup, int itemCount, bool isFake, BoxType boxType)
         {
-            List<Sprite> list = new List<Sprite>();
-            List<Sprite> list2 = null;
-            int num = -1;
+            List<Sprite> sprites = new List<Sprite>();
+            List<Sprite> spritePool = null;
+            int spriteIndex = -1;
             if (isFake)
             {
-                list2 = m_fakeSpritesForColor;
-                if (list2.Count > 0)
+                spritePool = m_fakeSpritesForColor;
+                if (spritePool.Count > 0)
                 {
                     do
                     {
-                        num = UnityEngine.Random.Range(0, list2.Count);
-                    } while (m_usedFakeIndexSprites.Contains(num));
+                        spriteIndex = UnityEngine.Random.Range(0, spritePool.Count);
+                    } while (m_usedFakeIndexSprites.Contains(spriteIndex));
                 }
 
-                m_usedFakeIndexSprites.Add(num);
-                list.Add(list2[num]);
+                m_usedFakeIndexSprites.Add(spriteIndex);
+                sprites.Add(spritePool[spriteIndex]);
             }
             else
             {
                 if (m_levelModel.IsColor)
                 {
-                    list2 = m_listColorSprite;
+                    spritePool = m_listColorSprite;
                 }
                 else if (m_hasSiluet)
                 {
-                    list2 = m_siluets;
+                    spritePool = m_siluets;
                 }
                 else if (m_hasBoxes)
                 {
-                    list2 = m_sortingBoxSprites.Keys.ToList();
+                    spritePool = m_sortingBoxSprites.Keys.ToList();
                 }
                 else
                 {
-                    list2 = m_listSprits;
+                    spritePool = m_listSprits;
                 }
 
-                if (list2.Count > 0)
+                if (spritePool.Count > 0)
                 {
                     if (m_hasBoxes)
                     {
                         do
                         {
-                            num = UnityEngine.Random.Range(0, list2.Count);
-                        } while (m_usedIndexSprites.Contains(num) || m_sortingBoxSprites[list2[num]] != boxType);
+                            spriteIndex = UnityEngine.Random.Range(0, spritePool.Count);
+                        } while (m_usedIndexSprites.Contains(spriteIndex) || m_sortingBoxSprites[spritePool[spriteIndex]] != boxType);
                     }
                     else
                     {
@@ -930,49 +930,49 @@ namespace Assets.Scripts.Core.Level.HO
                         {
                             // With a group, the range is the band from InitGrop, upper end
                             // exclusive.
-                            num = (hasGroup ? UnityEngine.Random.Range(m_indexGroupMin, m_indexGroupMax) : UnityEngine.Random.Range(0, list2.Count));
-                        } while (m_usedIndexSprites.Contains(num));
+                            spriteIndex = (hasGroup ? UnityEngine.Random.Range(m_indexGroupMin, m_indexGroupMax) : UnityEngine.Random.Range(0, spritePool.Count));
+                        } while (m_usedIndexSprites.Contains(spriteIndex));
                     }
                 }
 
-                m_usedIndexSprites.Add(num);
-                list.Add(list2[num]);
+                m_usedIndexSprites.Add(spriteIndex);
+                sprites.Add(spritePool[spriteIndex]);
                 if (m_levelModel.IsColor)
                 {
-                    // Colour sprites come in runs of three. num % 3 is the picked sprite's place
+                    // Colour sprites come in runs of three. spriteIndex % 3 is the picked sprite's place
                     // in its run, and the other two sprites of that run are marked used. A third
-                    // sprite is returned only when itemCount > 1. E.g. num 7 gives 7 % 3 = 1, so
+                    // sprite is returned only when itemCount > 1. E.g. spriteIndex 7 gives 7 % 3 = 1, so
                     // sprites 7 and 8 are returned (and 6 if itemCount > 1), and 6 and 8 become
                     // used.
-                    switch (num % 3)
+                    switch (spriteIndex % 3)
                     {
                         case 0:
-                            m_usedIndexSprites.Add(num + 1);
-                            m_usedIndexSprites.Add(num + 2);
-                            list.Add(list2[num + 1]);
+                            m_usedIndexSprites.Add(spriteIndex + 1);
+                            m_usedIndexSprites.Add(spriteIndex + 2);
+                            sprites.Add(spritePool[spriteIndex + 1]);
                             if (itemCount > 1)
                             {
-                                list.Add(list2[num + 2]);
+                                sprites.Add(spritePool[spriteIndex + 2]);
                             }
 
                             break;
                         case 1:
-                            m_usedIndexSprites.Add(num + 1);
-                            m_usedIndexSprites.Add(num - 1);
-                            list.Add(list2[num + 1]);
+                            m_usedIndexSprites.Add(spriteIndex + 1);
+                            m_usedIndexSprites.Add(spriteIndex - 1);
+                            sprites.Add(spritePool[spriteIndex + 1]);
                             if (itemCount > 1)
                             {
-                                list.Add(list2[num - 1]);
+                                sprites.Add(spritePool[spriteIndex - 1]);
                             }
 
                             break;
                         case 2:
-                            m_usedIndexSprites.Add(num - 1);
-                            m_usedIndexSprites.Add(num - 2);
-                            list.Add(list2[num - 2]);
+                            m_usedIndexSprites.Add(spriteIndex - 1);
+                            m_usedIndexSprites.Add(spriteIndex - 2);
+                            sprites.Add(spritePool[spriteIndex - 2]);
                             if (itemCount > 1)
                             {
-                                list.Add(list2[num - 1]);
+                                sprites.Add(spritePool[spriteIndex - 1]);
                             }
 
                             break;
@@ -980,7 +980,7 @@ namespace Assets.Scripts.Core.Level.HO
                 }
             }
 
-            return list;
+            return sprites;
         }
 
         private Sprite GetCristalSprite()
@@ -1000,15 +1000,15 @@ namespace Assets.Scripts.Core.Level.HO
             {
                 return false;
             }
-            List<LevelItem> list = m_itemsDictionary[key];
+            List<LevelItem> groupItems = m_itemsDictionary[key];
             if (m_levelModel.Type == "bigsmall")
             {
                 // For bigsmall, only the active items of the group take part.
-                list = m_itemsDictionary[key].FindAll((LevelItem it) => ((HO_Element)it).IsActive);
+                groupItems = m_itemsDictionary[key].FindAll((LevelItem it) => ((HO_Element)it).IsActive);
             }
             bool result = false;
             ElementType currentType = ElementType.Cristal;
-            foreach (HO_Element item in list)
+            foreach (HO_Element item in groupItems)
             {
                 if (item.CurrentType == ElementType.HoElement)
                 {
@@ -1043,14 +1043,14 @@ namespace Assets.Scripts.Core.Level.HO
 
         private bool CheckItemsOnCards(int key)
         {
-            List<LevelItem> list = m_itemsDictionary[key].FindAll((LevelItem it) => it.IsActive && it.IsAvailableForPlayer);
-            return list.Count >= 2;
+            List<LevelItem> activeItems = m_itemsDictionary[key].FindAll((LevelItem it) => it.IsActive && it.IsAvailableForPlayer);
+            return activeItems.Count >= 2;
         }
 
         private bool CheckItemsOnCardsBot(int key)
         {
-            List<LevelItem> list = m_itemsDictionary[key].FindAll((LevelItem it) => it.IsActiveByBotCard && it.IsAvailableForBot);
-            return list.Count >= 2;
+            List<LevelItem> activeItems = m_itemsDictionary[key].FindAll((LevelItem it) => it.IsActiveByBotCard && it.IsAvailableForBot);
+            return activeItems.Count >= 2;
         }
 
         private void OnItemActive(LevelItem item)
@@ -1074,15 +1074,15 @@ namespace Assets.Scripts.Core.Level.HO
                         ((HO_Element)m_itemsDictionary[((HO_Element)item).KeyPair][index]).MatchCardItem(m_itemsDictionary[((HO_Element)item).KeyPair][1 - index].transform);
                         // Copied first, because removing from the list being enumerated would
                         // throw.
-                        List<LevelItem> list = new List<LevelItem>();
-                        foreach (HO_Element item2 in m_itemsDictionary[((HO_Element)item).KeyPair])
+                        List<LevelItem> itemsToRemove = new List<LevelItem>();
+                        foreach (HO_Element groupItem in m_itemsDictionary[((HO_Element)item).KeyPair])
                         {
-                            list.Add(item2);
+                            itemsToRemove.Add(groupItem);
                         }
 
-                        foreach (LevelItem item3 in list)
+                        foreach (LevelItem itemToRemove in itemsToRemove)
                         {
-                            m_itemsDictionary[((HO_Element)item).KeyPair].Remove(item3);
+                            m_itemsDictionary[((HO_Element)item).KeyPair].Remove(itemToRemove);
                         }
 
                         if (m_itemsDictionary[((HO_Element)item).KeyPair].Count == 0)
@@ -1122,10 +1122,10 @@ namespace Assets.Scripts.Core.Level.HO
                             }
                         }
                         m_boxLastActiveItem = null;
-                        List<LevelItem> list2 = new List<LevelItem>();
-                        foreach (HO_Element item4 in m_itemsDictionary[((HO_Element)item).KeyPair])
+                        List<LevelItem> matchedItems = new List<LevelItem>();
+                        foreach (HO_Element groupItem in m_itemsDictionary[((HO_Element)item).KeyPair])
                         {
-                            if (item4.IsActive)
+                            if (groupItem.IsActive)
                             {
                                 // In bot levels, matched items fly to the portrait of whoever made
                                 // the match. Box levels send them to the clicked box, and other
@@ -1135,31 +1135,31 @@ namespace Assets.Scripts.Core.Level.HO
                                     if (item.IsActiveByBot)
                                     {
                                         Vector3 botPortraitPosition = Singleton<ApplicationContainer>.Instance.UIController.BotPortraitPosition;
-                                        item4.MatchItem(new Vector2(botPortraitPosition.x, botPortraitPosition.y));
+                                        groupItem.MatchItem(new Vector2(botPortraitPosition.x, botPortraitPosition.y));
                                     }
                                     else
                                     {
                                         Vector3 playerPortraitPosition = Singleton<ApplicationContainer>.Instance.UIController.PlayerPortraitPosition;
-                                        item4.MatchItem(new Vector2(playerPortraitPosition.x, playerPortraitPosition.y));
+                                        groupItem.MatchItem(new Vector2(playerPortraitPosition.x, playerPortraitPosition.y));
                                     }
                                 }
                                 else if (m_hasBoxes)
                                 {
-                                    item4.MatchItem((Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(m_clickedBoxIndex), new Vector2(0.5f, 0.5f));
+                                    groupItem.MatchItem((Vector2)Singleton<ApplicationContainer>.Instance.EventHolder.OnGetBoxPosition(m_clickedBoxIndex), new Vector2(0.5f, 0.5f));
                                 }
                                 else
                                 {
-                                    item4.MatchItem(new Vector2(0f, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y - 3f));
+                                    groupItem.MatchItem(new Vector2(0f, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y - 3f));
                                 }
 
-                                list2.Add(item4);
-                                sprite = item4.SpriteRenderer.sprite;
+                                matchedItems.Add(groupItem);
+                                sprite = groupItem.SpriteRenderer.sprite;
                             }
                         }
 
-                        foreach (LevelItem item5 in list2)
+                        foreach (LevelItem matchedItem in matchedItems)
                         {
-                            m_itemsDictionary[((HO_Element)item).KeyPair].Remove(item5);
+                            m_itemsDictionary[((HO_Element)item).KeyPair].Remove(matchedItem);
                         }
 
                         if (m_itemsDictionary[((HO_Element)item).KeyPair].Count == 0)
@@ -1200,11 +1200,11 @@ namespace Assets.Scripts.Core.Level.HO
                 {
                     if (CheckItemsOnCards(((HO_Element)item).KeyPair))
                     {
-                        LevelItem levelItem = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActive && it.IsAvailableForPlayer && !it.IsAvailableForBot);
-                        LevelItem levelItem2 = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActive && it.IsAvailableForPlayer && it.IsAvailableForBot);
-                        m_itemsDictionary[((HO_Element)item).KeyPair].Remove(levelItem2);
-                        levelItem2.transform.SetParent(levelItem.transform.parent);
-                        ((HO_Element)levelItem2).MatchCardItem(levelItem.transform, false, true);
+                        LevelItem playerItem = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActive && it.IsAvailableForPlayer && !it.IsAvailableForBot);
+                        LevelItem sharedItem = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActive && it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        m_itemsDictionary[((HO_Element)item).KeyPair].Remove(sharedItem);
+                        sharedItem.transform.SetParent(playerItem.transform.parent);
+                        ((HO_Element)sharedItem).MatchCardItem(playerItem.transform, false, true);
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnBotWait();
                         Singleton<ApplicationContainer>.Instance.EventHolder.BlockAllCards();
@@ -1212,14 +1212,14 @@ namespace Assets.Scripts.Core.Level.HO
                     }
                     if (CheckItemsOnCardsBot(((HO_Element)item).KeyPair))
                     {
-                        LevelItem levelItem3 = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActiveByBotCard && !it.IsAvailableForPlayer && it.IsAvailableForBot);
-                        LevelItem levelItem4 = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActiveByBotCard && it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        LevelItem botItem = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActiveByBotCard && !it.IsAvailableForPlayer && it.IsAvailableForBot);
+                        LevelItem sharedItem = m_itemsDictionary[((HO_Element)item).KeyPair].Find((LevelItem it) => it.IsActiveByBotCard && it.IsAvailableForPlayer && it.IsAvailableForBot);
                         // The bot's own item is released from its card, so the same pair isn't
                         // counted again on the next call.
-                        levelItem3.IsActiveByBotCard = false;
-                        m_itemsDictionary[((HO_Element)item).KeyPair].Remove(levelItem4);
-                        levelItem4.transform.SetParent(levelItem3.transform.parent);
-                        ((HO_Element)levelItem4).MatchCardItem(levelItem3.transform, false, false);
+                        botItem.IsActiveByBotCard = false;
+                        m_itemsDictionary[((HO_Element)item).KeyPair].Remove(sharedItem);
+                        sharedItem.transform.SetParent(botItem.transform.parent);
+                        ((HO_Element)sharedItem).MatchCardItem(botItem.transform, false, false);
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnItemDeactivate();
                         Singleton<ApplicationContainer>.Instance.EventHolder.OnBotWait();
                         Singleton<ApplicationContainer>.Instance.EventHolder.BlockAllCards();
@@ -1307,15 +1307,15 @@ namespace Assets.Scripts.Core.Level.HO
         {
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
-                int num = 50;
+                int pointsPerSecond = 50;
                 if(m_levelModel.LevelNumber < 1)
                 {
-                    num = 10;
+                    pointsPerSecond = 10;
                 }
                 // Timed modes reward the time left. E.g. 75 points, 30.4 s left and the 500 bonus
                 // give 75 + 30 * 50... more precisely (int)(30.4 * 50) = 1520, so 75 + 1520 + 500
                 // = 2095. Levels numbered below 1 use 10 per second instead of 50.
-                m_score = m_currentScore + (int)(m_timer.CurrentTime * num) + m_bonuseScore;
+                m_score = m_currentScore + (int)(m_timer.CurrentTime * pointsPerSecond) + m_bonuseScore;
                 m_scoreLevelComplete = m_score;
             }
             else
@@ -1324,12 +1324,12 @@ namespace Assets.Scripts.Core.Level.HO
                 // The shown score instead uses elapsed time, clamped to 0..Time.
                 m_levelModel.BotScore.Sort((KeyValuePair<PlayersBot, int> a, KeyValuePair<PlayersBot, int> b) => b.Value - a.Value);
                 m_score = m_levelModel.BotScore[0].Value + 150;
-                int num2 = 50;
+                int pointsPerSecond = 50;
                 if(m_levelModel.LevelNumber < 1)
                 {
-                    num2 = 10;
+                    pointsPerSecond = 10;
                 }
-                m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(m_levelModel.Time - m_timer.CurrentTime, 0f, m_levelModel.Time) * num2) + m_bonuseScore;
+                m_scoreLevelComplete = m_currentScore + (int)(Mathf.Clamp(m_levelModel.Time - m_timer.CurrentTime, 0f, m_levelModel.Time) * pointsPerSecond) + m_bonuseScore;
             }
             // More than TotalScore times the three-star factor gives 3 stars, more than the
             // two-star factor gives 2, otherwise 1. A win never gives 0 stars.
@@ -1385,15 +1385,15 @@ namespace Assets.Scripts.Core.Level.HO
                 {
                     // For halves, one of the two halves is chosen, and a half that is already
                     // active is not moved.
-                    int num = UnityEngine.Random.Range(0, 2);
-                    if (!m_itemsDictionary.ContainsKey(randomKey) || (num == 0 && ((HO_Halves)m_itemsDictionary[randomKey][0]).IsActive_1) || (num == 1 && ((HO_Halves)m_itemsDictionary[randomKey][0]).IsActive_2))
+                    int halfIndex = UnityEngine.Random.Range(0, 2);
+                    if (!m_itemsDictionary.ContainsKey(randomKey) || (halfIndex == 0 && ((HO_Halves)m_itemsDictionary[randomKey][0]).IsActive_1) || (halfIndex == 1 && ((HO_Halves)m_itemsDictionary[randomKey][0]).IsActive_2))
                     {
                         m_timeRundomMove.Stop();
                         RandomMoveItem();
                     }
                     else
                     {
-                        ((HO_Halves)m_itemsDictionary[randomKey][0]).OnRandomMove(num, delegate
+                        ((HO_Halves)m_itemsDictionary[randomKey][0]).OnRandomMove(halfIndex, delegate
                         {
                             m_timeRundomMove.Stop();
                             RandomMoveItem();
@@ -1412,33 +1412,33 @@ namespace Assets.Scripts.Core.Level.HO
                     }
                     else
                     {
-                        int num2 = UnityEngine.Random.Range(0, 65536);
+                        int realOrFakeRoll = UnityEngine.Random.Range(0, 65536);
                         int index = UnityEngine.Random.Range(0, m_itemsDictionary[randomKey].Count);
-                        int index2 = -1;
-                        HO_Element hO_Element = null;
+                        int fakeIndex = -1;
+                        HO_Element movingItem = null;
                         if (m_fakeItemsDictionary.Count > 0)
                         {
-                            index2 = UnityEngine.Random.Range(0, m_fakeItemsDictionary[fakeRandomKey].Count);
+                            fakeIndex = UnityEngine.Random.Range(0, m_fakeItemsDictionary[fakeRandomKey].Count);
                             // When fake items exist, a real or a fake item is chosen with about
                             // even odds.
-                            hO_Element = ((num2 % 2 != 0) ? ((HO_Element)m_itemsDictionary[randomKey][index]) : ((HO_Element)m_fakeItemsDictionary[fakeRandomKey][index2]));
+                            movingItem = ((realOrFakeRoll % 2 != 0) ? ((HO_Element)m_itemsDictionary[randomKey][index]) : ((HO_Element)m_fakeItemsDictionary[fakeRandomKey][fakeIndex]));
                         }
                         else
                         {
-                            hO_Element = (HO_Element)m_itemsDictionary[randomKey][index];
+                            movingItem = (HO_Element)m_itemsDictionary[randomKey][index];
                         }
 
                         // The target keeps 1 unit clear of every screen edge and keeps the item's
                         // depth.
-                        Vector3 vector = new Vector3(UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x + 1f, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x - 1f), UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y + 1f, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y - 1f), hO_Element.transform.localPosition.z);
-                        if (hO_Element.IsActive)
+                        Vector3 targetPosition = new Vector3(UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.x + 1f, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.x - 1f), UnityEngine.Random.Range(Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y + 1f, Singleton<ApplicationContainer>.Instance.ScrenMaxPoint.y - 1f), movingItem.transform.localPosition.z);
+                        if (movingItem.IsActive)
                         {
                             m_timeRundomMove.Stop();
                             RandomMoveItem();
                         }
                         else
                         {
-                            hO_Element.MoveTo(vector, delegate
+                            movingItem.MoveTo(targetPosition, delegate
                             {
                                 m_timeRundomMove.Stop();
                                 RandomMoveItem();
@@ -1455,13 +1455,13 @@ namespace Assets.Scripts.Core.Level.HO
         /// </summary>
         private Vector2 EndDragLeaves(Vector2 pos)
         {
-            float num = 1000f;
+            float nearestDistance = 1000f;
             Vector2 result = pos;
             foreach (Vector2 item in m_gridPos)
             {
-                if (Vector2.Distance(item, pos) < num && !((bool)m_listLeavs.Find((LeavesHO it) => it.transform.position.x == item.x && it.transform.position.y == item.y)))
+                if (Vector2.Distance(item, pos) < nearestDistance && !((bool)m_listLeavs.Find((LeavesHO it) => it.transform.position.x == item.x && it.transform.position.y == item.y)))
                 {
-                    num = Vector2.Distance(item, pos);
+                    nearestDistance = Vector2.Distance(item, pos);
                     result = item;
                 }
             }
@@ -1497,33 +1497,33 @@ namespace Assets.Scripts.Core.Level.HO
 
         private List<Sprite> GetSpriteHalves()
         {
-            List<Sprite> list = new List<Sprite>();
-            int num = -1;
+            List<Sprite> sprites = new List<Sprite>();
+            int spriteIndex = -1;
             if (m_spriteHalves.Count > 0)
             {
                 do
                 {
-                    num = UnityEngine.Random.Range(0, m_spriteHalves.Count);
-                } while (m_usedIndexSprites.Contains(num));
+                    spriteIndex = UnityEngine.Random.Range(0, m_spriteHalves.Count);
+                } while (m_usedIndexSprites.Contains(spriteIndex));
             }
 
-            m_usedIndexSprites.Add(num);
-            list.Add(m_spriteHalves[num]);
+            m_usedIndexSprites.Add(spriteIndex);
+            sprites.Add(m_spriteHalves[spriteIndex]);
             // Halves are stored in adjacent pairs, an even index followed by its odd partner. E.g.
-            // num 4 pairs with 5, and num 5 pairs with 4. Both indices are marked used so neither
+            // spriteIndex 4 pairs with 5, and spriteIndex 5 pairs with 4. Both indices are marked used so neither
             // is dealt again.
-            if (num % 2 == 0)
+            if (spriteIndex % 2 == 0)
             {
-                list.Add(m_spriteHalves[num + 1]);
-                m_usedIndexSprites.Add(num + 1);
+                sprites.Add(m_spriteHalves[spriteIndex + 1]);
+                m_usedIndexSprites.Add(spriteIndex + 1);
             }
             else
             {
-                list.Add(m_spriteHalves[num - 1]);
-                m_usedIndexSprites.Add(num - 1);
+                sprites.Add(m_spriteHalves[spriteIndex - 1]);
+                m_usedIndexSprites.Add(spriteIndex - 1);
             }
 
-            return list;
+            return sprites;
         }
 
         /// <summary>
@@ -1537,67 +1537,67 @@ namespace Assets.Scripts.Core.Level.HO
                 m_timer.Stop();
             }
 
-            List<string> list = new List<string>();
-            string text = string.Empty;
+            List<string> featureKeys = new List<string>();
+            string levelKind = string.Empty;
             if (m_hasBot)
             {
-                text = "bot";
-                list.Add(m_levelModel.BotFighter.ToString());
+                levelKind = "bot";
+                featureKeys.Add(m_levelModel.BotFighter.ToString());
             }
             else
             {
-                text = m_levelModel.Type;
+                levelKind = m_levelModel.Type;
                 if (m_levelModel.IsBlackWhite)
                 {
-                    list.Add("isBW");
+                    featureKeys.Add("isBW");
                 }
 
                 if (m_levelModel.IsDouble)
                 {
-                    list.Add("isDouble");
+                    featureKeys.Add("isDouble");
                 }
 
                 if (m_levelModel.CountOfBombs > 0)
                 {
-                    list.Add("isBomb");
+                    featureKeys.Add("isBomb");
                 }
 
                 if (m_levelModel.CountOfLeaves > 0)
                 {
-                    list.Add("isLeaves");
+                    featureKeys.Add("isLeaves");
                 }
 
                 if (m_levelModel.IsColor)
                 {
-                    list.Add("isColor");
+                    featureKeys.Add("isColor");
                 }
 
                 if (m_levelModel.IsMoving)
                 {
-                    list.Add("isMoving");
+                    featureKeys.Add("isMoving");
                 }
 
                 if (m_levelModel.IsStaying)
                 {
-                    list.Add("isStaying");
+                    featureKeys.Add("isStaying");
                 }
 
                 if (m_levelModel.CardSpot > 0)
                 {
-                    list.Add("isCard");
+                    featureKeys.Add("isCard");
                 }
 
                 if (m_levelModel.Boxes.Count > 0)
                 {
-                    list.Add("isBoxes");
+                    featureKeys.Add("isBoxes");
                 }
 
                 if (m_levelModel.Siluet > 0)
                 {
-                    list.Add("isSiluet");
+                    featureKeys.Add("isSiluet");
                 }
             }
-            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLevelBegin(text, list, delegate
+            Singleton<ApplicationContainer>.Instance.EventHolder.OnShowLevelBegin(levelKind, featureKeys, delegate
             {
                 if (m_hasBot)
                 {
@@ -1621,23 +1621,23 @@ namespace Assets.Scripts.Core.Level.HO
 
         private void StartBot()
         {
-            float num = 1f;
-            float num2 = 1f;
-            float num3 = 1f;
+            float difficulty = 1f;
+            float speedCoef = 1f;
+            float waitCoef = 1f;
             if (Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode == 0)
             {
-                num = Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.VSDifficulty;
-                num2 = m_levelModel.BotSpeedCoef;
-                num3 = m_levelModel.BotWaitCoef;
-                Debug.Log("overall " + num);
-                Debug.Log("botspeed " + num2);
-                Debug.Log("botwait " + num3);
+                difficulty = Singleton<ApplicationContainer>.Instance.DataBaseHolder.Profiles.CurrentProfile.VSDifficulty;
+                speedCoef = m_levelModel.BotSpeedCoef;
+                waitCoef = m_levelModel.BotWaitCoef;
+                Debug.Log("overall " + difficulty);
+                Debug.Log("botspeed " + speedCoef);
+                Debug.Log("botwait " + waitCoef);
             }
             // Speed is scaled down by the difficulty and speed coefficients. Wait time grows by
             // the shortfall of each factor below 1. E.g. wait 2, difficulty 0.8, wait coefficient
             // 0.5 give 2 + 2 * 0.2 + 2 * 0.5 = 3.4. Outside mode 0 all factors are 1, so both
             // values are used unchanged.
-            InitializeBotController(m_levelModel.BotSpeed * num * num2, m_levelModel.BotWaitTime + (m_levelModel.BotWaitTime * (1f - num) + m_levelModel.BotWaitTime * (1f - num3)));
+            InitializeBotController(m_levelModel.BotSpeed * difficulty * speedCoef, m_levelModel.BotWaitTime + (m_levelModel.BotWaitTime * (1f - difficulty) + m_levelModel.BotWaitTime * (1f - waitCoef)));
             m_timer.Resume();
             if (m_hasCardSpot)
             {
@@ -1709,13 +1709,13 @@ namespace Assets.Scripts.Core.Level.HO
         {
             // Pairs left for bigsmall: half of each group's items, rounded down. E.g. a group of 3
             // counts as 1.
-            int num = 0;
+            int pairCount = 0;
             foreach (KeyValuePair<int, List<LevelItem>> itemsDictionary in m_itemsDictionary)
             {
-                num += itemsDictionary.Value.Count / 2;
+                pairCount += itemsDictionary.Value.Count / 2;
             }
 
-            return num;
+            return pairCount;
         }
 
         /// <summary>
@@ -1726,14 +1726,14 @@ namespace Assets.Scripts.Core.Level.HO
         {
             if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_STEP_NUMBER + 3))
             {
-                List<GameObject> list = new List<GameObject>();
+                List<GameObject> tutorialObjects = new List<GameObject>();
                 foreach (LevelItem item in m_itemsDictionary[m_itemsDictionary.Keys.Max()])
                 {
-                    list.Add(item.gameObject);
+                    tutorialObjects.Add(item.gameObject);
                 }
                 TutorialData tutorialData = new TutorialData
                 {
-                    objects = list.ToArray(),
+                    objects = tutorialObjects.ToArray(),
                     Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
                     Texts = new List<string>
                         {
@@ -1768,14 +1768,14 @@ namespace Assets.Scripts.Core.Level.HO
             {
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStepTutorial();
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadIngamePanel();
-                List<GameObject> list2 = new List<GameObject>();
+                List<GameObject> tutorialObjects = new List<GameObject>();
                 foreach (LevelItem item in m_itemsDictionary[m_itemsDictionary.Keys.Max()])
                 {
-                    list2.Add(item.gameObject);
+                    tutorialObjects.Add(item.gameObject);
                 }
                 TutorialData tutorialData = new TutorialData
                 {
-                    objects = list2.ToArray(),
+                    objects = tutorialObjects.ToArray(),
                     Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
                     Texts = new List<string>
                         {
@@ -1791,11 +1791,11 @@ namespace Assets.Scripts.Core.Level.HO
             {
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnCloseStepTutorial();
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnReloadIngamePanel();
-                List<GameObject> list3 = new List<GameObject>();
-                list3.Add(m_cristalForTutorial[m_cristalForTutorial.Count - 1].gameObject);
+                List<GameObject> tutorialObjects = new List<GameObject>();
+                tutorialObjects.Add(m_cristalForTutorial[m_cristalForTutorial.Count - 1].gameObject);
                 TutorialData tutorialData = new TutorialData
                 {
-                    objects = list3.ToArray(),
+                    objects = tutorialObjects.ToArray(),
                     Z = Singleton<ApplicationContainer>.Instance.GlobalConst.TUTORIAL_OBJECT_Z,
                     Texts = new List<string>
                         {
@@ -1837,43 +1837,43 @@ namespace Assets.Scripts.Core.Level.HO
         /// </summary>
         private void ShowHintHelp(string type)
         {
-            string text = string.Empty;
-            string text2 = string.Empty;
-            string text3 = string.Empty;
+            string modeSuffix = string.Empty;
+            string variantSuffix = string.Empty;
+            string extraSuffix = string.Empty;
             if (m_hasCardSpot)
             {
-                text = "_cardSpot";
+                modeSuffix = "_cardSpot";
                 if (m_hasBot)
                 {
-                    text3 = "_bot";
+                    extraSuffix = "_bot";
                 }
             }
             else if (m_hasBot)
             {
-                text = "_bot";
+                modeSuffix = "_bot";
             }
             else if (m_hasBoxes)
             {
-                text = "_hasBoxes";
+                modeSuffix = "_hasBoxes";
             }
 
             if (m_hasSiluet)
             {
-                text2 = "_siluet";
+                variantSuffix = "_siluet";
             }
             else if (m_isColor)
             {
-                text2 = "_isColor";
+                variantSuffix = "_isColor";
             }
 
             if (m_hasFalseCard)
             {
-                text3 = "_falseCard";
+                extraSuffix = "_falseCard";
             }
 
-            if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + text + text2 + text3))
+            if (!Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.HasKey(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + modeSuffix + variantSuffix + extraSuffix))
             {
-                Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + text + text2 + text3, 1);
+                Singleton<ApplicationContainer>.Instance.DataBaseHolder.GameState.SetState(Singleton<ApplicationContainer>.Instance.GlobalConst.FIRST_LEVEL_ENTER + type + modeSuffix + variantSuffix + extraSuffix, 1);
                 m_hintCount++;
                 Singleton<ApplicationContainer>.Instance.EventHolder.OnHintButtonClick();
                 // Set back to 500 so this automatic hint doesn't cost the no-hint bonus.
