@@ -315,7 +315,7 @@ namespace Assets.Scripts.Core.Level
         /// </summary>
         protected virtual void LoseLevel(string message)
         {
-            if (ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > (byte)0)
+            if (ApplicationContainer.Instance.DataBaseHolder.Profiles.CurrentProfile.Mode > 0)
             {
                 m_loseLevelCounter++;
             }

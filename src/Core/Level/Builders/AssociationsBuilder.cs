@@ -335,7 +335,7 @@ namespace Assets.Scripts.Core.Level.Builders
             for (int i = 0; i < count; i++)
             {
                 LeavesHO item = UnityEngine.Object.Instantiate(leavsObj, parent).GetComponent<LeavesHO>();
-                item.Initialize((Sprite)null, ElementType.List, true);
+                item.Initialize(null, ElementType.List, true);
 
                 Vector3 pos = new Vector3(listPos[i].x, listPos[i].y, z + (i * m_stepZ));
                 item.transform.localPosition = pos;

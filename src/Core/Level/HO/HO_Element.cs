@@ -171,7 +171,7 @@ namespace Assets.Scripts.Core.Level.HO
         {
             // Every element is subscribed to OnBotClickEvent, so each one compares the argument
             // with itself and only the chosen element reacts.
-            if (hoElement == (LevelItem)this)
+            if (hoElement == this)
             {
                 if (m_currentType != ElementType.Cristal)
                 {
@@ -413,7 +413,7 @@ namespace Assets.Scripts.Core.Level.HO
 
         private void CheckActiveItem(LevelItem item)
         {
-            if (item != (LevelItem)this)
+            if (item != this)
             {
                 if ((item as HO_Element) != false)
                 {
@@ -443,7 +443,7 @@ namespace Assets.Scripts.Core.Level.HO
 
         private void BombActiva(LevelItem item)
         {
-            if (item != null && item != (LevelItem)this)
+            if (item != null && item != this)
             {
 
                 // Every element other than the bomb is locked against clicks while it is being

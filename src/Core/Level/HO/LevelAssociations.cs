@@ -940,7 +940,7 @@ namespace Assets.Scripts.Core.Level.HO
             {
                 // Item type 0 is the mixed kind. An inactive one means the selection is not
                 // complete, so the check fails at once.
-                if ((int)item.CurrentType == 0)
+                if (item.CurrentType == 0)
                 {
                     if (!item.IsActive)
                     {
@@ -1103,7 +1103,7 @@ namespace Assets.Scripts.Core.Level.HO
                                         it.MatchItem(new Vector2(0, Singleton<ApplicationContainer>.Instance.ScrenMinPoint.y - 3));
                                     }
                                 }
-                                activeItems.Add((LevelItem)it);
+                                activeItems.Add(it);
                                 sprite = it.SpriteRenderer.sprite;
                             }
                         }

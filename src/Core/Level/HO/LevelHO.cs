@@ -1333,7 +1333,7 @@ namespace Assets.Scripts.Core.Level.HO
             }
             // More than TotalScore times the three-star factor gives 3 stars, more than the
             // two-star factor gives 2, otherwise 1. A win never gives 0 stars.
-            int starCount = (((float)m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < (float)m_score) ? 3 : (((float)m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < (float)m_score) ? 2 : 1));
+            int starCount = ((m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_THREE_STAR < m_score) ? 3 : ((m_levelModel.TotalScore * Singleton<ApplicationContainer>.Instance.GlobalConst.NEEDE_SCORE_FOR_TWO_STAR < m_score) ? 2 : 1));
             m_levelData.Score = m_scoreLevelComplete;
             m_levelData.CristalFound = m_cristalfound;
             m_levelData.TimeLeft = m_timer.CurrentTime;

@@ -754,7 +754,7 @@ namespace Assets.Scripts.Core.Level.MatchThree {
 			// are skipped.
 			if (cell.CellModel.ItemOnCell != null && cell.CellModel.ItemOnCell.IsDestroyByNeighbour)
 			{
-				ItemMatch((cell.CellModel.ItemOnCell as MatchThreeItem), false, null);
+				ItemMatch(cell.CellModel.ItemOnCell, false, null);
 			}
 		}
 		#endregion

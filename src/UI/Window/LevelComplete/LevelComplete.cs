@@ -412,9 +412,9 @@ namespace Assets.Scripts.UI.Window.LevelComplete
                     m_endPosition = m_lastPlaceholder.position;
                     StartCoroutine(MovePlayer(m_lastPlaceholder.position + m_upperShift, 0.5f, false, delegate
                     {
-                        StartCoroutine(ScrollContent((m_playerPlace - 1) / ((float)m_botsCount - 2f), (m_botsCount - m_playerPlace - 1) * 0.25f, false, delegate
+                        StartCoroutine(ScrollContent((m_playerPlace - 1) / (m_botsCount - 2f), (m_botsCount - m_playerPlace - 1) * 0.25f, false, delegate
                         {
-                            StartCoroutine(ScrollContent((m_playerPlace - 2) / ((float)m_botsCount - 2f), 0.5f, false, delegate
+                            StartCoroutine(ScrollContent((m_playerPlace - 2) / (m_botsCount - 2f), 0.5f, false, delegate
                             {
                                 SetPlayerOnPlace();
                             }));
