@@ -445,15 +445,15 @@ namespace Assets.Scripts.Core.Level.MatchThree {
             while (!shuffleComplete) {
                 shuffleComplete = true;
                 tempTempList = tempCellList.OrderBy(x => random.Next()).ToList();
-                int kostyl = 0;
+                int shuffledIndex = 0;
                 for (int i = 1; i < m_levelModel.rowsCount; i++) {
                     for (int j = 0; j < m_levelModel.columnsCount; j++) {
                         if (tempArr[i, j].CellModel.CellType == TypeOfCell.Cell_Full) {
                             if (tempArr[i, j].CellModel.ItemOnCell == null) {
                                 // The count of empty full cells equals the number of lifted chips,
                                 // so the index stays inside the shuffled list.
-                                tempArr[i, j].CellModel.ItemOnCell = tempTempList[kostyl];
-                                kostyl++;
+                                tempArr[i, j].CellModel.ItemOnCell = tempTempList[shuffledIndex];
+                                shuffledIndex++;
                             }
                         }
                     }
