@@ -690,8 +690,8 @@ namespace Assets.Scripts.Core.Level.HO
                 m_botScore = 0;
                 if (m_model.CardSpot == 0)
                 {
-                    // Without card spots the winner needs more than half of the pairs. Example: 7
-                    // pairs gives (7 - 1) / 2 = 3, so a fourth match wins.
+                    // Without card spots the first to (pairs - 1) / 2 matches wins, as in LevelHO.
+                    // Example: 7 pairs gives 3, so a third match wins.
                     m_aimScoreForBot = (m_model.PairCount - 1) / 2;
                 }
                 else
