@@ -85,6 +85,11 @@ namespace Game.Tests
             Assert.DoesNotContain("M3_Rock_Ore_2_8_1", win);
             Assert.Contains("OreDestroyAnim", win);
             Assert.DoesNotContain("M3_Darkness_7_3", win);
+
+            // A chained chip and a distant chip, clicked in turn, stay on their cells; only the second is selected.
+            string far = Play(5, "mouse click M3_Chip_Blue_8_3", "mouse click M3_Chip_Green_1_0", "wait 1.5", "show")[1];
+            Assert.DoesNotContain("cell=", far);
+            Assert.Contains("M3_Chip_Green_1_0 sprite=M3_Chip_Green scale=0.85", far);
         }
 
         [Fact]

@@ -225,21 +225,17 @@ namespace Assets.Scripts.Core.Level.MatchThree
             // a second click is done in OnClick.
             if (A != B)
             {                
-                // When the two cells are not orthogonal neighbours and both pieces allow diagonal
-                // moves, the selection is dropped instead of swapping, and the piece returns to
-                // rest scale only if it was enlarged.
+                // When the two cells are not orthogonal neighbours, whatever holds either piece,
+                // the selection is dropped instead of swapping, and the piece returns to rest
+                // scale only if it was enlarged.
                 if (!AreVerticalOrHorizontalNeighbors(item, ItemCell))
                 {
-                    if(A.ItemHoldType == ItemHoldType.Item_Can_Move_Diagonal 
-                        && B.ItemHoldType == ItemHoldType.Item_Can_Move_Diagonal)
+                    if (IsActive)
                     {
-                        if (IsActive)
-                        {
-                            ResetScaleForItem(gameObject);
-                        }
-                        IsActive = false;
-                        return;
+                        ResetScaleForItem(gameObject);
                     }
+                    IsActive = false;
+                    return;
                 }              
                 
 
